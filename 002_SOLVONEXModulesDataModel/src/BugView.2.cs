@@ -1,0 +1,16 @@
+using System;
+
+namespace SOLVONEX.Modules.DataModel;
+
+/// <summary>view</summary>
+public partial class BugView
+{
+    /// <summary>
+    /// Rows come from the BugView database view and are only read.
+    /// </summary>
+    public int SYS_BugReportID { get; set; }
+
+    public DateTime? StateDate { get; set; }
+
+    public string? StateChangedBy { get; set; }
+}

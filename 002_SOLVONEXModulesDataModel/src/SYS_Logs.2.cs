@@ -1,0 +1,24 @@
+using System;
+
+namespace SOLVONEX.Modules.DataModel;
+
+/// <summary>Logtabelle über einzelne Prozesse</summary>
+public partial class SYS_Logs
+{
+    /// <summary>
+    /// Log key. No relations are configured.
+    /// </summary>
+    public int SYS_LogID { get; set; }
+
+    /// <summary>
+    /// Null for entries that have no user.
+    /// </summary>
+    public int? U_UserID { get; set; }
+
+    public string LogType { get; set; } = null!;
+
+    public string? LogText { get; set; }
+
+    /// <summary>Zuletzt bearbeitet Stempel</summary>
+    public DateTime H_Created { get; set; }
+}

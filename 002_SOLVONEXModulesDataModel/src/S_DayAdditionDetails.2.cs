@@ -1,0 +1,54 @@
+using System;
+
+namespace SOLVONEX.Modules.DataModel;
+
+/// <summary>Tagesgenaue Daten, Einzelzeitangabe</summary>
+public partial class S_DayAdditionDetails
+{
+    /// <summary>
+    /// Detail key. Writes fire the detail audit trigger.
+    /// </summary>
+    public int S_DayAdditionDetailsID { get; set; }
+
+    /// <summary>
+    /// The detail is tied both to a zone schedule and to a day schedule.
+    /// </summary>
+    public int S_ZoneSchedulesID { get; set; }
+
+    /// <summary>Zuordnung des Tages</summary>
+    public DateTime ForDate { get; set; }
+
+    /// <summary>Stundenbeginn</summary>
+    public int TimeFrom { get; set; }
+
+    /// <summary>Stundenende</summary>
+    public int TimeTo { get; set; }
+
+    public byte? S_CraftTypeID { get; set; }
+
+    public bool IsHoliday { get; set; }
+
+    /// <summary>Pausenminuten</summary>
+    public short LunchPause { get; set; }
+
+    /// <summary>Tagesplanung</summary>
+    public int S_DayScheduleID { get; set; }
+
+    /// <summary>gültig</summary>
+    public bool IsActive { get; set; }
+
+    /// <summary>Zuletzt bearbeitet Stempel</summary>
+    public DateTime H_Created { get; set; }
+
+    public virtual S_CraftTypes? S_CraftType { get; set; }
+
+    /// <summary>
+    /// Deleting the day schedule fails while tracked details exist.
+    /// </summary>
+    public virtual S_DaySchedules S_DaySchedule { get; set; } = null!;
+
+    /// <summary>
+    /// Required, with EF's default delete behaviour.
+    /// </summary>
+    public virtual S_ZoneSchedules S_ZoneSchedule { get; set; } = null!;
+}

@@ -1,0 +1,25 @@
+using System;
+
+namespace SOLVONEX.Modules.DataModel;
+
+public partial class S_EmployeeFlatChargeLimits
+{
+    /// <summary>
+    /// Guid key without configured generation, so the caller supplies it.
+    /// </summary>
+    public Guid S_EmployeeFlatChargeLimitID { get; set; }
+
+    /// <summary>
+    /// A plain column with no configured relationship to E_Employees.
+    /// </summary>
+    public int? E_EmployeeID { get; set; }
+
+    /// <summary>Zuordnung des Tages</summary>
+    public DateTime ForDate { get; set; }
+
+    /// <summary>maximale Pauschalen zur Montage vor Ort</summary>
+    public int FlatChargeLimit { get; set; }
+
+    /// <summary>Zuletzt bearbeitet Stempel</summary>
+    public DateTime H_Created { get; set; }
+}

@@ -1,0 +1,75 @@
+using System;
+using Prism.Mvvm;
+
+namespace SOLVONEX.SharedLibrary.Helper
+{
+    /// <summary>
+    ///Indicates the validation state of an AccessPath
+    /// </summary>
+    public class ValidationState<TObjectToValidate> : BindableBase where TObjectToValidate : class
+    {
+        
+
+        #region Private members
+
+        private string _message;
+        private int _state;
+
+        #endregion
+
+        /// <summary>
+        ///The validation message
+        /// </summary>
+        public string Message
+        {
+            get { return _message; }
+            set
+            {
+                _message = value;
+                RaisePropertyChanged(nameof(Message));
+            }
+        }
+
+        /// <summary>
+        ///The validation state
+        /// 0 - none
+        /// 1 - valid
+        /// 2 - invalid
+        /// </summary>
+        public int State
+        {
+            get { return _state; }
+            set
+            {
+                _state = value;
+                RaisePropertyChanged(nameof(State));
+            }
+        }
+
+        /// <summary>
+        ///The related object on which the state repose
+        /// </summary>
+        public TObjectToValidate Target { get; private set; }
+
+        /// <summary>
+        /// Nothing in this class sets the action, so Validate needs it to be set first.
+        /// </summary>
+        private Action<ValidationState<TObjectToValidate>> ValidateAction
+        {
+            get;
+            set;
+        }
+
+        
+
+
+        public void Validate()
+        {
+            // A null action throws NullReferenceException here.
+            ValidateAction(this);
+        }
+
+        
+        
+    }
+}

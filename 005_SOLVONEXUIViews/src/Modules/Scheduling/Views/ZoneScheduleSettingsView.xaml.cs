@@ -1,0 +1,33 @@
+using SOLVONEX.Scheduling.Classification;
+using SOLVONEX.SharedLibrary;
+using SOLVONEX.SharedLibrary.StaticExtensions;
+using SOLVONEX.UI.Controls;
+using SOLVONEX.UI.Controls.Dialogs;
+using SOLVONEX.UI.Services;
+using SOLVONEX.UI.Views.Modules.Scheduling.Items;
+using SOLVONEX.UI.Views.Modules.Scheduling.ViewModels;
+using SOLVONEX.UI.Views.Services;
+using Itenso.TimePeriod;
+using Prism.Events;
+using Prism.Ioc;
+using System.Windows;
+using System.Windows.Controls;
+using ScrollViewer = System.Windows.Controls.ScrollViewer;
+using UserControl = System.Windows.Controls.UserControl;
+
+namespace SOLVONEX.UI.Views.Modules.Scheduling.Views;
+
+/// <summary>
+/// Interaction logic for ZoneScheduleSettingsView.xaml
+/// </summary>
+public partial class ZoneScheduleSettingsView : UserControl
+{
+   /// <summary>
+   /// Code-behind only builds the view from XAML. Any other behaviour of the zone schedule settings
+   /// view lives in its markup or bindings.
+   /// </summary>
+   public ZoneScheduleSettingsView()
+   {
+      InitializeComponent();
+   }
+}
