@@ -1,0 +1,28 @@
+// Stand-in for Prism.Navigation.NavigationParameters (Prism is not served by the registry):
+// the key/value list handed on with a navigation request.
+using System.Collections;
+
+namespace Prism.Navigation;
+
+public class NavigationParameters : IEnumerable<KeyValuePair<string, object>>
+{
+    private readonly List<KeyValuePair<string, object>> _entries = new();
+
+    public NavigationParameters() { }
+
+    public object this[string key]
+    {
+        get => _entries.FirstOrDefault(e => e.Key == key).Value;
+        set
+        {
+            var i = _entries.FindIndex(e => e.Key == key);
+            if (i >= 0) _entries[i] = new(key, value); else _entries.Add(new(key, value));
+        }
+    }
+
+    public void Add(string key, object value) => _entries.Add(new(key, value));
+
+    public IEnumerator<KeyValuePair<string, object>> GetEnumerator() => _entries.GetEnumerator();
+
+    IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+}
