@@ -22,6 +22,10 @@ namespace SOLVONEX.SharedLibrary.DependencyInjection
              RegisterAsType = registerAsType;
          }
         
+        public RegisterDependencyAttribute(DependencyReuse reuse, string viewName = null) : this(null, reuse, viewName)
+        {
+        }
+
         public DependencyReuse Reuse { get; set; } 
         
         public string ViewName { get; set; }  

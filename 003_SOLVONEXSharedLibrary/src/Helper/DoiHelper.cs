@@ -13,10 +13,10 @@ public static class DoiHelper
         int employeeNumber,
         short year,
         short month,
-        int? workzoneCompanyNumber,
-        int? workzoneCostUnit,
-        string workzoneNumber,
-        bool showWorkzone)
+        int? workzoneCompanyNumber = null,
+        int? workzoneCostUnit = null,
+        string workzoneNumber = null,
+        bool showWorkzone = false)
     {
         if (showWorkzone)
         {

@@ -84,8 +84,11 @@ namespace SOLVONEX.SharedLibrary.Helper
                 ConstructorInfo ctor = mailWriterType.GetConstructor(InstanceNonPublic, null, new[] { typeof(Stream), typeof(bool) }, null);
                 object mailWriter = ctor.Invoke(new object[] { file, true });
 
-                MethodInfo method = typeof(MailMessage).GetMethod("Send", InstanceNonPublic);
-                method.Invoke(message, InstanceNonPublic, null, new[] { mailWriter, true, true }, null);
+                // Since .NET 5 the writer is driven by SendAsync<TIOAdapter>; the synchronous adapter
+                // completes it before the call returns.
+                MethodInfo method = typeof(MailMessage).GetMethod("SendAsync", InstanceNonPublic)
+                    .MakeGenericMethod(assembly.GetType("System.Net.SyncReadWriteAdapter"));
+                ((System.Threading.Tasks.Task)method.Invoke(message, InstanceNonPublic, null, new object[] { mailWriter, true, true, System.Threading.CancellationToken.None }, null)).GetAwaiter().GetResult();
 
                 // Close flushes the writer; without it the file can end up truncated.
                 MethodInfo closeMethod = mailWriter.GetType().GetMethod("Close", InstanceNonPublic);

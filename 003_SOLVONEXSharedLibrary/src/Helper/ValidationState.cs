@@ -8,7 +8,11 @@ namespace SOLVONEX.SharedLibrary.Helper
     /// </summary>
     public class ValidationState<TObjectToValidate> : BindableBase where TObjectToValidate : class
     {
-        
+        public ValidationState(TObjectToValidate target, Action<ValidationState<TObjectToValidate>> validateAction)
+        {
+            Target = target;
+            ValidateAction = validateAction;
+        }
 
         #region Private members
 
@@ -52,7 +56,7 @@ namespace SOLVONEX.SharedLibrary.Helper
         public TObjectToValidate Target { get; private set; }
 
         /// <summary>
-        /// Nothing in this class sets the action, so Validate needs it to be set first.
+        /// The check that sets Message and State; given with the constructor.
         /// </summary>
         private Action<ValidationState<TObjectToValidate>> ValidateAction
         {
@@ -65,7 +69,6 @@ namespace SOLVONEX.SharedLibrary.Helper
 
         public void Validate()
         {
-            // A null action throws NullReferenceException here.
             ValidateAction(this);
         }
 

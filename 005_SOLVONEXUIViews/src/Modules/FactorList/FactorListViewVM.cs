@@ -29,7 +29,7 @@ using System.Windows;
 
 namespace SOLVONEX.UI.Views.Modules.FactorList
 {
-    [RegisterDependency(reuse: DependencyReuse.ScopedOrTemporary)]
+    [RegisterDependency(reuse: DependencyReuse.Scoped)]
     public class FactorListViewVM : NavigationAwareViewModel
     {
         #region Backing Fields

@@ -1,0 +1,8 @@
+namespace SOLVONEX.SharedLibrary.Events;
+
+/// <summary>
+/// Fordert den Dialog zum Melden eines Fehlers an.
+/// </summary>
+public interface IShowBugReportDialogEvent
+{
+}
