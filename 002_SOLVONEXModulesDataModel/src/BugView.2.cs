@@ -8,7 +8,6 @@ public partial class BugView
     /// <summary>
     /// Rows come from the BugView database view and are only read.
     /// </summary>
-    public int SYS_BugReportID { get; set; }
 
     public DateTime? StateDate { get; set; }
 

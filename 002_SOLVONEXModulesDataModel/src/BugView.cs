@@ -11,7 +11,7 @@ namespace SOLVONEX.Modules.DataModel
     /// it serves read queries only.
     /// </summary>
     [Keyless]
-    public class BugView
+    public partial class BugView
     {
         public int SYS_BugReportID { get; set; }
         public DateTime ReportDate { get; set; }

@@ -11,7 +11,7 @@ namespace SOLVONEX.Modules.DataModel
     /// Shared address row that companies and sites reach only through the join tables
     /// C_Company_Addresses and C_Object_Addresses.
     /// </summary>
-    public class COM_Addresses
+    public partial class COM_Addresses
     {
         [Key]
         public int COM_AddressID { get; set; }

@@ -12,7 +12,7 @@ namespace SOLVONEX.Modules.DataModel
     /// on IsActive first.
     /// </summary>
     [Index("IsActive", "TY_COM_FederalStateID", "CompanyNumber", Name = "IX_C_Companies_QUERIES")]
-    public class C_Companies
+    public partial class C_Companies
     {
         [Key]
         public int C_CompanyID { get; set; }

@@ -11,7 +11,7 @@ namespace SOLVONEX.Modules.DataModel
     /// twice fails.
     /// </summary>
     [PrimaryKey("C_CompanyID", "COM_AddressID")]
-    public class C_Company_Addresses
+    public partial class C_Company_Addresses
     {
         /// <summary>
         /// Both key parts also serve as foreign keys, so the company and the address must exist

@@ -10,7 +10,7 @@ namespace SOLVONEX.Modules.DataModel
     /// Composite key, so a given address links to a site at most once; both sides must exist first.
     /// </summary>
     [PrimaryKey("C_ObjectID", "COM_AddressID")]
-    public class C_Object_Addresses
+    public partial class C_Object_Addresses
     {
         /// <summary>
         /// Address rows are shared, so deleting this link does not remove the address itself.

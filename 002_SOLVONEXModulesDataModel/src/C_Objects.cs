@@ -11,7 +11,7 @@ namespace SOLVONEX.Modules.DataModel
     /// Index starts with IsActive, then company, matching lookups of active sites per company.
     /// </summary>
     [Index(nameof(IsActive), nameof(C_CompanyID), Name = "IX_C_Objects_QUERIES")]
-    public class C_Objects
+    public partial class C_Objects
     {
         [Key]
         public int C_ObjectID { get; set; }

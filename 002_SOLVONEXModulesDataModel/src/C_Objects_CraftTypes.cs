@@ -10,7 +10,7 @@ namespace SOLVONEX.Modules.DataModel
     /// A site's craft type with an optional monthly target; ValidFrom and ValidUntil map to date
     /// columns, so any time part is dropped.
     /// </summary>
-    public class C_Objects_CraftTypes
+    public partial class C_Objects_CraftTypes
     {
         [Key]
         public int C_ObjectCraftTypeID { get; set; }

@@ -8,10 +8,8 @@ public partial class C_Objects_SpecialHolidays
     /// <summary>
     /// Holiday key paired with C_ObjectID. Each pair overrides the holiday defaults for one object.
     /// </summary>
-    public int TY_COM_SpecialHolidayID { get; set; }
 
     /// <summary>Objekt</summary>
-    public int C_ObjectID { get; set; }
 
     /// <summary>gesetzlicher Feiertag, Objekt ignoriert die Feiertagsstunden</summary>
     public bool? DoNotApplyHoliday { get; set; }
@@ -26,12 +24,9 @@ public partial class C_Objects_SpecialHolidays
     public bool? SundayHoliday { get; set; }
 
     /// <summary>Zuletzt bearbeitet Stempel</summary>
-    public DateTime H_Created { get; set; }
 
     /// <summary>
     /// Deleting the object or the holiday fails while tracked override rows exist.
     /// </summary>
-    public virtual C_Objects C_Object { get; set; } = null!;
 
-    public virtual TY_COM_SpecialHolidays TY_COM_SpecialHoliday { get; set; } = null!;
 }

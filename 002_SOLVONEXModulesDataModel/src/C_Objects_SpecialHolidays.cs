@@ -11,7 +11,7 @@ namespace SOLVONEX.Modules.DataModel
     /// updating that row, not adding a second.
     /// </summary>
     [PrimaryKey("C_ObjectID", "TY_COM_SpecialHolidayID")]
-    public class C_Objects_SpecialHolidays
+    public partial class C_Objects_SpecialHolidays
     {
         [Key]
         public int C_ObjectID { get; set; }

@@ -9,13 +9,10 @@ public partial class C_WorkZones
     /// <summary>
     /// Work zone key, referenced by zone schedules.
     /// </summary>
-    public int C_WorkZoneID { get; set; }
 
     /// <summary>Objekt</summary>
-    public int C_ObjectID { get; set; }
 
     /// <summary>Nummer/Name</summary>
-    public string Number { get; set; } = null!;
 
     /// <summary>Zeichentoken für Excel Sheet</summary>
     public char ExcelSheetToken { get; set; }
@@ -27,20 +24,14 @@ public partial class C_WorkZones
     public int SortOrder { get; set; }
 
     /// <summary>Mandant für TimeScheduleEntitiesAdmin</summary>
-    public short TY_COM_WorkUnitID { get; set; }
 
     /// <summary>Eintrag wird verwendet</summary>
-    public bool IsActive { get; set; }
 
     /// <summary>Zuletzt bearbeitet Stempel</summary>
-    public DateTime H_Created { get; set; }
 
     /// <summary>
     /// Deleting the object fails while loaded work zones still reference it.
     /// </summary>
-    public virtual C_Objects C_Object { get; set; } = null!;
 
-    public virtual ICollection<S_ZoneSchedules> S_ZoneSchedules { get; set; } = new List<S_ZoneSchedules>();
 
-    public virtual TY_COM_WorkUnits TY_COM_WorkUnit { get; set; } = null!;
 }

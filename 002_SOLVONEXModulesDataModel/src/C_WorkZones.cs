@@ -11,7 +11,7 @@ namespace SOLVONEX.Modules.DataModel
     /// Index ordered IsActive, site, number, for listing active zones of a site by number.
     /// </summary>
     [Index(nameof(IsActive), nameof(C_ObjectID), nameof(Number), Name = "IX_C_WorkZones_QUERIES")]
-    public class C_WorkZones
+    public partial class C_WorkZones
     {
         [Key]
         public int C_WorkZoneID { get; set; }

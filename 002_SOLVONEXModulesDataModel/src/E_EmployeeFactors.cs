@@ -10,7 +10,7 @@ namespace SOLVONEX.Modules.DataModel
     /// Index follows the usual lookup: employee, factor type, then date range and active flag.
     /// </summary>
     [Index(nameof(E_EmployeeID), nameof(TY_E_FactorTypeID), nameof(ValidFrom), nameof(ValidUntil), nameof(IsActive), Name = "IX_E_EmployeeFactors_QueryRelevant")]
-    public class E_EmployeeFactors
+    public partial class E_EmployeeFactors
     {
         [Key]
         public int E_EmployeeFactorID { get; set; }

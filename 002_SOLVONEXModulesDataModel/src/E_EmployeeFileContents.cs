@@ -9,7 +9,7 @@ namespace SOLVONEX.Modules.DataModel
     /// Holds the file body apart from E_EmployeeFiles, so loading file lists does not load the
     /// Base64 contents.
     /// </summary>
-    public class E_EmployeeFileContents
+    public partial class E_EmployeeFileContents
     {
         /// <summary>
         /// Primary key and foreign key share one column, making this a one-to-one row per file.

@@ -10,7 +10,7 @@ namespace SOLVONEX.Modules.DataModel
     /// Metadata for an employee file; the content lives in E_EmployeeFileContents and loads only
     /// when that navigation is read.
     /// </summary>
-    public class E_EmployeeFiles
+    public partial class E_EmployeeFiles
     {
         [Key]
         public int E_EmployeeFileId { get; set; }

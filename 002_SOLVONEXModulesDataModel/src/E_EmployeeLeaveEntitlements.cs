@@ -10,7 +10,7 @@ namespace SOLVONEX.Modules.DataModel
     /// <summary>
     /// One record per employee and year; Year is a short and no unique index stops duplicate years.
     /// </summary>
-    public class E_EmployeeLeaveEntitlements
+    public partial class E_EmployeeLeaveEntitlements
     {
         [Key]
         public int E_EmployeeLeaveEntitlementID { get; set; }

@@ -8,9 +8,7 @@ public partial class E_EmployeeLeaves
     /// <summary>
     /// A leave is booked against an entitlement, not directly against an employee.
     /// </summary>
-    public int E_EmployeeLeaveID { get; set; }
 
-    public int E_EmployeeLeaveEntitlementID { get; set; }
 
     /// <summary>
     /// The span FromDay to ToDay is kept separately from the day count VacationDays.
@@ -23,13 +21,10 @@ public partial class E_EmployeeLeaves
     public byte VacationDays { get; set; }
 
     /// <summary>Eintrag wird verwendet</summary>
-    public bool IsActive { get; set; }
 
     /// <summary>Zuletzt bearbeitet Stempel</summary>
-    public DateTime H_Created { get; set; }
 
     /// <summary>
     /// Deleting the entitlement fails while loaded leaves reference it.
     /// </summary>
-    public virtual E_EmployeeLeaveEntitlements E_EmployeeLeaveEntitlement { get; set; } = null!;
 }

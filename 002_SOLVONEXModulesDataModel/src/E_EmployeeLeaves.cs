@@ -10,7 +10,7 @@ namespace SOLVONEX.Modules.DataModel
     /// A single leave period, always booked against one entitlement record rather than directly
     /// against an employee.
     /// </summary>
-    public class E_EmployeeLeaves
+    public partial class E_EmployeeLeaves
     {
         [Key]
         public int E_EmployeeLeaveId { get; set; }

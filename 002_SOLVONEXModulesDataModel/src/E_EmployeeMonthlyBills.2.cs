@@ -8,16 +8,12 @@ public partial class E_EmployeeMonthlyBills
     /// <summary>
     /// One row per employee, Year and Month.
     /// </summary>
-    public int E_EmployeeMonthlyBillID { get; set; }
 
-    public int E_EmployeeID { get; set; }
 
-    public int Year { get; set; }
 
     /// <summary>
     /// A byte holding the month number.
     /// </summary>
-    public byte Month { get; set; }
 
     public int? WorkDays { get; set; }
 
@@ -38,7 +34,6 @@ public partial class E_EmployeeMonthlyBills
     public int? LockedBy { get; set; }
 
     /// <summary>Zuletzt bearbeitet Stempel</summary>
-    public DateTime H_Created { get; set; }
 
     /// <summary>Farbe für Abrechnungsmonat in Auswertung</summary>
     public int? CalcColor { get; set; }
@@ -49,5 +44,4 @@ public partial class E_EmployeeMonthlyBills
     /// <summary>
     /// Deleting an employee fails while tracked bills remain.
     /// </summary>
-    public virtual E_Employees E_Employee { get; set; } = null!;
 }

@@ -10,7 +10,7 @@ namespace SOLVONEX.Modules.DataModel
     /// Index on employee, year, month to find one month's bill; it is not unique.
     /// </summary>
     [Index(nameof(E_EmployeeID), nameof(Year), nameof(Month), Name = "IX_E_EmployeeMonthlyBills_QUERY_RELEVANT")]
-    public class E_EmployeeMonthlyBills
+    public partial class E_EmployeeMonthlyBills
     {
         [Key]
         public int E_EmployeeMonthlyBillID { get; set; }

@@ -11,7 +11,7 @@ namespace SOLVONEX.Modules.DataModel;
 /// flag; reordering the columns changes which queries can seek on it.
 /// </summary>
 [Index(nameof(IsActive), nameof(EmployeeNumber), nameof(IsApproved), nameof(C_ObjectID), Name = "IX_E_Employees_Column_QUERIES")]
-public class E_Employees
+public partial class E_Employees
 {
 	[Key]
 	public int E_EmployeeID { get; set; }

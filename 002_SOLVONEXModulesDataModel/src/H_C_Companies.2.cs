@@ -17,22 +17,17 @@ public partial class H_C_Companies
     /// <summary>
     /// Stored as fixed-length char and read back padded with spaces.
     /// </summary>
-    public string AuditType { get; set; } = null!;
 
     /// <summary>
     /// Key of the audited company. Several history rows share it.
     /// </summary>
-    public int C_CompanyID { get; set; }
 
     public string Name { get; set; } = null!;
 
     public string FullName { get; set; } = null!;
 
-    public short TY_COM_FederalStateID { get; set; }
 
-    public bool IsActive { get; set; }
 
-    public DateTime H_Created { get; set; }
     /// <summary>Firma</summary>
     public virtual C_Companies C_Company { get; set; }
 }

@@ -8,7 +8,7 @@ namespace SOLVONEX.Modules.DataModel;
 /// Audit copy of a company row; the fields other than the audit ones are nullable so any past
 /// state, including a deletion, can be stored.
 /// </summary>
-public class H_C_Companies
+public partial class H_C_Companies
 {
 	[Key]
 	public long AuditID { get; set; }

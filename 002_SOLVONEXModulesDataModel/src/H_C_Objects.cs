@@ -7,7 +7,7 @@ namespace SOLVONEX.Modules.DataModel;
 /// <summary>
 /// Audit copy of a site row, keyed by its own long AuditID so one site can have many versions.
 /// </summary>
-public class H_C_Objects
+public partial class H_C_Objects
 {
 	[Key]
 	public long AuditID { get; set; }

@@ -9,16 +9,12 @@ public partial class H_C_WorkZones
 
     public string Audit_UserID { get; set; } = null!;
 
-    public string AuditType { get; set; } = null!;
 
     /// <summary>
     /// Zone key of the audited row. This class declares no navigation to C_WorkZones.
     /// </summary>
-    public int C_WorkZoneID { get; set; }
 
-    public int C_ObjectID { get; set; }
 
-    public string Number { get; set; } = null!;
 
     /// <summary>
     /// Snapshot of the single-character sheet token.
@@ -29,9 +25,6 @@ public partial class H_C_WorkZones
 
     public int SortOrder { get; set; }
 
-    public short TY_COM_WorkUnitID { get; set; }
 
-    public bool IsActive { get; set; }
 
-    public DateTime H_Created { get; set; }
 }

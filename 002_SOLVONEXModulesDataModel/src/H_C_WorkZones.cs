@@ -7,7 +7,7 @@ namespace SOLVONEX.Modules.DataModel;
 /// <summary>
 /// Audit copy of a work zone row; the long key leaves room for many versions per zone.
 /// </summary>
-public class H_C_WorkZones
+public partial class H_C_WorkZones
 {
 	[Key]
 	public long AuditID { get; set; }

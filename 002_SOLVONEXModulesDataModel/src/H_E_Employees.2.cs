@@ -15,18 +15,13 @@ public partial class H_E_Employees
     /// <summary>
     /// Fixed-length char, compared after trimming.
     /// </summary>
-    public string AuditType { get; set; } = null!;
 
     /// <summary>
     /// Key of the audited employee. One row per change.
     /// </summary>
-    public int E_EmployeeID { get; set; }
 
-    public int C_ObjectID { get; set; }
 
-    public string LastName { get; set; } = null!;
 
-    public string FirstName { get; set; } = null!;
 
     public string? Title { get; set; }
 
@@ -36,7 +31,6 @@ public partial class H_E_Employees
 
     public int? TY_COM_NationID { get; set; }
 
-    public short TY_COM_WorkUnitID { get; set; }
 
     public string? WorkingDistrict { get; set; }
 
@@ -45,13 +39,11 @@ public partial class H_E_Employees
     /// <summary>
     /// The snapshot copies personal data from E_Employees into history.
     /// </summary>
-    public string? SocialSecurityNumber { get; set; }
 
     public string? PersonnelCode { get; set; }
 
     public DateTime? EntryDate { get; set; }
 
-    public short? TY_S_EmployeeTaxTypeID { get; set; }
 
     public short? ChildCount { get; set; }
 
@@ -59,13 +51,9 @@ public partial class H_E_Employees
 
     public string? AddInformation { get; set; }
 
-    public bool IsActive { get; set; }
 
-    public bool IsApproved { get; set; }
 
-    public DateTime? DischargeDate { get; set; }
 
-    public DateTime H_Created { get; set; }
     /// <summary>Mitarbeiter</summary>
     public virtual E_Employees E_Employee { get; set; } = null!;
 }

@@ -9,7 +9,7 @@ namespace SOLVONEX.Modules.DataModel;
 /// employee alone cannot use the leading column.
 /// </summary>
 [Index(nameof(AuditDate), nameof(E_EmployeeID), Name = "IX_H_E_Employees_QUERIES")]
-public class H_E_Employees
+public partial class H_E_Employees
 {
 	/// <summary>
 	/// History rows get their own key; E_EmployeeID repeats across versions and is not unique here.

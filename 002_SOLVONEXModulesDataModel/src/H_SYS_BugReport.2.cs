@@ -15,11 +15,8 @@ public partial class H_SYS_BugReport
     /// <summary>
     /// Fixed-length char, padded on read.
     /// </summary>
-    public string AuditType { get; set; } = null!;
 
-    public int SYS_BugReportID { get; set; }
 
-    public int U_UserID { get; set; }
 
     public string Title { get; set; } = null!;
 
@@ -32,11 +29,9 @@ public partial class H_SYS_BugReport
     /// </summary>
     public byte[]? TimeScheduleScreenshot { get; set; }
 
-    public short TY_SYS_BugStateID { get; set; }
 
     public int? SYS_VersionLogID_Target { get; set; }
 
-    public short? TY_SYS_BugPriorityID { get; set; }
 
     public string? Comment { get; set; }
 
@@ -46,7 +41,6 @@ public partial class H_SYS_BugReport
 
     public int? VotePoints { get; set; }
 
-    public int? SYS_VersionLogID { get; set; }
 
     public string? BugNumber { get; set; }
 }

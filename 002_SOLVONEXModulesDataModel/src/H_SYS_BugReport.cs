@@ -8,7 +8,7 @@ namespace SOLVONEX.Modules.DataModel;
 /// Audit copy of a bug report; it has no H_ creation or update fields, unlike the other history
 /// tables.
 /// </summary>
-public class H_SYS_BugReport
+public partial class H_SYS_BugReport
 {
 	[Key]
 	public long AuditID { get; set; }

@@ -12,18 +12,13 @@ public partial class H_S_CraftTypes
 
     public string Audit_UserID { get; set; } = null!;
 
-    public string AuditType { get; set; } = null!;
 
     /// <summary>
     /// Craft type key is a byte, matching S_CraftTypes.
     /// </summary>
-    public byte S_CraftTypeID { get; set; }
 
-    public string Name { get; set; } = null!;
 
     public string FullName { get; set; } = null!;
 
-    public bool IsActive { get; set; }
 
-    public DateTime H_Created { get; set; }
 }

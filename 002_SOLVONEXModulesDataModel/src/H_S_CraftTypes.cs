@@ -7,7 +7,7 @@ namespace SOLVONEX.Modules.DataModel;
 /// <summary>
 /// Audit copy of a trade type, keyed by AuditID so every change adds a row.
 /// </summary>
-public class H_S_CraftTypes
+public partial class H_S_CraftTypes
 {
 	[Key]
 	public long AuditID { get; set; }

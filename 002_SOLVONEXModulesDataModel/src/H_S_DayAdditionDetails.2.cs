@@ -12,7 +12,6 @@ public partial class H_S_DayAdditionDetails
 
     public string Audit_UserID { get; set; } = null!;
 
-    public string AuditType { get; set; } = null!;
 
     /// <summary>
     /// Key of the audited detail row.
@@ -30,7 +29,6 @@ public partial class H_S_DayAdditionDetails
     /// <summary>Stundenende</summary>
     public int TimeTo { get; set; }
 
-    public byte? S_CraftTypeID { get; set; }
 
     public bool IsHoliday { get; set; }
 
@@ -38,11 +36,9 @@ public partial class H_S_DayAdditionDetails
     public short LunchPause { get; set; }
 
     /// <summary>Tagesplanung</summary>
-    public int S_DayScheduleID { get; set; }
 
     /// <summary>gültig</summary>
     public bool IsActive { get; set; }
 
     /// <summary>Zuletzt bearbeitet Stempel</summary>
-    public DateTime H_Created { get; set; }
 }

@@ -8,7 +8,7 @@ namespace SOLVONEX.Modules.DataModel;
 /// Audit copy of a day addition entry, linked by plain IDs to its day and zone schedules without
 /// foreign keys.
 /// </summary>
-public class H_S_DayAdditionDetails
+public partial class H_S_DayAdditionDetails
 {
 	[Key]
 	public long AuditID { get; set; }

@@ -15,9 +15,7 @@ public partial class H_S_DaySchedules
     /// <summary>
     /// Fixed-length char, padded on read.
     /// </summary>
-    public string AuditType { get; set; } = null!;
 
-    public int S_DayScheduleID { get; set; }
 
     /// <summary>
     /// Nullable, as in S_DaySchedules.
@@ -44,7 +42,6 @@ public partial class H_S_DaySchedules
 
     public int? YearCount { get; set; }
 
-    public short TY_S_HoursRealDeviationID { get; set; }
 
     public string? SupervisorMemo { get; set; }
 
@@ -56,7 +53,6 @@ public partial class H_S_DaySchedules
 
     public bool IsActive { get; set; }
 
-    public DateTime H_Created { get; set; }
 
     public byte? S_CraftTypeID_Source { get; set; }
 

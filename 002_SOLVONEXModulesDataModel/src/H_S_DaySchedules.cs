@@ -8,7 +8,7 @@ namespace SOLVONEX.Modules.DataModel;
 /// <summary>
 /// Audit copy of a day schedule row for a zone schedule.
 /// </summary>
-public class H_S_DaySchedules
+public partial class H_S_DaySchedules
 {
 	[Key]
 	public long AuditID { get; set; }

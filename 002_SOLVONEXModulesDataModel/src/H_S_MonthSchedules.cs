@@ -7,7 +7,7 @@ namespace SOLVONEX.Modules.DataModel;
 /// <summary>
 /// Audit copy of a month schedule; Year and Month are shorts, so each fits in smallint.
 /// </summary>
-public class H_S_MonthSchedules
+public partial class H_S_MonthSchedules
 {
 	[Key]
 	public long AuditID { get; set; }

@@ -7,7 +7,7 @@ namespace SOLVONEX.Modules.DataModel;
 /// <summary>
 /// Audit copy of one weekday entry of a zone schedule.
 /// </summary>
-public class H_S_WeekDaySchedules
+public partial class H_S_WeekDaySchedules
 {
 	[Key]
 	public long AuditID { get; set; }

@@ -12,15 +12,12 @@ public partial class H_S_ZoneSchedules
 
     public string Audit_UserID { get; set; } = null!;
 
-    public string AuditType { get; set; } = null!;
 
     public int S_ZoneSchedulesID { get; set; }
 
-    public int? S_MonthScheduleID { get; set; }
 
     public DateTime? FromDate { get; set; }
 
-    public int C_WorkZoneID { get; set; }
 
     public DateTime? ToDate { get; set; }
 
@@ -28,7 +25,6 @@ public partial class H_S_ZoneSchedules
 
     public DateTime? DeputyToDate { get; set; }
 
-    public int? E_EmployeeID { get; set; }
 
     /// <summary>
     /// Snapshot of the plan minutes. All are nullable, as in S_ZoneSchedules.
@@ -41,11 +37,8 @@ public partial class H_S_ZoneSchedules
 
     public int? PlanMinutesPerWeekOrPaidWorkingDay { get; set; }
 
-    public short? TY_S_ExportSpecialWageTypeID { get; set; }
 
-    public short? TY_S_EmployeeTaxTypeID { get; set; }
 
     public bool IsActive { get; set; }
 
-    public DateTime H_Created { get; set; }
 }

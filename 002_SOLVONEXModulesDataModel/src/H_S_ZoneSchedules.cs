@@ -9,7 +9,7 @@ namespace SOLVONEX.Modules.DataModel;
 /// seek.
 /// </summary>
 [Index(nameof(S_ZoneScheduleID), Name = "IX_H_S_ZoneSchedules")]
-public class H_S_ZoneSchedules
+public partial class H_S_ZoneSchedules
 {
 	[Key]
 	public long AuditID { get; set; }

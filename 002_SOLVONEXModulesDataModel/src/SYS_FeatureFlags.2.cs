@@ -8,12 +8,10 @@ public partial class SYS_FeatureFlags
     /// <summary>
     /// The server default newid() is used when this is left empty.
     /// </summary>
-    public Guid FeatureID { get; set; }
 
     public string? FeatureDescription { get; set; }
 
     /// <summary>
     /// Defaults to true. False is not stored on insert through EF.
     /// </summary>
-    public bool IsEnabled { get; set; }
 }

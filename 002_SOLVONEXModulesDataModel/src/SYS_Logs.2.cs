@@ -8,7 +8,6 @@ public partial class SYS_Logs
     /// <summary>
     /// Log key. No relations are configured.
     /// </summary>
-    public int SYS_LogID { get; set; }
 
     /// <summary>
     /// Null for entries that have no user.
@@ -20,5 +19,4 @@ public partial class SYS_Logs
     public string? LogText { get; set; }
 
     /// <summary>Zuletzt bearbeitet Stempel</summary>
-    public DateTime H_Created { get; set; }
 }

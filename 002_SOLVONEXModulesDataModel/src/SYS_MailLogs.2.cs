@@ -8,12 +8,10 @@ public partial class SYS_MailLogs
     /// <summary>
     /// This key has no configured generation, so the caller assigns the Guid.
     /// </summary>
-    public Guid SYS_MailLogID { get; set; }
 
     /// <summary>
     /// Server sysdatetime() when left unset.
     /// </summary>
-    public DateTime LogDate { get; set; }
 
     public string CallingComponent { get; set; } = null!;
 

@@ -8,14 +8,12 @@ public partial class SYS_Settings
     /// <summary>
     /// Never generated, so each setting needs an explicit Guid.
     /// </summary>
-    public Guid SYS_SettingID { get; set; }
 
     public string SettingName { get; set; } = null!;
 
     /// <summary>
     /// Stored as text. SettingType tells how to read it.
     /// </summary>
-    public string SettingValue { get; set; } = null!;
 
     public string SettingType { get; set; } = null!;
 }

@@ -24,7 +24,6 @@ public partial class S_DayAdditionDetails
     /// <summary>Stundenende</summary>
     public int TimeTo { get; set; }
 
-    public byte? S_CraftTypeID { get; set; }
 
     public bool IsHoliday { get; set; }
 
@@ -32,23 +31,18 @@ public partial class S_DayAdditionDetails
     public short LunchPause { get; set; }
 
     /// <summary>Tagesplanung</summary>
-    public int S_DayScheduleID { get; set; }
 
     /// <summary>gültig</summary>
     public bool IsActive { get; set; }
 
     /// <summary>Zuletzt bearbeitet Stempel</summary>
-    public DateTime H_Created { get; set; }
 
-    public virtual S_CraftTypes? S_CraftType { get; set; }
 
     /// <summary>
     /// Deleting the day schedule fails while tracked details exist.
     /// </summary>
-    public virtual S_DaySchedules S_DaySchedule { get; set; } = null!;
 
     /// <summary>
     /// Required, with EF's default delete behaviour.
     /// </summary>
-    public virtual S_ZoneSchedules S_ZoneSchedule { get; set; } = null!;
 }

@@ -9,7 +9,6 @@ public partial class S_DaySchedules
     /// <summary>
     /// Day key. Writes fire the audit trigger and S_DaySchedules_CascadeApproval.
     /// </summary>
-    public int S_DayScheduleID { get; set; }
 
     /// <summary>
     /// Nullable. Deleting a tracked zone schedule nulls this instead of deleting the day.
@@ -44,7 +43,6 @@ public partial class S_DaySchedules
     public int? YearCount { get; set; }
 
     /// <summary>Abnormitätskennung</summary>
-    public short TY_S_HoursRealDeviationID { get; set; }
 
     /// <summary>Supervisor Mitteilung</summary>
     public string? SupervisorMemo { get; set; }
@@ -63,7 +61,6 @@ public partial class S_DaySchedules
     public bool IsActive { get; set; }
 
     /// <summary>Zuletzt bearbeitet Stempel</summary>
-    public DateTime H_Created { get; set; }
 
     /// <summary>abweichende Tätigkeit überschreibt TimeScheduleEntitiesAdmin.S_ZoneSchedules.S_CraftTypeID</summary>
     public byte? S_CraftTypeID_Source { get; set; }
@@ -80,9 +77,6 @@ public partial class S_DaySchedules
     /// <summary>
     /// Deleting this day fails while loaded details exist.
     /// </summary>
-    public virtual ICollection<S_DayAdditionDetails> S_DayAdditionDetails { get; set; } = new List<S_DayAdditionDetails>();
 
-    public virtual S_ZoneSchedules? S_ZoneSchedule { get; set; }
 
-    public virtual TY_S_HoursRealDeviations TY_S_HoursRealDeviation { get; set; } = null!;
 }

@@ -7,7 +7,6 @@ public partial class S_EmployeeFlatChargeLimits
     /// <summary>
     /// Guid key without configured generation, so the caller supplies it.
     /// </summary>
-    public Guid S_EmployeeFlatChargeLimitID { get; set; }
 
     /// <summary>
     /// A plain column with no configured relationship to E_Employees.
@@ -21,5 +20,4 @@ public partial class S_EmployeeFlatChargeLimits
     public int FlatChargeLimit { get; set; }
 
     /// <summary>Zuletzt bearbeitet Stempel</summary>
-    public DateTime H_Created { get; set; }
 }

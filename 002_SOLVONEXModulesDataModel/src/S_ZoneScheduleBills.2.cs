@@ -8,7 +8,6 @@ public partial class S_ZoneScheduleBills
     /// <summary>
     /// Shares the key of S_ZoneSchedules and is never generated.
     /// </summary>
-    public int S_ZoneScheduleID { get; set; }
 
     /// <summary>Arbeitsstunden in Minuten</summary>
     public int MinutesWork { get; set; }
@@ -76,10 +75,8 @@ public partial class S_ZoneScheduleBills
     public int FlatChargeBehindSecond { get; set; }
 
     /// <summary>Zuletzt bearbeitet Stempel</summary>
-    public DateTime H_Created { get; set; }
 
     /// <summary>
     /// One-to-one. Deleting the schedule fails while this row is loaded.
     /// </summary>
-    public virtual S_ZoneSchedules S_ZoneSchedule { get; set; } = null!;
 }

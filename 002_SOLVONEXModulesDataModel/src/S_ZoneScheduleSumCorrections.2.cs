@@ -27,12 +27,9 @@ public partial class S_ZoneScheduleSumCorrections
     public int Minutes { get; set; }
 
     /// <summary>Zuletzt bearbeitet Stempel</summary>
-    public DateTime H_Created { get; set; }
 
     /// <summary>
     /// Deleting the schedule or the sum type fails while tracked corrections exist.
     /// </summary>
-    public virtual S_ZoneSchedules S_ZoneSchedule { get; set; } = null!;
 
-    public virtual TY_S_SumTypes TY_S_SumType { get; set; } = null!;
 }

@@ -10,7 +10,7 @@ namespace SOLVONEX.Modules.DataModel;
 /// the same pair must update the row, not insert one.
 /// </summary>
 [PrimaryKey(nameof(S_ZoneScheduleID), nameof(TY_S_SumTypeID))]
-public class S_ZoneScheduleSumCorrections
+public partial class S_ZoneScheduleSumCorrections
 {
     [Key]
     public int S_ZoneScheduleID { get; set; }

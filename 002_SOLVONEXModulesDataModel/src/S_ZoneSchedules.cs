@@ -13,7 +13,7 @@ namespace SOLVONEX.Modules.DataModel;
 [Index("S_MonthScheduleID", "C_WorkZoneID", Name = "IX_S_ZoneSchedules_MonthSchedule_WorkZone_UNIQUE", IsUnique = true)]
 [Index("C_WorkZoneID", "E_EmployeeID", "S_MonthScheduleID", "TY_S_EmployeeTaxTypeID", Name = "IX_S_ZoneSchedules_QUERIES")]
 [Index(nameof(E_EmployeeID), Name = "IX_S_ZoneSchedules_QUERIES_EmployeeRelated")]
-public class S_ZoneSchedules
+public partial class S_ZoneSchedules
 {
     [Key]
     public int S_ZoneScheduleID { get; set; }

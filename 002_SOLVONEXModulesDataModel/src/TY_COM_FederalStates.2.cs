@@ -7,7 +7,7 @@ namespace SOLVONEX.Modules.DataModel
     /// <summary>
     /// Bundesländer
     /// </summary>
-    public class TY_COM_FederalStates
+    public partial class TY_COM_FederalStates
     {
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace SOLVONEX.Modules.DataModel
     /// <summary>
     /// Länder/ Nationen
     /// </summary>
-    public class TY_COM_Nations
+    public partial class TY_COM_Nations
     {       
         /// <summary>
         /// An int key, unlike the short keys of the other lookup tables; federal states refer to it

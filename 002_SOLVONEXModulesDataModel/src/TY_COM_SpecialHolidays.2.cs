@@ -10,7 +10,7 @@ namespace SOLVONEX.Modules.DataModel
     /// <summary>
     /// SpecialHolidays
     /// </summary>
-    public class TY_COM_SpecialHolidays
+    public partial class TY_COM_SpecialHolidays
     {
 
         [Key]

@@ -7,7 +7,7 @@ namespace SOLVONEX.Modules.DataModel
     /// <summary>
     /// Betriebsstätte/ Steuerungsschlüssel/ ZAW-Nummer bei der Arbeitsagentur
     /// </summary>
-    public class TY_COM_WorkUnits
+    public partial class TY_COM_WorkUnits
     {
 
         /// <summary>

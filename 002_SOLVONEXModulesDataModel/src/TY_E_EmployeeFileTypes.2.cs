@@ -9,7 +9,7 @@ namespace SOLVONEX.Modules.DataModel
     /// Lookup of file types for employee files; inactive types stay in place so existing files
     /// still point to them.
     /// </summary>
-    public class TY_E_EmployeeFileTypes
+    public partial class TY_E_EmployeeFileTypes
     {
 
         [Key]

@@ -8,7 +8,7 @@ namespace SOLVONEX.Modules.DataModel
     /// <summary>
     /// Faktor Definitionen nach EHU BEIG.
     /// </summary>
-    public class TY_E_FactorTypes
+    public partial class TY_E_FactorTypes
     {
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace SOLVONEX.Modules.DataModel
     /// <summary>
     /// Lookup for bug report priorities; both the name and the description are required.
     /// </summary>
-    public class TY_SYS_BugPriorities
+    public partial class TY_SYS_BugPriorities
     {
 
         [Key]

@@ -7,7 +7,7 @@ namespace SOLVONEX.Modules.DataModel
     /// <summary>
     /// Lookup for bug report states, built the same way as the priority table.
     /// </summary>
-    public class TY_SYS_BugStates
+    public partial class TY_SYS_BugStates
     {  
         [Key]    
         public short TY_SYS_BugStateID { get; set; }

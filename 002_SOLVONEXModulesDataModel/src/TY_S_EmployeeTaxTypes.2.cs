@@ -7,7 +7,7 @@ namespace SOLVONEX.Modules.DataModel
     /// <summary>
     /// Steuerklassen
     /// </summary>
-    public class TY_S_EmployeeTaxTypes
+    public partial class TY_S_EmployeeTaxTypes
     {
         /// <summary>
         /// Used both by employees and by zone schedules, so a change here affects both.

@@ -7,7 +7,7 @@ namespace SOLVONEX.Modules.DataModel
     /// <summary>
     /// Sonderlohnarten für den Datev Export
     /// </summary>
-    public class TY_S_ExportSpecialWageTypes
+    public partial class TY_S_ExportSpecialWageTypes
     {
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace SOLVONEX.Modules.DataModel
     /// <summary>
     /// Abweichungsarten der Ist-Stunden in den Tagesprogrammen.
     /// </summary>
-    public class TY_S_HoursRealDeviations
+    public partial class TY_S_HoursRealDeviations
     {
 
         /// <summary>

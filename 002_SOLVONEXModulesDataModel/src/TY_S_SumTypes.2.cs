@@ -7,7 +7,7 @@ namespace SOLVONEX.Modules.DataModel
     /// <summary>
     /// Summenarten
     /// </summary>
-    public class TY_S_SumTypes
+    public partial class TY_S_SumTypes
     {
 
         /// <summary>

@@ -10,9 +10,7 @@ public partial class TY_S_SumTypes
     /// <summary>
     /// Hand-assigned key.
     /// </summary>
-    public short TY_S_SumTypeID { get; set; }
 
-    public string Name { get; set; }
 
     public string SumPrefix { get; set; }
 
@@ -28,7 +26,5 @@ public partial class TY_S_SumTypes
     /// </summary>
     public DateTime? ValueTill { get; set; }
 
-    public virtual ICollection<S_ZoneScheduleSumCorrections> S_ZoneScheduleSumCorrections { get; set; } = new List<S_ZoneScheduleSumCorrections>();
 
-    public virtual ICollection<TY_S_WageTypes_SumTypes> TY_S_WageTypes_SumTypes { get; set; } = new List<TY_S_WageTypes_SumTypes>();
 }

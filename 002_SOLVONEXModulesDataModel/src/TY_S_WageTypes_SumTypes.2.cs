@@ -9,7 +9,7 @@ namespace SOLVONEX.Modules.DataModel
     /// sum flag set and once without.
     /// </summary>
     [PrimaryKey(nameof(TY_S_WageTypeID), nameof(TY_S_SumTypeID), nameof(RefersToAdditionalSum))]
-    public class TY_S_WageTypes_SumTypes
+    public partial class TY_S_WageTypes_SumTypes
     {
         /// <summary>
         /// With the PrimaryKey attribute on the class, the order of the three key columns is the

@@ -8,7 +8,7 @@ namespace SOLVONEX.Modules.DataModel
     /// <summary>
     /// Wochenzyklus
     /// </summary>
-    public class TY_S_WeekCycles
+    public partial class TY_S_WeekCycles
     {
         /// <summary>
         /// Short key that zone schedules refer to.

@@ -7,9 +7,7 @@ public partial class TY_S_WeekCycles
     /// <summary>
     /// Hand-assigned key.
     /// </summary>
-    public short TY_S_WeekCycleID { get; set; }
 
-    public string Name { get; set; } = null!;
 
     public int Cycle { get; set; }
 
@@ -24,5 +22,4 @@ public partial class TY_S_WeekCycles
 
     public byte? EndKW { get; set; }
 
-    public virtual ICollection<S_ZoneSchedules> S_ZoneSchedules { get; set; } = new List<S_ZoneSchedules>();
 }

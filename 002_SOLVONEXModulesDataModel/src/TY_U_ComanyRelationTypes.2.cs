@@ -8,7 +8,7 @@ namespace SOLVONEX.Modules.DataModel
     /// <summary>
     /// Arten der Verbindung von Nutzern des Systems und Firmen
     /// </summary>
-    public class TY_U_ComanyRelationTypes
+    public partial class TY_U_ComanyRelationTypes
     {
         /// <summary>
         /// The key is named CompanyRelationTypeID while the class name is spelled differently;

@@ -9,7 +9,7 @@ namespace SOLVONEX.Modules.DataModel
     /// Tabelle zur Verbindung von Nutzern des Systems und Firmen
     /// </summary>
     [PrimaryKey(nameof(U_UserID), nameof(C_CompanyID))]
-    public class U_CompanyRelations
+    public partial class U_CompanyRelations
     {  
         /// <summary>
         /// Composite key of user and company: a user can have only one relation, with one type, to

@@ -10,7 +10,7 @@ namespace SOLVONEX.Modules.DataModel
     /// </summary>
     [PrimaryKey(nameof(U_UserID), nameof(E_EmployeeID))]
     [Index(nameof(E_EmployeeID), nameof(U_UserID), Name = "IX_U_EmployeeRelations_QUERIES")]
-    public class U_EmployeeRelations
+    public partial class U_EmployeeRelations
     {
 
         /// <summary>

@@ -7,7 +7,7 @@ namespace SOLVONEX.Modules.DataModel
     /// <summary>
     /// One row per login session; the logout date stays null while the session is open.
     /// </summary>
-    public class U_Logins
+    public partial class U_Logins
     {
 
         [Key]

@@ -8,7 +8,6 @@ public partial class U_Logins
     /// <summary>
     /// Login stamp per user and key.
     /// </summary>
-    public int U_UserID { get; set; }
 
     /// <summary>Keytyp der Anmeldung</summary>
     public short KeyType { get; set; }
@@ -24,7 +23,6 @@ public partial class U_Logins
     public bool IsActive { get; set; }
 
     /// <summary>Zuletzt bearbeitet Stempel</summary>
-    public DateTime H_Created { get; set; }
 
     /// <summary>
     /// Optional bytes. Null when not recorded.
@@ -34,5 +32,4 @@ public partial class U_Logins
     /// <summary>
     /// Deleting the user fails while tracked logins exist.
     /// </summary>
-    public virtual U_Users U_User { get; set; } = null!;
 }

@@ -10,7 +10,7 @@ namespace SOLVONEX.Modules.DataModel
     /// </summary>
     [PrimaryKey(nameof(U_UserID), nameof(C_ObjectID), nameof(TY_U_ObjectRelationTypeID))]
     [Index(nameof(TY_U_ObjectRelationTypeID), Name = "IX_U_ObjectRelations_QUERIES")]
-    public class U_ObjectRelations
+    public partial class U_ObjectRelations
     {
         /// <summary>
         /// The relation type is part of the key, so one user can hold several relation types on the

@@ -11,7 +11,7 @@ namespace SOLVONEX.Modules.DataModel
     /// </summary>
     [PrimaryKey(@"Parent_UserID", @"Child_UserID")]
     [Index(@"TY_U_SupervisorTypeID", Name = @"IX_U_SupervisorRelations_QUERIES")]
-    public class U_SupervisorRelations
+    public partial class U_SupervisorRelations
     {
         /// <summary>
         /// Key order comes from the PrimaryKey attribute, so the parent user is the leading key

@@ -9,7 +9,7 @@ namespace SOLVONEX.Modules.DataModel
     /// through the context.
     /// </summary>
     [Keyless]
-    public class U_Tokens
+    public partial class U_Tokens
     {
         public int U_UserID { get; set; }
         [StringLength(10)]

@@ -11,7 +11,7 @@ namespace SOLVONEX.Modules.DataModel
     /// access type.
     /// </summary>
     [Index(@"IsActive", @"TY_U_UserAccessTypeID", Name = @"IX_U_Users_QUERIES")]
-    public class U_Users
+    public partial class U_Users
     {
         [Key]
         public int U_UserID { get; set; }
