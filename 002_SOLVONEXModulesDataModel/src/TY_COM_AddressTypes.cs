@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
 
 namespace SOLVONEX.Modules.DataModel;
 
@@ -8,6 +9,7 @@ public partial class TY_COM_AddressTypes
     /// <summary>
     /// Hand-assigned key, never generated.
     /// </summary>
+    [Key]
     public short TY_COM_AddressTypeID { get; set; }
 
     public string Name { get; set; } = null!;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
 
 namespace SOLVONEX.Modules.DataModel;
 
@@ -8,6 +9,7 @@ public partial class TY_E_FactorInputTypes
     /// <summary>
     /// Hand-assigned key.
     /// </summary>
+    [Key]
     public short TY_E_FactorInputTypeID { get; set; }
 
     public string Name { get; set; } = null!;

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
 
 namespace SOLVONEX.Modules.DataModel;
 
@@ -8,9 +9,12 @@ public partial class TY_S_WageTypes
     /// <summary>
     /// Hand-assigned key.
     /// </summary>
+    [Key]
     public short TY_S_WageTypeID { get; set; }
 
     public string Name { get; set; } = null!;
+
+    public string DisplayName { get; set; } = null!;
 
     public virtual ICollection<TY_S_HoursRealDeviations> TY_S_HoursRealDeviations { get; set; } = new List<TY_S_HoursRealDeviations>();
 
