@@ -1,5 +1,4 @@
 using SOLVONEX.SharedLibrary.DependencyInjection;
-using SOLVONEX.SharedLibrary.EventsArgs;
 using SOLVONEX.SharedLibrary.Helper;
 using SOLVONEX.SharedLibrary.Services;
 using Microsoft.EntityFrameworkCore;
@@ -219,6 +218,7 @@ public partial class DataService : IDataService
 
                 if (retryLoop)
                     tries++;
+                retryLoop = true;
             }
 
             if (loadingDialogMessage is not null)

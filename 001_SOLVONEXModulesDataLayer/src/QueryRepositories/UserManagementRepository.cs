@@ -3,7 +3,6 @@ using SOLVONEX.Modules.DataLayer.QueryRepositories.Results;
 using SOLVONEX.Modules.DataModel;
 using SOLVONEX.SharedLibrary.Extensions;
 using SOLVONEX.SharedLibrary.Services;
-using SOLVONEX.SharedLibrary.Services.DataObjects;
 using Microsoft.EntityFrameworkCore;
 using System;
 
