@@ -238,15 +238,18 @@ public class SchedulingRepository : QueryRepositoryBase, ISchedulingRepository
     }
 
     /// <summary>
-    /// Writes the bill of a zone schedule, adding it when it is not stored yet.
+    /// Writes the bill of a zone schedule; a bill not stored yet is added and saved with the
+    /// context.
     /// </summary>
     public void UpdateScheduleBill(S_ZoneScheduleBills bill)
     {
-        var now = DateTime.Now;
         lock (Context)
             if (Context.S_ZoneScheduleBills.Where(x => x.S_ZoneScheduleID == bill.S_ZoneScheduleID)
-                       .ExecuteUpdate(s => s.SetProperty(x => x.BillData, bill.BillData).SetProperty(x => x.H_LastUpdate, now).SetProperty(x => x.H_LastUpdateTokenID, bill.H_LastUpdateTokenID)) == 0)
-                Context.Database.ExecuteSql($"INSERT INTO S_ZoneScheduleBills (S_ZoneScheduleID, BillData, H_Created, H_LastUpdateTokenID) VALUES ({bill.S_ZoneScheduleID}, {bill.BillData}, {now}, {bill.H_LastUpdateTokenID})");
+                       .ExecuteUpdate(s => s.SetProperty(x => x.BillData, bill.BillData).SetProperty(x => x.H_LastUpdate, DateTime.Now).SetProperty(x => x.H_LastUpdateTokenID, bill.H_LastUpdateTokenID)) == 0)
+            {
+                Context.Add(bill);
+                Context.SaveChanges();
+            }
     }
 
     /// <summary>
