@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
 using Microsoft.Xaml.Behaviors;
+using TriggerBase = Microsoft.Xaml.Behaviors.TriggerBase;
 
 namespace SOLVONEX.UI.Controls
 {
