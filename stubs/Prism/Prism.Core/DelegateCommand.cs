@@ -8,12 +8,13 @@ public abstract class DelegateCommandBase : ICommand
 {
     // Handlers (WPF buttons, key bindings) are told on the thread the command was made on.
     private readonly SynchronizationContext _context = SynchronizationContext.Current;
+    private readonly Thread _thread = Thread.CurrentThread;
 
     public event EventHandler CanExecuteChanged;
 
     public void RaiseCanExecuteChanged()
     {
-        if (_context != null && _context != SynchronizationContext.Current)
+        if (_context != null && _thread != Thread.CurrentThread)
             _context.Post(_ => CanExecuteChanged?.Invoke(this, EventArgs.Empty), null);
         else
             CanExecuteChanged?.Invoke(this, EventArgs.Empty);
