@@ -3,6 +3,7 @@ using SOLVONEX.Modules.DataModel;
 using SOLVONEX.SharedLibrary.Extensions;
 using SOLVONEX.SharedLibrary.Helper;
 using SOLVONEX.SharedLibrary.LegacyServiceLocation;
+using SOLVONEX.SharedLibrary.Services;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -114,6 +115,27 @@ public class HelperTests
         Assert.True(starts.IsEmployeeValidInMonth(2024, 2));
         starts.DateOfWorkStart = new DateTime(2024, 3, 1);
         Assert.False(starts.IsEmployeeValidInMonth(2024, 2));
+    }
+
+    [Fact]
+    public void TokenHelper_NamesTheUserFromTheTokenCache()
+    {
+        var repository = SOLVONEX.Modules.DataLayer.QueryRepositories.DataRepository.Instance;
+        typeof(SOLVONEX.Modules.DataLayer.QueryRepositories.DataRepository).GetProperty("U_Tokens")!.SetValue(repository, new Dictionary<int, string> { [5] = "AB" });
+        ServiceLocator.Current.SetServiceProvider(new ServiceCollection().AddSingleton<IDataService>(DataLayer.World.Service(null)).BuildServiceProvider());
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = CultureInfo.GetCultureInfo("de-DE");
+        try
+        {
+            var time = new DateTime(2024, 6, 3, 14, 5, 9);
+            Assert.Equal("erstellt: Mo., 03.06.2024 um 14:05:09 Uhr von 'AB'", TokenHelper.GetTokenString(time, 5, TokenType.Created));
+            Assert.Equal("freigegeben: Mo., 03.06.2024 um 14:05:09 Uhr von 'unbekannt'", TokenHelper.GetTokenString(time, 6, TokenType.Approved));
+            Assert.Equal("zuletzt aktualisiert: unbekannt", TokenHelper.GetTokenString(null, 5));
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
     }
 
     [Fact]
