@@ -4,6 +4,7 @@
 // the region is reused when its INavigationAware parts say IsNavigationTarget; the view left is told
 // OnNavigatedFrom, loses IActiveAware.IsActive and is dropped when IRegionMemberLifetime.KeepAlive is
 // false; the view shown gets IsActive and OnNavigatedTo. View and DataContext are both told.
+// RemoveAll drops every view of the region and empties its host.
 using System.Windows;
 using System.Windows.Controls;
 using Prism.Ioc;
@@ -14,6 +15,8 @@ namespace Prism.Navigation.Regions;
 public interface IRegion
 {
     object Context { get; set; }
+
+    void RemoveAll();
 }
 
 public interface IRegionManager
@@ -93,5 +96,11 @@ public class RegionManager : IRegionManager
         public Dictionary<object, string> Views { get; } = new();
 
         public object Context { get; set; }
+
+        public void RemoveAll()
+        {
+            Views.Clear();
+            Host.Content = null;
+        }
     }
 }

@@ -18,6 +18,7 @@ using SOLVONEX.Shell.Services;
 using SOLVONEX.Shell.Windows;
 using SOLVONEX.UI.Views;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.EntityFrameworkCore.Infrastructure;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.Logging;
 using Prism.Container.DryIoc;

@@ -1,4 +1,3 @@
-using SOLVONEX.SharedLibrary.Behaviors;
 using DevExpress.Xpf.Core;
 using SOLVONEX.SharedLibrary.LegacyServiceLocation;
 using System.Windows;

@@ -21,7 +21,7 @@ using System.Xml.Linq;
 
 namespace SOLVONEX.Shell.Services
 {
-    [RegisterDependency(typeof(IConfigService))]
+    [RegisterDependency(typeof(IConfigService), DependencyReuse.Singleton)]
     public class ConfigService : IConfigService
     {
         #region private vars

@@ -9,7 +9,7 @@ using System;
 
 namespace SOLVONEX.Shell.Services
 {
-    [RegisterDependency(typeof(INavigationStatusService))]
+    [RegisterDependency(typeof(INavigationStatusService), DependencyReuse.Singleton)]
     public class NavigationStatusService : INavigationStatusService
     {
         #region constructor

@@ -13,7 +13,7 @@ using System.Xml.Linq;
 
 namespace SOLVONEX.Shell.Services
 {
-    [RegisterDependency(typeof(ISettingsService))]
+    [RegisterDependency(typeof(ISettingsService), DependencyReuse.Singleton)]
     public class SettingsService : ISettingsService
     {
         public class ConfigJson

@@ -5,7 +5,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using SOLVONEX.SharedLibrary.DependencyInjection;
-using SOLVONEX.SharedLibrary.Models.Interfaces;
 using SOLVONEX.SharedLibrary.Services;
 using Microsoft.Extensions.Logging;
 
