@@ -6,13 +6,15 @@ namespace SOLVONEX.Tests.Shell;
 
 public class SettingsServiceTests
 {
-    // %APPDATA% and %LOCALAPPDATA% on Linux; the service reads them when it first loads.
+    // %APPDATA% and %LOCALAPPDATA% on Linux (they must exist); the service reads them when it first loads.
     private static (string config, string data) FreshFolders()
     {
         var root = Directory.CreateTempSubdirectory("settings").FullName;
-        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(root, "config"));
-        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(root, "data"));
-        return (Path.Combine(root, "config"), Path.Combine(root, "data"));
+        var config = Directory.CreateDirectory(Path.Combine(root, "config")).FullName;
+        var data = Directory.CreateDirectory(Path.Combine(root, "data")).FullName;
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
+        return (config, data);
     }
 
     [Fact]
