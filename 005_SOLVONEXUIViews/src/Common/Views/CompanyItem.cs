@@ -16,7 +16,7 @@ public class CompanyItem : CompanyItemViewModel<FederalStateItem, C_Companies>
         Initialize();
     }
 
-    public string Created => TokenHelper.GetTokenString(Child.H_Created, Child.H_CreatedTokenID, TokenType.DateTime);
+    public string Created => TokenHelper.GetTokenString(Child.H_Created, Child.H_CreatedTokenID, TokenType.Created);
     
     public override string DisplayName
     {

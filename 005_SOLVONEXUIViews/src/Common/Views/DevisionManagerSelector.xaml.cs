@@ -7,9 +7,6 @@ namespace SOLVONEX.UI.Views.Common.Views
     /// </summary>
     public partial class DevisionManagerSelector : UserControl
     {
-        /// <summary>
-        /// The layout is an empty grid, so this control displays nothing.
-        /// </summary>
         public DevisionManagerSelector()
         {
             InitializeComponent();

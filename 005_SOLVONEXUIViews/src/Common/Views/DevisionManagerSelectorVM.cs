@@ -193,7 +193,7 @@ public class DevisionManagerSelectorVM : BindableBase
         CurrentUser = StatusService.CurrentUser;
         UserAccessLevel = (UserAccessLevel)CurrentUser.TY_U_UserAccessTypeID;
 
-        IsAdmin = UserAccessLevel == UserAccessLevel.Administrator || UserAccessLevel == UserAccessLevel.Management;
+        IsAdmin = UserAccessLevel == UserAccessLevel.Admin || UserAccessLevel == UserAccessLevel.CentralUser;
 
         Settings = ServiceLocator.Current.GetInstance<ISettingsService>();
 
@@ -209,9 +209,9 @@ public class DevisionManagerSelectorVM : BindableBase
         {
             switch (UserAccessLevel)
             {
-                case UserAccessLevel.Administrator:
-                case UserAccessLevel.Management:
-                case UserAccessLevel.Dispatcher:
+                case UserAccessLevel.Admin:
+                case UserAccessLevel.CentralUser:
+                case UserAccessLevel.ReadOnly:
 
                     // Relation type 1 rows are the candidates; a candidate is only kept when a
                     // type 2 row exists for the same site.
@@ -277,8 +277,8 @@ public class DevisionManagerSelectorVM : BindableBase
                     }
                     break;
 
-                case UserAccessLevel.TeamDispatcher:
-                case UserAccessLevel.InsideSales:
+                case UserAccessLevel.DivisionManager:
+                case UserAccessLevel.ReadOnlyObjectsLimited:
                     // These roles see only themselves: "all" is removed and the current user
                     // becomes the only, preselected entry.
                     DevisionManagers.Clear();

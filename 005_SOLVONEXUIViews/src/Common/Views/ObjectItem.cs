@@ -14,7 +14,7 @@ namespace SOLVONEX.UI.Views.Common.Views
 
         public string Created
         {
-            get { return TokenHelper.GetTokenString(Child.H_Created, Child.H_CreatedTokenID, TokenType.Date); }
+            get { return TokenHelper.GetTokenString(Child.H_Created, Child.H_CreatedTokenID, TokenType.Created); }
         }
 
         /// <summary>
@@ -50,7 +50,7 @@ namespace SOLVONEX.UI.Views.Common.Views
 
         public string Updated
         {
-            get { return TokenHelper.GetTokenString(Child.H_LastUpdate, Child.H_LastUpdateTokenID, TokenType.Time); }
+            get { return TokenHelper.GetTokenString(Child.H_LastUpdate, Child.H_LastUpdateTokenID, TokenType.Updated); }
         }
         private void Initialize()
         {
