@@ -1,4 +1,6 @@
+using SOLVONEX.Modules.DataLayer.QueryRepositories;
 using SOLVONEX.Modules.DataModel;
+using SOLVONEX.SharedLibrary.DataModel.Query;
 using SOLVONEX.SharedLibrary.Services;
 
 // The service locator, the lookup cache and the feature flags are process-wide, as in the program:
@@ -19,6 +21,7 @@ public class TestRepository : IDataRepository
     public TimeScheduleEntities Context { get; set; }
     public Dictionary<int, E_Employees> E_Employees { get; set; } = new();
     public bool IsInitialized { get; set; } = true;
+    public IMySqlProvider MySqlProvider => new MySqlProvider(this);
     public Dictionary<int, S_CraftTypes> S_CraftTypes { get; set; } = new();
     public Dictionary<int, S_EmployeeFlatChargeLimits> S_EmployeeFlatChargeLimits { get; set; } = new();
     public Dictionary<Guid, SYS_FeatureFlags> SYS_FeatureFlags { get; set; } = new();

@@ -2,6 +2,7 @@ using System.Data;
 using Dapper;
 using SOLVONEX.Modules.DataLayer.Common;
 using SOLVONEX.Modules.DataModel;
+using SOLVONEX.SharedLibrary.DataModel.Query;
 using SOLVONEX.SharedLibrary.Extensions;
 using SOLVONEX.SharedLibrary.FeatureFlags;
 using SOLVONEX.SharedLibrary.LegacyServiceLocation;
@@ -43,6 +44,8 @@ public class DataRepository : QueryRepositoryBase, IDataRepository
     public bool IsInitialized { get; private set; }
 
     public DateTime LastRefresh { get; private set; }
+
+    public IMySqlProvider MySqlProvider => new MySqlProvider(this);
 
     public Dictionary<int, S_CraftTypes> S_CraftTypes { get; private set; }
 

@@ -1,4 +1,5 @@
 using SOLVONEX.Modules.DataModel;
+using SOLVONEX.SharedLibrary.DataModel.Query;
 
 namespace SOLVONEX.SharedLibrary.Services;
 
@@ -43,6 +44,11 @@ public interface IDataRepository
     /// Fragt ab, dass das Lookupdaten geladen sind
     /// </summary>
     bool IsInitialized { get; }
+
+    /// <summary>
+    /// Ruft die Abfragen ab, die direkt auf der Datenbank laufen.
+    /// </summary>
+    IMySqlProvider MySqlProvider { get; }
 
     /// <summary>
     /// Fragt das Lookup-Wörterbuch der

@@ -1,13 +1,10 @@
-using SOLVONEX.Modules.DataLayer.SQLDatabase.NoTrackers;
 using SOLVONEX.Modules.DataModel;
 using SOLVONEX.SharedLibrary.DependencyInjection;
 using SOLVONEX.SharedLibrary.Events;
-using SOLVONEX.SharedLibrary.Modules;
 using SOLVONEX.SharedLibrary.Services;
 using SOLVONEX.UI.Views.Common;
 using SOLVONEX.UI.Views.Dialogs.Events;
 using Microsoft.Extensions.Logging;
-using Newtonsoft.Json;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Navigation.Regions;

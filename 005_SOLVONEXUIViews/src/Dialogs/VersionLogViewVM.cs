@@ -142,9 +142,9 @@ namespace SOLVONEX.UI.Views.Dialogs
                     // or if the callback never runs.
                     IsInitialized = true;
                 },
-                showProgress: true,
-                progressText: "Lade Versionshistorie...",
-                callingOperation: "SOLVONEX.UI.Views.Dialogs.VersionLogViewVM.InitializeExpanded()"
+                autoInitialize: true,
+                message: "Lade Versionshistorie...",
+                sourceName: "SOLVONEX.UI.Views.Dialogs.VersionLogViewVM.InitializeExpanded()"
             );
         }
 
