@@ -4,7 +4,6 @@ using SOLVONEX.SharedLibrary.DependencyInjection;
 using SOLVONEX.SharedLibrary.Events;
 using SOLVONEX.SharedLibrary.Extensions;
 using SOLVONEX.SharedLibrary.Helper;
-using SOLVONEX.SharedLibrary.Messenging;
 using SOLVONEX.SharedLibrary.Services;
 using SOLVONEX.UI.Views.Common;
 using SOLVONEX.UI.Views.Common.Views;
@@ -362,7 +361,7 @@ namespace SOLVONEX.UI.Views.Modules.CustomsList
             // The user's access type ID is cast straight to the enum; nothing checks that the
             // value is defined.
             UserAccessLevel = (UserAccessLevel)CurrentUser.TY_U_UserAccessTypeID;
-            IsAdmin = UserAccessLevel == UserAccessLevel.Administrator || UserAccessLevel == UserAccessLevel.PowerUser;
+            IsAdmin = UserAccessLevel == UserAccessLevel.Admin || UserAccessLevel == UserAccessLevel.CentralUser;
             
             // Initialize repositories so that the repository classes are ready to use
             DataService.ContinueInitialized((IDataService ds) =>

@@ -191,7 +191,7 @@ namespace SOLVONEX.UI.Views.Modules.EmployeeBills
 							if (workDay != null)
 							{
 								gridRowZone.Cells[dayModel.Date.Day].Value = workDay.WorkDisplay;
-								if (workDay.DayType == DayType.Sonderurlaub)
+								if (workDay.DayType == DayType.PublicHoliday)
 								{
 									gridRowZone.Cells[dayModel.Date.Day].Style = (PdfGridCellStyle)gridRowZone.Cells[dayModel.Date.Day].Style.Clone();
 									gridRowZone.Cells[dayModel.Date.Day].Style.BackgroundBrush = GREEN;

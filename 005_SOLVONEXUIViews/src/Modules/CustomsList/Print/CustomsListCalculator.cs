@@ -119,7 +119,7 @@ namespace SOLVONEX.UI.Views.Modules.CustomsList.Print
 
                 int firstCalendarWeek = 0;
 
-                if (zoneSchedule.IsCycleEven != null && cycle != null && cycle.TY_S_WeekCycleID == (short)WeekCycles.Two)
+                if (zoneSchedule.IsCycleEven != null && cycle != null && cycle.TY_S_WeekCycleID == (short)WeekCycles.OnceInMonth)
                 {
                     // In a two-week cycle, the worked week is the ISO week of the first Monday in
                     // the month whose week parity equals IsCycleEven. For example, if that Monday
@@ -163,12 +163,12 @@ namespace SOLVONEX.UI.Views.Modules.CustomsList.Print
 
                         switch ((WeekCycles)cycle.TY_S_WeekCycleID)
                         {
-                            case WeekCycles.AlternatingWeeks:
+                            case WeekCycles.TwoWeeks:
                                 // Alternating weeks: a day keeps its weekday schedule only when
                                 // its calendar week parity matches IsCycleEven.
                                 isCycleSkipped = workdayPart.Day.IsCalendarWeekEven() != (bool)zoneSchedule.IsCycleEven;
                                 break;
-                            case WeekCycles.Two:
+                            case WeekCycles.OnceInMonth:
                                 // Two-week cycle: every day outside the anchor week chosen above
                                 // loses its weekday schedule.
                                 isCycleSkipped = workdayPart.Day.CalendarWeekISO() != firstCalendarWeek;

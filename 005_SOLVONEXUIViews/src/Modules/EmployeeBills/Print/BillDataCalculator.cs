@@ -58,7 +58,7 @@ namespace SOLVONEX.UI.Views.Modules.EmployeeBills.Print
                         // For jumper zones, deviation days and holidays are left out of the task
                         // totals, except the "P" deviation. The day's DayType is the one from
                         // GetDayType, not the outcome of the holiday-pay check.
-                        if (day.Deviation != "P" && (day.IsDeviation || day.DayType == SharedLibrary.Helper.DayType.Holiday))
+                        if (day.Deviation != "P" && (day.IsDeviation || day.DayType == SharedLibrary.Helper.DayType.PublicHoliday))
                         {
                             continue;
                         }
@@ -158,7 +158,7 @@ namespace SOLVONEX.UI.Views.Modules.EmployeeBills.Print
                 // Prüfen, ob Vortag auf Feiertag fällt
                 SharedLibrary.Helper.HolidayInformation holidayInformation;
 
-                if (dayBeforeRelatedDay != null && SharedLibrary.Helper.HolidayCalculator.GetDayType(dayBeforeRelatedDay.Day.Date, DataRepository, federalStateID, objectID, out holidayInformation, false) == SharedLibrary.Helper.DayType.Holiday)
+                if (dayBeforeRelatedDay != null && SharedLibrary.Helper.HolidayCalculator.GetDayType(dayBeforeRelatedDay.Day.Date, DataRepository, federalStateID, objectID, out holidayInformation, false) == SharedLibrary.Helper.DayType.PublicHoliday)
                 {
                     var dayBeforeDayBeforeRelatedDay = FindDayBefore(cObject, cWorkZone, dayBeforeRelatedDay.Day.Date, dayRows);
 
@@ -190,7 +190,7 @@ namespace SOLVONEX.UI.Views.Modules.EmployeeBills.Print
                     }
 
                     // Prüfen, ob Nachtag auf Feiertag fällt
-                    if (dayOfPublicHoliday == null && dayAfterRelatedDay != null && SharedLibrary.Helper.HolidayCalculator.GetDayType(dayAfterRelatedDay.Day.Date, DataRepository, federalStateID, objectID, out holidayInformation, false) == SharedLibrary.Helper.DayType.Holiday)
+                    if (dayOfPublicHoliday == null && dayAfterRelatedDay != null && SharedLibrary.Helper.HolidayCalculator.GetDayType(dayAfterRelatedDay.Day.Date, DataRepository, federalStateID, objectID, out holidayInformation, false) == SharedLibrary.Helper.DayType.PublicHoliday)
                     {
                         var dayAfterDayAfterRelatedDay = FindDayAfter(cObject, cWorkZone, dayAfterRelatedDay.Day.Date, dayRows);
 
@@ -258,7 +258,7 @@ namespace SOLVONEX.UI.Views.Modules.EmployeeBills.Print
 
                         var evenOddWeekNumberForTime = 0;
 
-                        if (selectedEvenOdd.HasValue && selectedWeekCycle.HasValue && selectedWeekCycle.Value == (short)SharedLibrary.GlobalEnums.WeekCycles.GetWeekCyleDevided)
+                        if (selectedEvenOdd.HasValue && selectedWeekCycle.HasValue && selectedWeekCycle.Value == (short)SharedLibrary.GlobalEnums.WeekCycles.OnceInMonth)
                         {
                             // Divided cycle: the only week that counts is the first ISO week in
                             // this month whose Monday has the wanted parity. First throws if no
@@ -298,11 +298,11 @@ namespace SOLVONEX.UI.Views.Modules.EmployeeBills.Print
 
                                         switch ((SharedLibrary.GlobalEnums.WeekCycles)selectedWeekCycle.Value)
                                         {
-                                            case SharedLibrary.GlobalEnums.WeekCycles.GetWeekCyleWeeks:
+                                            case SharedLibrary.GlobalEnums.WeekCycles.TwoWeeks:
                                                 cancelThisDay = isEvenWeek != selectedEvenOdd.Value;
                                                 break;
 
-                                            case SharedLibrary.GlobalEnums.WeekCycles.GetWeekCyleDevided:
+                                            case SharedLibrary.GlobalEnums.WeekCycles.OnceInMonth:
                                                 cancelThisDay = weekNumberOfDate != evenOddWeekNumberForTime;
                                                 break;
                                         }
@@ -396,7 +396,7 @@ namespace SOLVONEX.UI.Views.Modules.EmployeeBills.Print
 
                         var evenOddWeekNumberForTime = 0;
 
-                        if (selectedEvenOdd.HasValue && selectedWeekCycle.HasValue && selectedWeekCycle.Value == (short)SharedLibrary.GlobalEnums.WeekCycles.GetWeekCyleDevided)
+                        if (selectedEvenOdd.HasValue && selectedWeekCycle.HasValue && selectedWeekCycle.Value == (short)SharedLibrary.GlobalEnums.WeekCycles.OnceInMonth)
                         {
                             evenOddWeekNumberForTime = nextMonthDays.First(x => x.DayOfWeek == DayOfWeek.Monday && x.CalendarWeekISO() % 2 == 0 == selectedEvenOdd.Value).CalendarWeekISO();
                         }
@@ -430,11 +430,11 @@ namespace SOLVONEX.UI.Views.Modules.EmployeeBills.Print
 
                                         switch ((SharedLibrary.GlobalEnums.WeekCycles)selectedWeekCycle.Value)
                                         {
-                                            case SharedLibrary.GlobalEnums.WeekCycles.GetWeekCyleWeeks:
+                                            case SharedLibrary.GlobalEnums.WeekCycles.TwoWeeks:
                                                 cancelThisDay = isEvenWeek != selectedEvenOdd.Value;
                                                 break;
 
-                                            case SharedLibrary.GlobalEnums.WeekCycles.GetWeekCyleDevided:
+                                            case SharedLibrary.GlobalEnums.WeekCycles.OnceInMonth:
                                                 cancelThisDay = weekNumberOfDate != evenOddWeekNumberForTime;
                                                 break;
                                         }
@@ -505,7 +505,7 @@ namespace SOLVONEX.UI.Views.Modules.EmployeeBills.Print
                 var selectedWeekCycle = zoneSchedule.TY_S_WeekCycleID == null ? null : DataRepository.TY_S_WeekCycles[zoneSchedule.TY_S_WeekCycleID.Value];
                 var evenOddWeekNumberForTime = 0;
 
-                if (zoneSchedule.IsCycleEven.HasValue && selectedWeekCycle != null && selectedWeekCycle.TY_S_WeekCycleID == (short)SharedLibrary.GlobalEnums.WeekCycles.GetWeekCyleDevided)
+                if (zoneSchedule.IsCycleEven.HasValue && selectedWeekCycle != null && selectedWeekCycle.TY_S_WeekCycleID == (short)SharedLibrary.GlobalEnums.WeekCycles.OnceInMonth)
                 {
                     // The reference week is the first Monday in the month whose calendar-week
                     // parity matches IsCycleEven. First throws if no such Monday exists.
@@ -534,11 +534,11 @@ namespace SOLVONEX.UI.Views.Modules.EmployeeBills.Print
                     // cycle, only the one reference week counts. Other cycle IDs cancel nothing.
                     if (selectedWeekCycle != null && zoneSchedule.IsCycleEven != null) switch ((SharedLibrary.GlobalEnums.WeekCycles)selectedWeekCycle.TY_S_WeekCycleID)
                     {
-                        case SharedLibrary.GlobalEnums.WeekCycles.GetWeekCyleWeeks:
+                        case SharedLibrary.GlobalEnums.WeekCycles.TwoWeeks:
                             cancelThisDay = dayRow.Day.Date.IsCalendarWeekEven() != zoneSchedule.IsCycleEven.Value;
                             break;
 
-                        case SharedLibrary.GlobalEnums.WeekCycles.GetWeekCyleDevided:
+                        case SharedLibrary.GlobalEnums.WeekCycles.OnceInMonth:
                             cancelThisDay = dayRow.Day.Date.CalendarWeekISO() != evenOddWeekNumberForTime;
                             break;
                     }
@@ -647,7 +647,7 @@ namespace SOLVONEX.UI.Views.Modules.EmployeeBills.Print
                     // Only target workdays that fall on a public holiday and carry no deviation of
                     // their own are checked. These days are re-checked against their neighbours
                     // after all days of the zone have been filled in.
-                    if (s.DayType == SharedLibrary.Helper.DayType.Holiday && s.WorkHoursTarget > 0 && !s.IsDeviation)
+                    if (s.DayType == SharedLibrary.Helper.DayType.PublicHoliday && s.WorkHoursTarget > 0 && !s.IsDeviation)
                     {
                         var result = CheckIfPublicHolidayWageIsGranted(cCompany, cObject, workzone, s, employeeWorkzone.Workdays.Values.ToList());
 
@@ -703,7 +703,7 @@ namespace SOLVONEX.UI.Views.Modules.EmployeeBills.Print
                     // "P" deviation. Only those days add their regular shift times. Public
                     // holidays without a deviation add none.
                     var isHoliday = string.IsNullOrWhiteSpace(workDay.Deviation) || holidays.Contains(workDay.Deviation);
-                    var isPublicHoliday = string.IsNullOrWhiteSpace(workDay.Deviation) && officeShiftTime.Y.DayType == SharedLibrary.Helper.DayType.Holiday;
+                    var isPublicHoliday = string.IsNullOrWhiteSpace(workDay.Deviation) && officeShiftTime.Y.DayType == SharedLibrary.Helper.DayType.PublicHoliday;
 
                     if (workDay.WorkStart != null && workDay.WorkEnd != null && isHoliday && !isPublicHoliday)
                     {

@@ -74,7 +74,7 @@ namespace SOLVONEX.UI.Views.Modules.CustomsList.Print.Model
 
                         // The day after midnight is checked for a holiday separately, using the
                         // object's federal state and falling back to the company's.
-                        var holidayPrintPreview = HolidayCalculator.GetDayType(jobEnd.Date, Parent.Parent.Parent.DataRepository, Parent.Object.TY_COM_FederalStateID ?? Parent.Company.TY_COM_FederalStateID, Parent.C_ObjectID, out HolidayInformation holidayInfo) == DayType.Holiday;
+                        var holidayPrintPreview = HolidayCalculator.GetDayType(jobEnd.Date, Parent.Parent.Parent.DataRepository, Parent.Object.TY_COM_FederalStateID ?? Parent.Company.TY_COM_FederalStateID, Parent.C_ObjectID, out HolidayInformation holidayInfo) == DayType.PublicHoliday;
                         // The break is taken only from the part after midnight, never below zero,
                         // e.g. end 06:00 with a 0.5 h break gives 5.5.
                         var workloadPostmidnight = Calculations.Round(Math.Max(0, (jobEnd - jobEnd.Date).TotalHours - this.WorkBreak));

@@ -47,12 +47,12 @@ namespace SOLVONEX.UI.Views.Modules.EmployeeBills.Print.Model
         public Day(System.DateTime date)
         {
             Date = date;
-            DayType = DayType.Regular;
-            // Only Sunday defaults to Off; Saturday stays Regular even though IsWeekend reports it
+            DayType = DayType.NormalDay;
+            // Only Sunday defaults to Sunday; Saturday stays NormalDay even though IsWeekend reports it
             // as a weekend day.
             if (Date.DayOfWeek == System.DayOfWeek.Sunday)
             {
-                DayType = DayType.Off;
+                DayType = DayType.Sunday;
             }
 
             // HolidayInformation is left null for dates that are not static holidays, so readers
