@@ -78,7 +78,7 @@ namespace SOLVONEX.UI.Views.Modules.CustomsList
             {
                 // Resolves the event aggregator through the static service locator, because this
                 // item is not created through dependency injection.
-                var aggregator = LegacyServiceLocation.ServiceLocator
+                var aggregator = SharedLibrary.LegacyServiceLocation.ServiceLocator
                 .Current
                 .GetInstance<IEventAggregator>();
                 

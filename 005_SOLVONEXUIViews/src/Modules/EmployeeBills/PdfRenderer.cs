@@ -52,7 +52,9 @@ namespace SOLVONEX.UI.Views.Modules.EmployeeBills
 		private static readonly PdfStringFormat RIGHT = new PdfStringFormat(PdfTextAlignment.Right, PdfVerticalAlignment.Middle);
 		private static readonly ConcurrentDictionary<float, float> UNIT_CACHE = new ConcurrentDictionary<float, float>();
 		private static readonly PdfBrush WHITE = PdfBrushes.White;
-		private static readonly System.Drawing.Color Blue = BrushNames.Blue.GetDrawingColor();
+		// BrushNames.Blue (#0178a7) of the controls' ColorExtension, written out: that table is
+		// parsed by WPF, which the tests (Linux) cannot load.
+		private static readonly System.Drawing.Color Blue = System.Drawing.Color.FromArgb(0x01, 0x78, 0xA7);
 		private static readonly PdfBrush GREEN = new PdfSolidBrush(new PdfColor(Blue.R, Blue.G, Blue.B));
 
 		public delegate void RenderProcessUpdateUpdate(double process);

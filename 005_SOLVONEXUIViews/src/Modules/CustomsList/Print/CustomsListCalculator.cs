@@ -422,7 +422,7 @@ namespace SOLVONEX.UI.Views.Modules.CustomsList.Print
                             // A block longer than 6 hours gets a 0.5 h break, and its end is
                             // pushed back by that break. For example, 7 h starting at 08:00 ends
                             // at 15:30.
-                            if (vtItem.VtHours > 6 && (part.WorkBreak ?? 0) <= 0)
+                            if (vtItem.VtHours > 6 && part.WorkBreak <= 0)
                             {
                                 part.WorkBreak = .5;
                                 workBreakOffset = .5;
@@ -490,7 +490,7 @@ namespace SOLVONEX.UI.Views.Modules.CustomsList.Print
 
                                             double workBreakOffset = 0;
 
-                                            if (chunk > 6 && (part.WorkBreak ?? 0) <= 0)
+                                            if (chunk > 6 && part.WorkBreak <= 0)
                                             {
                                                 part.WorkBreak = .5;
                                                 workBreakOffset = .5;
@@ -537,7 +537,7 @@ namespace SOLVONEX.UI.Views.Modules.CustomsList.Print
 
                                 double workBreakOffset = 0;
 
-                                if (restVtHours > 6 && (part.WorkBreak ?? 0) <= 0)
+                                if (restVtHours > 6 && part.WorkBreak <= 0)
                                 {
                                     part.WorkBreak = .5;
                                     workBreakOffset = .5;
@@ -568,7 +568,7 @@ namespace SOLVONEX.UI.Views.Modules.CustomsList.Print
                             WorkHoursAddtional = vtItem.VtHours,
                         };
 
-                        if (vtItem.VtHours > 6 && (part.WorkBreak ?? 0) <= 0)
+                        if (vtItem.VtHours > 6 && part.WorkBreak <= 0)
                         {
                             part.WorkBreak = .5;
                         }
