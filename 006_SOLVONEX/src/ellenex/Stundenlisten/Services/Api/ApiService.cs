@@ -1,3 +1,4 @@
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -5,7 +6,6 @@ using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
 using SOLVONEX.SharedLibrary.DependencyInjection;
-using SOLVONEX.SharedLibrary.Models.Interfaces;
 using SOLVONEX.SharedLibrary.Services;
 using Microsoft.Extensions.Logging;
 
