@@ -17,6 +17,10 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
         : CompanyItemViewModel<FederalStateItem, C_Companies>,
             IModifiableCompanyItem
     {
+        // ValidationState.State: 0 none, 2 invalid
+        private const int StateNone = 0;
+        private const int StateError = 2;
+
         private int? _clientNumber;
 
         private string? _companyName;
@@ -91,7 +95,7 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
         }
 
         public string Created =>
-            TokenHelper.GetTokenString(Child.H_Created, Child.H_CreatedTokenID, TokenType.USER);
+            TokenHelper.GetTokenString(Child.H_Created, Child.H_CreatedTokenID, TokenType.Created);
 
         public override string DisplayName => $"{Child.CompanyNumber} - {Child.CompanyName} ({ObjectCount})";
 
@@ -117,7 +121,7 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
         public string SelectionDisplayName => Parent.DisplayName + " - " + DisplayName;
 
         public string Updated => TokenHelper.GetTokenString(
-                Child.H_LastUpdate, Child.H_LastUpdateTokenID, TokenType.AUTH);
+                Child.H_LastUpdate, Child.H_LastUpdateTokenID, TokenType.Updated);
 
         private void InitTree()
         {
@@ -146,8 +150,8 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
 
             // A null validator is not equal to Error, so this check only blocks when a validator
             // exists and reports an error.
-            if ((CompanyNameValidator?.State != ValidationBase.Error
-                && CompanyNumberValidator?.State != ValidationBase.Error))
+            if ((CompanyNameValidator?.State != StateError
+                && CompanyNumberValidator?.State != StateError))
             {
                 // SetValues copies this view model's properties onto the tracked entity wherever
                 // the property names match. Renaming a property here silently stops it from being
@@ -231,12 +235,12 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
             {
                 if (string.IsNullOrWhiteSpace(validate.Target.CompanyName))
                 {
-                    validate.State = ValidationBase.Error;
+                    validate.State = StateError;
                     validate.Message = "Sie müssen einen Betriebsnamen eintragen";
                 }
                 else
                 {
-                    validate.State = ValidationBase.None;
+                    validate.State = StateNone;
                     validate.Message = null;
                 }
             });
@@ -244,12 +248,12 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
             {
                 if (CompanyNumber <= 0)
                 {
-                    validate.State = ValidationBase.Error;
+                    validate.State = StateError;
                     validate.Message = "Sie müssen eine gültige Betriebsnummer eintragen";
                 }
                 else
                 {
-                    validate.State = ValidationBase.None;
+                    validate.State = StateNone;
                     validate.Message = null;
                 }
             });

@@ -1,7 +1,6 @@
 using SOLVONEX.Modules.DataLayer;
 using SOLVONEX.Modules.DataModel;
 using SOLVONEX.SharedLibrary.Helper;
-using SOLVONEX.SharedLibrary.RepositoryService;
 using SOLVONEX.SharedLibrary.Services;
 using Prism.Mvvm;
 using System;
@@ -77,7 +76,7 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
                 if (ObjectCraftType != null)
                 {
                     return TokenHelper.GetTokenString(ObjectCraftType.H_LastUpdate,
-                        ObjectCraftType.H_LastUpdateTokenID, TokenType.AUTH);
+                        ObjectCraftType.H_LastUpdateTokenID, TokenType.Updated);
                 }
                 return "noch nicht bearbeitet";
             }

@@ -315,7 +315,7 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
                 return false;
             }
 
-            if (NameValidator?.State == ValidationResults.Invalid || CostUnitValidator?.State == ValidationResults.Invalid)
+            if (NameValidator?.State == StateInvalid || CostUnitValidator?.State == StateInvalid)
             {
                 return false;
             }
@@ -589,19 +589,19 @@ WorkingHoursPerUnit != Child.WorkingHoursPerUnit || SummarizeWorkZonesForReport 
             // Everything that HasChanges, AcceptChanges and RejectChanges depend on is created
             // here. Until then, all three return early.
             ClearWorkUnitCommand = new DelegateCommand(ClearWorkUnit);
-            DevisionManagerRelationShipManagementViewVM = new ObjectRelationShipManagementViewVM(this, RelationshipTypes.O_EmployeeID);
-            CentralUserRelationShipManagementViewVM = new ObjectRelationShipManagementViewVM(this, RelationshipTypes.C_ObjectID);
-            ReadOnlyUserRelationShipManagementViewVM = new ObjectRelationShipManagementViewVM(this, RelationshipTypes.R_ObjectID);
+            DevisionManagerRelationShipManagementViewVM = new ObjectRelationShipManagementViewVM(this, RelationshipTypes.DivisionManagerToObjects);
+            CentralUserRelationShipManagementViewVM = new ObjectRelationShipManagementViewVM(this, RelationshipTypes.CentralUserToObjects);
+            ReadOnlyUserRelationShipManagementViewVM = new ObjectRelationShipManagementViewVM(this, RelationshipTypes.ReadOnlyUserToObjects);
             NameValidator = new ValidationState<ObjectItem>(this, (ValidationState<ObjectItem> validate) =>
             {
                 if (string.IsNullOrWhiteSpace(Name))
                 {
-                    validate.State = ValidationResults.Invalid;
+                    validate.State = StateInvalid;
                     validate.Message = "Sie müssen einen gültigen Objektnamen eintragen";
                     return;
                 }
 
-                validate.State = ValidationResults.Valid;
+                validate.State = StateValid;
                 validate.Message = null;
             });
             CostUnitValidator = new ValidationState<ObjectItem>(this, (ValidationState<ObjectItem> validate) =>
@@ -610,12 +610,12 @@ WorkingHoursPerUnit != Child.WorkingHoursPerUnit || SummarizeWorkZonesForReport 
                 // empty entry in the view ends up as zero.
                 if (CostUnit <= 0)
                 {
-                    validate.State = ValidationResults.Invalid;
+                    validate.State = StateInvalid;
                     validate.Message = "Sie müssen eine gültige Kostenstelle eintragen";
 
                     return;
                 }
-                validate.State = ValidationResults.Valid;
+                validate.State = StateValid;
                 validate.Message = null;
             });
 
@@ -731,6 +731,10 @@ WorkingHoursPerUnit != Child.WorkingHoursPerUnit || SummarizeWorkZonesForReport 
         #endregion Private Methods
 
         #region Private Fields
+
+        // ValidationState.State: 1 valid, 2 invalid
+        private const int StateValid = 1;
+        private const int StateInvalid = 2;
 
         private ObjectRelationShipManagementViewVM _centralUserRelationShipManagementViewVM;
         private ObjectRelationShipManagementViewVM _devisionManagerRelationShipManagementViewVM;

@@ -8,14 +8,24 @@ using System.Windows.Controls;
 using System.Windows.Data;
 using Prism.Commands;
 using System.ComponentModel;
-using SOLVONEX.SharedLibrary.Mvvm;
 using SOLVONEX.SharedLibrary.Helper;
 using SOLVONEX.Modules.DataModel;
-using static SOLVONEX.SharedLibrary.GlobalEnums;
+using SOLVONEX.SharedLibrary.GlobalEnums;
 using System.Collections.ObjectModel;
 using SOLVONEX.SharedLibrary.Services;
 
 namespace SOLVONEX.UI.Views.Modules.CompanyManagement;
+
+/// <summary>
+/// The checkbox list of one ObjectRelationShipManagementViewVM, which it gets as DataContext from the site's detail.
+/// </summary>
+public partial class ObjectRelationShipManagementView : UserControl
+{
+    public ObjectRelationShipManagementView()
+    {
+        InitializeComponent();
+    }
+}
 
 /// <summary>
 /// One checkbox row in a site's relationship list: a user who may or may not be assigned to the
@@ -144,20 +154,20 @@ public class ObjectRelationShipManagementViewVM : BindableBase
 
         switch (RelationshipType)
         {
-            case RelationshipTypes.AreaManageAssignment:
+            case RelationshipTypes.DivisionManagerToObjects:
                 RelationShipManagementName = "Zugeordnete Bereichsleiter";
                 objectRelationTypeID = 1;
-                accessLevel = UserAccessLevel.AreaManager;
+                accessLevel = UserAccessLevel.DivisionManager;
                 break;
-            case RelationshipTypes.InternalAssignment:
+            case RelationshipTypes.CentralUserToObjects:
                 RelationShipManagementName = "Zugeordneter Innendienst";
                 objectRelationTypeID = 2;
-                accessLevel = UserAccessLevel.InternalEmployee;
+                accessLevel = UserAccessLevel.CentralUser;
                 break;
-            case RelationshipTypes.UserAccessReadOnly:
+            case RelationshipTypes.ReadOnlyUserToObjects:
                 RelationShipManagementName = "Zugeordnete Nur Lesen Benutzer";
                 objectRelationTypeID = 3;
-                accessLevel = UserAccessLevel.DayShiftSupervisor;
+                accessLevel = UserAccessLevel.ReadOnlyObjectsLimited;
                 break;
             default:
                 throw new NotImplementedException();
@@ -225,13 +235,13 @@ public class ObjectRelationShipManagementViewVM : BindableBase
         short objectRelationTypeID;
         switch (RelationshipType)
         {
-            case RelationshipTypes.AreaManageAssignment:
+            case RelationshipTypes.DivisionManagerToObjects:
                 objectRelationTypeID = 1;
                 break;
-            case RelationshipTypes.InternalAssignment:
+            case RelationshipTypes.CentralUserToObjects:
                 objectRelationTypeID = 2;
                 break;
-            case RelationshipTypes.UserAccessReadOnly:
+            case RelationshipTypes.ReadOnlyUserToObjects:
                 objectRelationTypeID = 3;
                 break;
             default:

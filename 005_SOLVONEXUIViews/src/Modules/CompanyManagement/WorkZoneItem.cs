@@ -1,6 +1,5 @@
 using SOLVONEX.Modules.DataModel;
 using SOLVONEX.SharedLibrary.Helper;
-using SOLVONEX.SharedLibrary.Mvvm;
 using Prism.Commands;
 using Prism.Mvvm;
 using System;
