@@ -315,7 +315,7 @@ public class CompanyManagementViewVM : NavigationAwareViewModel
                                            group x by x.C_ObjectID into y
 										   select y).ToDictionary(x => x.Key, y => y.ToList());
 					var craftTypes = DataService.Context.S_CraftTypes.Where(x => x.IsActive).OrderBy(x => x.ShortName).ToList();
-					var objectCraftTypes = (from x in DataService.Context.C_Objects_CraftTypes.Where(x => x.IsActive && x.C_Object.IsActive)
+					var objectCraftTypes = (from x in DataService.Context.C_Objects_CraftTypes.Where(x => x.IsActive && x.C_Object.IsActive).ToList()
 											group x by x.C_ObjectID into y
 											select y).ToDictionary(x => x.Key, y => y.ToList());
 					// The lookup tables are rebuilt from the repository caches inside the

@@ -321,6 +321,7 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
             }
 
             bool shouldUpdateActualBilling = Child.IsDefaultActualBilling != IsDefaultActualBilling;
+            int oldCompanyID = Child.C_CompanyID;
 
             // Copies every public property of this item whose name matches a mapped property of
             // the entity (Name, CostUnit, IsDefaultActualBilling, S_CraftTypeID and so on) onto
@@ -329,13 +330,10 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
             // be false.
             Parent.Parent.Parent.DataService.DataRepository.Context.Entry(Child).CurrentValues.SetValues(this);
 
-            // C_CompanyID is private, so the SetValues call above does not copy it, and this
-            // comparison still sees the old company. That is what lets the move below detect a
-            // company change.
-            if (C_CompanyID != Child.C_CompanyID)
+            // SetValues copies the private C_CompanyID too, so the move is detected against the
+            // company captured before it.
+            if (C_CompanyID != oldCompanyID)
             {
-                // From here on Child.C_CompanyID holds the new company, so the lookup below that
-                // uses Child.C_CompanyID removes from the new company's list, not the old one.
                 Child.C_CompanyID = C_CompanyID;
 
                 //Replace object item in company tree item
@@ -345,7 +343,7 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
                 Parent = SelectedCompanyItem;
                 SelectedCompanyItem.Objects.Add(this);
 
-                if (Parent.Parent.Parent.ObjectsByCompany.TryGetValue(Child.C_CompanyID, out List<C_Objects> objects))
+                if (Parent.Parent.Parent.ObjectsByCompany.TryGetValue(oldCompanyID, out List<C_Objects> objects))
                 {
                     objects.Remove(Child);
                 }
