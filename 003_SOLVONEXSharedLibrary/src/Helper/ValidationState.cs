@@ -14,6 +14,11 @@ namespace SOLVONEX.SharedLibrary.Helper
             ValidateAction = validateAction;
         }
 
+        /// <summary>
+        /// The values of State named in the comment below.
+        /// </summary>
+        public const int Valid = 1, Invalid = 2;
+
         #region Private members
 
         private string _message;

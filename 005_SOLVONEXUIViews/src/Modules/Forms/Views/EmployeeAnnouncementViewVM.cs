@@ -8,12 +8,9 @@ using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.Native;
 using SOLVONEX.Modules.DataModel;
 using SOLVONEX.SharedLibrary;
-using SOLVONEX.SharedLibrary.Collections;
-using SOLVONEX.SharedLibrary.Commands;
 using SOLVONEX.SharedLibrary.Helper;
 using SOLVONEX.SharedLibrary.LegacyServiceLocation;
 using SOLVONEX.SharedLibrary.Services;
-using SOLVONEX.SharedLibrary.ViewModels;
 using Prism.Commands;
 using SOLVONEX.UI.Views.Common.Views;
 using SOLVONEX.UI.Views.Modules.Forms.Helper;
@@ -98,15 +95,7 @@ namespace SOLVONEX.UI.Views.Modules.Forms.Views
 
         private void AddEmployee()
         {
-            // An ID card entry only counts if a file type is chosen and the file still exists on
-            // disk at the moment of saving. A path that was removed after attaching it does not
-            // satisfy the check.
-            var idCardWasAdded =
-                SelectedEmployee
-                    .Files
-                    .Any(x =>
-                        x.SelectedFileType?.FileType == FileType.IdCard &&
-                        System.IO.File.Exists(x.Path));
+            var idCardWasAdded = HasFile(FileType.IdCard);
 
             if (!idCardWasAdded)
             {
@@ -116,19 +105,9 @@ namespace SOLVONEX.UI.Views.Modules.Forms.Views
                 return;
             }
 
-            var visaWasAdded =
-                SelectedEmployee
-                    .Files
-                    .Any(x =>
-                        x.SelectedFileType?.FileType == FileType.Visa &&
-                        System.IO.File.Exists(x.Path));
+            var visaWasAdded = HasFile(FileType.Visa);
 
-            var visaAdditionWasAdded =
-                SelectedEmployee
-                    .Files
-                    .Any(x =>
-                        x.SelectedFileType?.FileType == FileType.VisaAddition &&
-                        System.IO.File.Exists(x.Path));
+            var visaAdditionWasAdded = HasFile(FileType.VisaAddition);
 
 
             // A missing visa or visa addition for a non-German citizen is only a warning. The user
@@ -226,14 +205,7 @@ namespace SOLVONEX.UI.Views.Modules.Forms.Views
                 return;
             }
 
-            // Duplicates are matched on exact first and last name, and only among announcements
-            // created by the current user. Inactive records are included here, while the history
-            // list below shows only active ones.
-            var existingSameEmployee = Parent.DataService.DataRepository.E_Employees.Values.FirstOrDefault(x =>
-                x.LastName == SelectedEmployee.LastName &&
-                x.FirstName == SelectedEmployee.FirstName &&
-                x.AddedByAnnouncement &&
-                x.H_CreatedTokenID == Parent.StatusService.CurrentUser.U_UserID);
+            var existingSameEmployee = FindEarlierAnnouncement();
 
             var shouldContinue = true;
 
@@ -249,75 +221,12 @@ namespace SOLVONEX.UI.Views.Modules.Forms.Views
                     MessageBoxButton.YesNo,
                     MessageBoxImage.Question) == MessageBoxResult.Yes)
             {
-                // Fields are stamped onto the entity that the form edits, not onto a copy. For
-                // that reason the form is replaced with a fresh employee once the save callback
-                // finishes.
                 var newEmployee = SelectedEmployee.Child;
 
-                newEmployee.H_Created = DateTime.Now;
-                newEmployee.H_CreatedTokenID = Parent.StatusService.CurrentUser.U_UserID;
-                newEmployee.IsActive = true;
-                // Reported workers start unapproved. An active record is still counted by the
-                // duplicate check and shown in the history.
-                newEmployee.IsApproved = false;
-                newEmployee.AddedByAnnouncement = true;
-                newEmployee.U_EmployeeRelations.Add(new U_EmployeeRelations()
-                {
-                    H_Created = DateTime.Now,
-                    H_CreatedTokenID = Parent.StatusService.CurrentUser.U_UserID,
-                    U_UserID = Parent.StatusService.CurrentUser.U_UserID,
-                    TY_U_EmployeeRelationTypeID = (short) EmployeeRelationType.EmployeeAnnouncement
-                });
-
-                // Files without a chosen type, or whose path no longer exists, are skipped
-                // silently rather than rejected. The validation above only required an ID card
-                // among them.
-                foreach (var file in SelectedEmployee.Files)
-                    if (System.IO.File.Exists(file.Path) && file.SelectedFileType.IsNotNull())
-                    {
-                        // The whole file is read into memory and stored as Base64, which adds
-                        // about a third to its size. For example, a 3 MB scan becomes roughly 4 MB
-                        // of text. FileSize keeps the original byte count, cast to int.
-                        var encodedContents = Convert.ToBase64String(System.IO.File.ReadAllBytes(file.Path));
-
-                        newEmployee.E_EmployeeFiles.Add(new E_EmployeeFiles()
-                        {
-                            TY_E_EmployeeFileTypeID = file.SelectedFileType.Id,
-                            H_Created = newEmployee.H_Created,
-                            H_CreatedTokenID = newEmployee.H_CreatedTokenID,
-                            IsActive = true,
-                            FileName = file.FileName,
-                            FileSize = (int) file.FileSize,
-                            E_EmployeeFileContents = new E_EmployeeFileContents()
-                            {
-                                FileContentBase64 = encodedContents
-                            }
-                        });
-                    }
-
-                // AcceptChanges runs before the save, so the item's change tracking is reset even
-                // when the save fails.
-                Parent.DataService.DataRepository.Context.E_Employees.Add(newEmployee);
-                SelectedEmployee.AcceptChanges();
-                Parent.DataService.DataRepository.SaveChanges(result =>
+                SaveAnnouncement(result =>
                 {
                     if (result)
                     {
-                        // The notification mail is started without awaiting and only after a
-                        // successful save, because the generated E_EmployeeID is needed in the
-                        // request. A failure of the mail does not affect the saved record.
-                        TaskHelper.ExecuteAsync(async () =>
-                        {
-                            await ServiceLocator.Current.GetInstance<IApiService>().PostRequest($"/Mail/sendEmployeeAnnouncement?employeeId={newEmployee.E_EmployeeID}");
-                        }, null);
-
-                        // The new record is added to the cached repository dictionary, so the
-                        // duplicate check sees it immediately without a reload. It is inserted at
-                        // index 0 to keep the history ordered newest first, matching the sort in
-                        // Initialize.
-                        Parent.DataService.DataRepository.E_Employees.Add(newEmployee.E_EmployeeID, newEmployee);
-                        AnnouncementHistory.Insert(0, newEmployee);
-
                         MessageBox.Show($"Die Sofortmeldung für '{newEmployee.LastName}, {newEmployee.FirstName}' ist erfoglreich abgeschlossen!", "Sofortmeldung erfolgreich!", MessageBoxButton.OK, MessageBoxImage.Information);
                     }
                     else
@@ -328,8 +237,111 @@ namespace SOLVONEX.UI.Views.Modules.Forms.Views
                     // This runs after both success and failure, so a failed report discards what
                     // the user entered.
                     SelectedEmployee = new EmployeeItem(this, new E_Employees());
-                }, "Anlegen des neuen Arbeitnehmers.");
+                });
             }
+        }
+
+        /// <summary>
+        /// An entry only counts if a file type is chosen and the file still exists on disk at the
+        /// moment of saving. A path that was removed after attaching it does not satisfy the check.
+        /// </summary>
+        public bool HasFile(FileType fileType)
+        {
+            return SelectedEmployee.Files.Any(x => x.SelectedFileType?.FileType == fileType && System.IO.File.Exists(x.Path));
+        }
+
+        /// <summary>
+        /// Duplicates are matched on exact first and last name, and only among announcements
+        /// created by the current user. Inactive records are included here, while the history
+        /// list shows only active ones.
+        /// </summary>
+        public E_Employees FindEarlierAnnouncement()
+        {
+            return Parent.DataService.DataRepository.E_Employees.Values.FirstOrDefault(x =>
+                x.LastName == SelectedEmployee.LastName &&
+                x.FirstName == SelectedEmployee.FirstName &&
+                x.AddedByAnnouncement &&
+                x.H_CreatedTokenID == Parent.StatusService.CurrentUser.U_UserID);
+        }
+
+        /// <summary>
+        /// Writes the edited employee with its relation and files; completedAction gets the result
+        /// of the save.
+        /// </summary>
+        public void SaveAnnouncement(Action<bool> completedAction)
+        {
+            // Fields are stamped onto the entity that the form edits, not onto a copy. For
+            // that reason the form is replaced with a fresh employee once the save callback
+            // finishes.
+            var newEmployee = SelectedEmployee.Child;
+
+            newEmployee.H_Created = DateTime.Now;
+            newEmployee.H_CreatedTokenID = Parent.StatusService.CurrentUser.U_UserID;
+            newEmployee.IsActive = true;
+            // Reported workers start unapproved. An active record is still counted by the
+            // duplicate check and shown in the history.
+            newEmployee.IsApproved = false;
+            newEmployee.AddedByAnnouncement = true;
+            newEmployee.U_EmployeeRelations.Add(new U_EmployeeRelations()
+            {
+                H_Created = DateTime.Now,
+                H_CreatedTokenID = Parent.StatusService.CurrentUser.U_UserID,
+                U_UserID = Parent.StatusService.CurrentUser.U_UserID,
+                TY_U_EmployeeRelationTypeID = (short) EmployeeRelationType.EmployeeAnnouncement
+            });
+
+            // Files without a chosen type, or whose path no longer exists, are skipped
+            // silently rather than rejected. The validation above only required an ID card
+            // among them.
+            foreach (var file in SelectedEmployee.Files)
+                if (System.IO.File.Exists(file.Path) && file.SelectedFileType.IsNotNull())
+                {
+                    // The whole file is read into memory and stored as Base64, which adds
+                    // about a third to its size. For example, a 3 MB scan becomes roughly 4 MB
+                    // of text. FileSize keeps the original byte count, cast to int.
+                    var encodedContents = Convert.ToBase64String(System.IO.File.ReadAllBytes(file.Path));
+
+                    newEmployee.E_EmployeeFiles.Add(new E_EmployeeFiles()
+                    {
+                        TY_E_EmployeeFileTypeID = file.SelectedFileType.Id,
+                        H_Created = newEmployee.H_Created,
+                        H_CreatedTokenID = newEmployee.H_CreatedTokenID,
+                        IsActive = true,
+                        FileName = file.FileName,
+                        FileSize = (int) file.FileSize,
+                        E_EmployeeFileContents = new E_EmployeeFileContents()
+                        {
+                            FileContentBase64 = encodedContents
+                        }
+                    });
+                }
+
+            // AcceptChanges runs before the save, so the item's change tracking is reset even
+            // when the save fails.
+            Parent.DataService.DataRepository.Context.E_Employees.Add(newEmployee);
+            SelectedEmployee.AcceptChanges();
+            Parent.DataService.DataRepository.SaveChanges(result =>
+            {
+                if (result)
+                {
+                    // The notification mail is started without awaiting and only after a
+                    // successful save, because the generated E_EmployeeID is needed in the
+                    // request. A failure of the mail does not affect the saved record.
+                    TaskHelper.ExecuteAsync(async () =>
+                    {
+                        await ServiceLocator.Current.GetInstance<IApiService>().PostRequest($"/Mail/sendEmployeeAnnouncement?employeeId={newEmployee.E_EmployeeID}");
+                    });
+
+                    // The new record is added to the cached repository dictionary, so the
+                    // duplicate check sees it immediately without a reload. It is inserted at
+                    // index 0 to keep the history ordered newest first, matching the sort in
+                    // Initialize.
+                    Parent.DataService.DataRepository.E_Employees.Add(newEmployee.E_EmployeeID, newEmployee);
+                    AnnouncementHistory.Insert(0, newEmployee);
+                }
+
+                completedAction(result);
+            }, "Anlegen des neuen Arbeitnehmers.");
         }
 
         protected override void Initialize()

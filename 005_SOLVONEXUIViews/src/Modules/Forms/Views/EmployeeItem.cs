@@ -3,9 +3,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using SOLVONEX.Modules.DataModel;
 using SOLVONEX.SharedLibrary.Helper;
-using SOLVONEX.Modules.DataModel.Classes;
-using SOLVONEX.Modules.DataLayer.Repositories;
-using SOLVONEX.Modules.DataLayer.Classes.Model;
 using SOLVONEX.UI.Views.Common;
 using SOLVONEX.SharedLibrary;
 using Prism.Commands;
@@ -307,7 +304,7 @@ namespace SOLVONEX.UI.Views.Modules.Forms.Views
 
         public string Updated
         {
-            get { return SOLVONEX.SharedLibrary.Helper.TokenHelper.GetTokenString(Child.H_LastUpdate, Child.H_LastUpdateTokenID, SOLVONEX.SharedLibrary.Helper.TokenType.LastUpdate); }
+            get { return SOLVONEX.SharedLibrary.Helper.TokenHelper.GetTokenString(Child.H_LastUpdate, Child.H_LastUpdateTokenID, SOLVONEX.SharedLibrary.Helper.TokenType.Updated); }
         }
 
         public double? WorkingHoursPerUnit

@@ -2,7 +2,6 @@ using DevExpress.Xpf.PdfViewer.Commands;
 using DevExpress.Xpf.PdfViewer.Model;
 using DevExpress.Xpf.DocumentViewer;
 using DevExpress.XtraPdfViewer.Forms;
-using SOLVONEX.SharedLibrary.Printing;
 using SOLVONEX.SharedLibrary;
 using Prism.Logging;
 using Microsoft.Extensions.Logging;

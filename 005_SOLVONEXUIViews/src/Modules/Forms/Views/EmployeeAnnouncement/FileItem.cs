@@ -94,13 +94,12 @@ namespace SOLVONEX.UI.Views.Modules.Forms.Views.EmployeeAnnouncement
 
         private bool EvaluateError()
         {
-            // An ID card is always required; passport or residence permit only for non-German
-            // citizens.
+            // An ID card is always required; visa or visa addition only for non-German citizens.
             return SelectedFileType?.FileType switch
             {
-                SharedLibrary.Enums.FileType.IdCard => string.IsNullOrWhiteSpace(Path),
-                SharedLibrary.Enums.FileType.Passport or
-                SharedLibrary.Enums.FileType.ResidencePermit => string.IsNullOrWhiteSpace(Path) && !Parent.IsGermanCitizenship,
+                FileType.IdCard => string.IsNullOrWhiteSpace(Path),
+                FileType.Visa or
+                FileType.VisaAddition => string.IsNullOrWhiteSpace(Path) && !Parent.IsGermanCitizenship,
                 _ => false,
             };
         }

@@ -1,4 +1,3 @@
-using SOLVONEX.SharedLibrary.Enums;
 using Prism.Mvvm;
 
 namespace SOLVONEX.UI.Views.Modules.Forms.Views.EmployeeAnnouncement
