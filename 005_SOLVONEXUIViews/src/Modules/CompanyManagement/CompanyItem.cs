@@ -17,10 +17,6 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
         : CompanyItemViewModel<FederalStateItem, C_Companies>,
             IModifiableCompanyItem
     {
-        // ValidationState.State: 0 none, 2 invalid
-        private const int StateNone = 0;
-        private const int StateError = 2;
-
         private int? _clientNumber;
 
         private string? _companyName;
@@ -150,8 +146,8 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
 
             // A null validator is not equal to Error, so this check only blocks when a validator
             // exists and reports an error.
-            if ((CompanyNameValidator?.State != StateError
-                && CompanyNumberValidator?.State != StateError))
+            if ((CompanyNameValidator?.State != ValidationState<CompanyItem>.Invalid
+                && CompanyNumberValidator?.State != ValidationState<CompanyItem>.Invalid))
             {
                 // SetValues copies this view model's properties onto the tracked entity wherever
                 // the property names match. Renaming a property here silently stops it from being
@@ -235,12 +231,12 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
             {
                 if (string.IsNullOrWhiteSpace(validate.Target.CompanyName))
                 {
-                    validate.State = StateError;
+                    validate.State = ValidationState<CompanyItem>.Invalid;
                     validate.Message = "Sie müssen einen Betriebsnamen eintragen";
                 }
                 else
                 {
-                    validate.State = StateNone;
+                    validate.State = ValidationState<CompanyItem>.Valid;
                     validate.Message = null;
                 }
             });
@@ -248,12 +244,12 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
             {
                 if (CompanyNumber <= 0)
                 {
-                    validate.State = StateError;
+                    validate.State = ValidationState<CompanyItem>.Invalid;
                     validate.Message = "Sie müssen eine gültige Betriebsnummer eintragen";
                 }
                 else
                 {
-                    validate.State = StateNone;
+                    validate.State = ValidationState<CompanyItem>.Valid;
                     validate.Message = null;
                 }
             });

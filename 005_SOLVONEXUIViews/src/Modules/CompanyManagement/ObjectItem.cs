@@ -315,7 +315,7 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
                 return false;
             }
 
-            if (NameValidator?.State == StateInvalid || CostUnitValidator?.State == StateInvalid)
+            if (NameValidator?.State == ValidationState<ObjectItem>.Invalid || CostUnitValidator?.State == ValidationState<ObjectItem>.Invalid)
             {
                 return false;
             }
@@ -594,12 +594,12 @@ WorkingHoursPerUnit != Child.WorkingHoursPerUnit || SummarizeWorkZonesForReport 
             {
                 if (string.IsNullOrWhiteSpace(Name))
                 {
-                    validate.State = StateInvalid;
+                    validate.State = ValidationState<ObjectItem>.Invalid;
                     validate.Message = "Sie müssen einen gültigen Objektnamen eintragen";
                     return;
                 }
 
-                validate.State = StateValid;
+                validate.State = ValidationState<ObjectItem>.Valid;
                 validate.Message = null;
             });
             CostUnitValidator = new ValidationState<ObjectItem>(this, (ValidationState<ObjectItem> validate) =>
@@ -608,12 +608,12 @@ WorkingHoursPerUnit != Child.WorkingHoursPerUnit || SummarizeWorkZonesForReport 
                 // empty entry in the view ends up as zero.
                 if (CostUnit <= 0)
                 {
-                    validate.State = StateInvalid;
+                    validate.State = ValidationState<ObjectItem>.Invalid;
                     validate.Message = "Sie müssen eine gültige Kostenstelle eintragen";
 
                     return;
                 }
-                validate.State = StateValid;
+                validate.State = ValidationState<ObjectItem>.Valid;
                 validate.Message = null;
             });
 
@@ -729,10 +729,6 @@ WorkingHoursPerUnit != Child.WorkingHoursPerUnit || SummarizeWorkZonesForReport 
         #endregion Private Methods
 
         #region Private Fields
-
-        // ValidationState.State: 1 valid, 2 invalid
-        private const int StateValid = 1;
-        private const int StateInvalid = 2;
 
         private ObjectRelationShipManagementViewVM _centralUserRelationShipManagementViewVM;
         private ObjectRelationShipManagementViewVM _devisionManagerRelationShipManagementViewVM;
