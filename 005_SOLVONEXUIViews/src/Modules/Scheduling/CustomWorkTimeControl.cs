@@ -13,7 +13,6 @@ using SOLVONEX.UI.Controls.Extensions;
 using SOLVONEX.UI.Views.Dialogs.Events;
 using SOLVONEX.UI.Views.Modules.Scheduling.Items;
 using Prism.Events;
-using SOLVONEX.UI.Views.SharedViews;
 using SOLVONEX.SharedLibrary.LegacyServiceLocation;
 
 namespace SOLVONEX.UI.Views.Modules.Scheduling;
@@ -253,7 +252,7 @@ public class CustomWorkTimeControl : Control
                     // A productive public holiday without real hours or a target becomes
                     // productive only when there is at least one productive entry and no
                     // substitution entries. The same rule is applied to the source day below.
-                    if (!IsSubstitution && target.Day.DayType == DayType.ProductivePublicHoliday && target.SelectedHoursRealItem is null && !target.HasHoursTarget)
+                    if (!IsSubstitution && target.Day.DayType == DayType.Holiday && target.SelectedHoursRealItem is null && !target.HasHoursTarget)
                     {
                         // Is non unproductive detail item added?
                         if (target.AdditionDetailItems.Any(x => !x.IsSubstitution && x.SelectedCraftType?.IsUnproductive != true))
@@ -287,7 +286,7 @@ public class CustomWorkTimeControl : Control
                 item.ApplyShortenings();
             }
 
-            if (!IsSubstitution && dayRowItem.Day.DayType == DayType.ProductivePublicHoliday && dayRowItem.SelectedHoursRealItem is null && !dayRowItem.HasHoursTarget)
+            if (!IsSubstitution && dayRowItem.Day.DayType == DayType.Holiday && dayRowItem.SelectedHoursRealItem is null && !dayRowItem.HasHoursTarget)
             {
                 // Is non unproductive detail item added?
                 if (dayRowItem.AdditionDetailItems.Any(x => !x.IsSubstitution && x.SelectedCraftType?.IsUnproductive != true))

@@ -68,7 +68,7 @@ public partial class DataGridCustomWorkTimeColumn2 : DataGridColumn
         // Text and tooltip bindings are chosen once when the cell is built, so changing
         // IsSubstitutionCustomWork later does not rebind existing cells.
         reutrnValue.SetBinding(TextBlock.TextProperty, new Binding(IsSubstitutionCustomWork ? nameof(DayRowItem.CustomSubstituteReason) : nameof(DayRowItem.CustomWorkTimeDisplay)));
-        reutrnValue.SetBinding(ToolTipProperty, new Binding(IsSubstitutionCustomWork ? nameof(DayRowItem.CustomSubstituteReason) : nameof(DayRowItem.CustomWorkTimeToolTip)));
+        reutrnValue.SetBinding(FrameworkElement.ToolTipProperty, new Binding(IsSubstitutionCustomWork ? nameof(DayRowItem.CustomSubstituteReason) : nameof(DayRowItem.CustomWorkTimeToolTip)));
 
         // Unsubscribing first keeps the handler attached once even when the cell is regenerated.
         cell.PreviewKeyDown -= Cell_PreviewKeyDown;

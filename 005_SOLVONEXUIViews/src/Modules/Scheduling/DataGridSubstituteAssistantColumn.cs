@@ -47,7 +47,7 @@ public class DataGridSubstituteAssistantColumn : DataGridColumn
         // Filtered columns show the custom substitute reason, others the hours reason; the choice
         // is fixed per generated cell.
         textBlock.SetBinding(TextBlock.TextProperty, IsFiltered ? new Binding(nameof(DayRowItem.CustomSubstituteReason)) : new Binding(nameof(DayRowItem.HoursReason)));
-        textBlock.SetBinding(ToolTipProperty, IsFiltered ? new Binding(nameof(DayRowItem.CustomSubstituteReason)) : new Binding(nameof(DayRowItem.HoursReason)));
+        textBlock.SetBinding(FrameworkElement.ToolTipProperty, IsFiltered ? new Binding(nameof(DayRowItem.CustomSubstituteReason)) : new Binding(nameof(DayRowItem.HoursReason)));
 
         cell.PreviewKeyDown -= cell_PreviewKeyDown;
         cell.PreviewKeyDown += cell_PreviewKeyDown;

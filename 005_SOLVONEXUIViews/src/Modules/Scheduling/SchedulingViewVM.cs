@@ -1,6 +1,5 @@
 #region Using directives
 
-using SOLVONEX.Modules.DataLayer.Repositories;
 using SOLVONEX.SharedLibrary.Events;
 using SOLVONEX.SharedLibrary.Extensions;
 using SOLVONEX.SharedLibrary.FeatureFlags;
@@ -14,6 +13,7 @@ using SOLVONEX.UI.Views.Modules.Scheduling.Helper;
 using SOLVONEX.UI.Views.Modules.Scheduling.Items;
 using SOLVONEX.UI.Views.Modules.Scheduling.Views;
 using Microsoft.EntityFrameworkCore;
+using Microsoft.Extensions.Logging;
 using Microsoft.Win32;
 using Prism.Commands;
 using System;
@@ -159,7 +159,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling
                 short month = (short)lastMonth.Month;
                 short year = (short)lastMonth.Year;
 
-                DataService.SchedulingRepository.GetSchedulingForMonthAndObject(cObject, month, year, loadSU: false, result =>
+                DataService.SchedulingRepository.GetSchedulingForMonthAndObject(cObject, month, year, includeBilling: false, result =>
                 {
                     var lastMonthSchedule = result.S_MonthSchedules.FirstOrDefault(x => x.Month == month && x.Year == year && x.C_ObjectID == cObject);
                     if (lastMonthSchedule != null)
@@ -247,7 +247,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling
                 short month = (short)lastMonth.Month;
                 short year = (short)lastMonth.Year;
 
-                DataService.SchedulingRepository.GetSchedulingForMonthAndObject(cObject, month, year, loadSU: false, result =>
+                DataService.SchedulingRepository.GetSchedulingForMonthAndObject(cObject, month, year, includeBilling: false, result =>
                 {
                     var lastMonthSchedule = result.S_MonthSchedules.FirstOrDefault(x => x.Month == month && x.Year == year && x.C_ObjectID == cObject);
                     if (lastMonthSchedule != null)
@@ -1840,7 +1840,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling
 
                 SaveChanges("SaveBeforeReloadMonthSchedule", () =>
                 {
-                    DataService.SchedulingRepository.GetSchedulingForMonthAndObject(cObject, month, year, loadSU: false, result =>
+                    DataService.SchedulingRepository.GetSchedulingForMonthAndObject(cObject, month, year, includeBilling: false, result =>
                     {
                         if (result?.S_MonthSchedules != null)
                         {

@@ -1,6 +1,5 @@
 using SOLVONEX.SharedLibrary.Events;
 using SOLVONEX.UI.Views.Modules.Scheduling.Views;
-using SOLVONEX.UI.Views.Modules.Scheduling.ViewModels;
 using Prism.Navigation;
 
 namespace SOLVONEX.UI.Views.Modules.Scheduling

@@ -2,7 +2,6 @@ using SOLVONEX.SharedLibrary;
 using SOLVONEX.UI.Controls;
 using SOLVONEX.UI.Views.Modules.Scheduling.Items;
 using SOLVONEX.UI.Views.Modules.Scheduling.Views;
-using Itenso.TimePeriod;
 using Prism.Commands;
 using System.Printing;
 using System.Reflection;

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Input;
 using SOLVONEX.Modules.DataModel;
 using SOLVONEX.SharedLibrary;
+using SOLVONEX.SharedLibrary.GlobalEnums;
 using SOLVONEX.SharedLibrary.Helper;
 using SOLVONEX.UI.Controls;
 using SOLVONEX.UI.Controls.Helper;
@@ -139,9 +140,9 @@ public class ZoneScheduleViewVM : ChildViewModel<SchedulingViewVM, C_WorkZones>
             var calendarWeek = 0;
             if (selectedEvenOdd != null
                 && selectedWeekCycle != null
-                && selectedWeekCycle.TY_S_WeekCycleID == (int)GlobalEnums.WeekCycles.BiWeekly)
+                && selectedWeekCycle.TY_S_WeekCycleID == (int)WeekCycles.OnceInMonth)
             {
-                // For a two-week cycle the first Monday whose week parity matches the selected one
+                // For a once-a-month cycle the first Monday whose week parity matches the selected one
                 // fixes the only calendar week that counts. First throws if no such Monday is
                 // among the rows.
                 calendarWeek = DayRows.First(x => x.DayOfWeek == DayOfWeek.Monday
@@ -154,14 +155,14 @@ public class ZoneScheduleViewVM : ChildViewModel<SchedulingViewVM, C_WorkZones>
                 var isCrossedOut = false;
                 if (selectedWeekCycle != null && selectedEvenOdd != null)
                 {
-                    switch ((GlobalEnums.WeekCycles)selectedWeekCycle.TY_S_WeekCycleID)
+                    switch ((WeekCycles)selectedWeekCycle.TY_S_WeekCycleID)
                     {
-                        case GlobalEnums.WeekCycles.Weekly:
-                            // Weekly cycle: every week whose parity differs from the selection is
+                        case WeekCycles.TwoWeeks:
+                            // Two-week cycle: every week whose parity differs from the selection is
                             // crossed out.
                             isCrossedOut = dr.IsCalendarWeekEven != selectedEvenOdd.IsEven;
                             break;
-                        case GlobalEnums.WeekCycles.BiWeekly:
+                        case WeekCycles.OnceInMonth:
                             isCrossedOut = dr.CalendarWeek != calendarWeek;
                             break;
                     }
@@ -429,13 +430,13 @@ public class ZoneScheduleViewVM : ChildViewModel<SchedulingViewVM, C_WorkZones>
             if (hoursTotal != null)
             {
                 hoursTotal = Math.Round(hoursTotal.Value, 2, MidpointRounding.AwayFromZero);
-                weekDayController.HoursTotal = hoursTotal.Value.ToString(Constants.Globals.UICulture);
+                weekDayController.HoursTotal = hoursTotal.Value.ToString(SharedLibrary.Constants.Globals.UICulture);
 
                 if (ZoneScheduleSettings.HourlyRate != null)
                 {
                     var dayRate = Math.Round((decimal)hoursTotal.Value * (decimal)ZoneScheduleSettings.HourlyRate.Value,
                         2, MidpointRounding.AwayFromZero);
-                    weekDayController.DayRate = dayRate.ToString(Constants.Globals.UICulture);
+                    weekDayController.DayRate = dayRate.ToString(SharedLibrary.Constants.Globals.UICulture);
                 }
                 else
                 {

@@ -8,7 +8,6 @@ using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static SOLVONEX.UI.Views.Modules.Scheduling.SchedulingView;
 
 #endregion
 

@@ -6,7 +6,6 @@ using SOLVONEX.UI.Views.Common.Views;
 using Prism.Mvvm;
 using System;
 using System.Linq;
-using static SOLVONEX.UI.Views.Modules.Scheduling.SchedulingView;
 
 #endregion
 
@@ -102,7 +101,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 		{
 			ShortDayOfWeek = Day.ToString("ddd");
 			DayOfMonth = Day.Day.ToString();
-			DayType = DayType.IsWorkDay;
+			DayType = DayType.NormalDay;
 			DayOfWeek = Day.DayOfWeek;
 			CalendarWeek = Day.CalendarWeekISO();
 
@@ -131,7 +130,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 			// with the one computed for the object's federal state.
 			if (Day.DayOfWeek == System.DayOfWeek.Sunday)
 			{
-				DayType = DayType.IsWeekendDay;
+				DayType = DayType.Sunday;
 			}
 
 			if (HolidayCalculator.IsStaticHoliday(Day))
@@ -157,7 +156,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 			if (HolidayInformation != null)
 			{
 				// The federal state is added only for statutory holidays when the state is known.
-				holidayNameStr = $"({HolidayInformation.HolidayName} [{(DayType == DayType.IsStaticHoliday ? "gesetzlicher Feiertag" : "Festtag")}{((CurrentFederalState != FederalStates.Unknown && DayType == DayType.IsStaticHoliday) ? " in " + CurrentFederalState : string.Empty)}])";
+				holidayNameStr = $"({HolidayInformation.HolidayName} [{(DayType == DayType.PublicHoliday ? "gesetzlicher Feiertag" : "Festtag")}{((CurrentFederalState != FederalStates.None && DayType == DayType.PublicHoliday) ? " in " + CurrentFederalState : string.Empty)}])";
 			}
 			ToolTip = $"KW {CalendarWeek}: {Day.ToString("dddd, d. MMMM yyyy")} {holidayNameStr}";
 		}

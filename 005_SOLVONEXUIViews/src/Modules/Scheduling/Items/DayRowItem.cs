@@ -766,8 +766,8 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 				if (Child != null)
 				{
 					var tokenCreated = TokenHelper.GetTokenString(Child.H_Created, Child.H_CreatedTokenID, TokenType.Created);
-					var tokenUpdate = TokenHelper.GetTokenString(Child.H_LastUpdate, Child.H_LastUpdateTokenID, TokenType.LastUpdated);
-					var tokenApproval = TokenHelper.GetTokenString(Child.H_ApprovalDate, Child.H_ApprovalTokenID, TokenType.ApprovedAt);
+					var tokenUpdate = TokenHelper.GetTokenString(Child.H_LastUpdate, Child.H_LastUpdateTokenID, TokenType.Updated);
+					var tokenApproval = TokenHelper.GetTokenString(Child.H_ApprovalDate, Child.H_ApprovalTokenID, TokenType.Approved);
 					hoverInfo = $"{tokenCreated}\r\n{tokenUpdate}\r\n{tokenApproval}";
 				}
 
@@ -940,7 +940,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 			// On a public holiday the holiday-pay rules decide the default wage type. Time slices
 			// are only billed when the selected absence type is holiday-productive. Otherwise the
 			// day is booked as one flat, untimed part.
-			if (DayType == DayType.Public)
+			if (DayType == DayType.PublicHoliday)
 			{
 				billingWageType = CheckIfPublicHolidayWageIsGranted();
 
@@ -1025,7 +1025,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 				// The day type is worked out again for each part, because an overnight slice can
 				// fall on the following day, which may or may not be a holiday.
 				billing.DayType = HolidayCalculator.GetDayType(billing.RelatedDay, Parent.Parent.DataService.DataRepository, federalStateId, cObjectID, out var _, true);
-				var isNotPublicHolidayAnymore = (billing.DayType != DayType.Public);
+				var isNotPublicHolidayAnymore = (billing.DayType != DayType.PublicHoliday);
 
 				if (SelectedHoursRealItem != null)
 				{
@@ -1067,7 +1067,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 							// A holiday slice that belongs to a non-holiday row (overnight
 							// spill-over) is productive holiday work. The row's own holiday hours
 							// stay unproductive.
-							if (DayType != DayType.Public)
+							if (DayType != DayType.PublicHoliday)
 							{
 								wageType = WageType.HolidayProductive;
 							}
@@ -1189,7 +1189,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 										IsTimeIndeterminate = true,
 										RelatedDay = today,
 										WageType = wt,
-										DayType = DayType.Productive
+										DayType = DayType.NormalDay
 									});
 									DoNotCountAdditionDetailItems = true;
 									return parts;
@@ -1198,7 +1198,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 							}
 
 							// Versuch mit Feiertag nach Personal Gruppe aus Objekt nun    
-							if ( !isHolidayProductive && DayType == DayType.Public )      
+							if ( !isHolidayProductive && DayType == DayType.PublicHoliday )      
 							{
 								parts.Add(new BillingPart
 								{
@@ -1209,7 +1209,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 									IsTimeIndeterminate = true,
 									RelatedDay = today,
 									WageType = WageType.HolidayUnproductive,
-									DayType = DayType.Productive
+									DayType = DayType.NormalDay
 								});
 								DoNotCountAdditionDetailItems = true;
 								return parts;
@@ -1294,7 +1294,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 									billing.DayType = HolidayCalculator.GetDayType(billing.RelatedDay, Parent.Parent.DataService.DataRepository, federalStateId, cObjectID, out var _, true);
 									if (!isUnproductive)
 									{
-										if (billing.DayType == DayType.Public)
+										if (billing.DayType == DayType.PublicHoliday)
 										{
 											billing.WageType = WageType.HolidayProductive;
 										}
@@ -1350,7 +1350,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 								{
 									var wageSettings = otherZone.ZoneScheduleSettings.DayControllers[otherItem.DayOfWeek];
 
-									if (otherItem.DayType != DayType.Public)
+									if (otherItem.DayType != DayType.PublicHoliday)
 									{
 										if (otherItem.DayOfWeek != DayOfWeek.Sunday)
 										{
@@ -1416,7 +1416,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 					if (workHours > 0)
 					{
 						// Überhang
-						if (DayType == DayType.Public)
+						if (DayType == DayType.PublicHoliday)
 						{
 							maxStornoFederalHolidayHours += workHours;
 						}
@@ -1445,7 +1445,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 							IsTimeIndeterminate = true,
 							RelatedDay = today,
 							WageType = WageType.Productive,
-							DayType = DayType.Productive
+							DayType = DayType.NormalDay
 						});
 					}
 					if (maxStornoNightHours > 0)
@@ -1461,7 +1461,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 							IsTimeIndeterminate = true,
 							RelatedDay = today,
 							WageType = WageType.NightAddition,
-							DayType = DayType.Productive
+							DayType = DayType.NormalDay
 						});
 					}
 					if (maxStornoSundayHours > 0)
@@ -1493,18 +1493,18 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 							IsTimeIndeterminate = true,
 							RelatedDay = today,
 							WageType = WageType.HolidayProductive,
-							DayType = DayType.Public
+							DayType = DayType.PublicHoliday
 						});
 					}
 				}
 				else if (HoursTarget.HasValue)
 				{
 					// es wird etwas manuelles gebucht
-					var dayType = DayType.Productive;
+					var dayType = DayType.NormalDay;
 					var wageType = WageType.Productive;
-					if (DayType == DayType.Public)
+					if (DayType == DayType.PublicHoliday)
 					{
-						dayType = DayType.Public;
+						dayType = DayType.PublicHoliday;
 						wageType = WageType.HolidayUnproductive;
 					}
 					else
@@ -2144,7 +2144,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 					// marked DoNotMassApplyForPublicHolidays keep the current selection.
 					var newHoursRealItem = HoursRealItems.FirstOrDefault(x => x.Child.ShortName == value);
 					// in einen feiertagslauf nur produktiv TYS erlaubt, behandelt in SelectedHoursRealItem
-					if (newHoursRealItem != null && newHoursRealItem.Child.DoNotMassApplyForPublicHolidays && Day.DayType == DayType.Public)
+					if (newHoursRealItem != null && newHoursRealItem.Child.DoNotMassApplyForPublicHolidays && Day.DayType == DayType.PublicHoliday)
 					{
 						newHoursRealItem = SelectedHoursRealItem;
 					}
@@ -2362,7 +2362,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 			if (!dayBecauseHolidayIsNotGranted.HasValue)
 			{
 				var beforeHoliday = (dbBefore != null &&
-									 (HolidayCalculator.GetDayType(dbBefore.Date, Parent.Parent.DataService.DataRepository, federalStateId, cObjectID, out var _, false) == DayType.Public)
+									 (HolidayCalculator.GetDayType(dbBefore.Date, Parent.Parent.DataService.DataRepository, federalStateId, cObjectID, out var _, false) == DayType.PublicHoliday)
 									) ? dbBefore : null;
 				if (beforeHoliday != null)
 				{
@@ -2393,7 +2393,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 					{
 						// prüfen, ob der Tag nach dem Feiertag ebenfalls ein Feiertag ist
 						var afterHoliday = (daAfter != null &&
-											(HolidayCalculator.GetDayType(daAfter.Date, Parent.Parent.DataService.DataRepository, federalStateId, cObjectID, out var _, false) == DayType.Public)
+											(HolidayCalculator.GetDayType(daAfter.Date, Parent.Parent.DataService.DataRepository, federalStateId, cObjectID, out var _, false) == DayType.PublicHoliday)
 											) ? daAfter : null;
 						if (afterHoliday != null)
 						{
@@ -2571,7 +2571,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 						var firstMondayInMonthWeekIsOdd = 0;
 						if (selectedEvenOdd.HasValue)
 						{
-							if (selectedCycle == (short)WeekCycles.Jumping)
+							if (selectedCycle == (short)WeekCycles.OnceInMonth)
 							{
 								// In a jumping cycle only the one ISO week of the first matching
 								// Monday counts. First() throws if the month has no such Monday.
@@ -2608,12 +2608,12 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 
 										switch ((WeekCycles)selectedCycle)
 										{
-											case WeekCycles.Even:
+											case WeekCycles.TwoWeeks:
 												{
 													outOfCycle = calWeekEven != selectedEvenOdd.Value;
 													break;
 												}
-											case WeekCycles.Jumping:
+											case WeekCycles.OnceInMonth:
 												{
 													outOfCycle = calWeek != firstMondayInMonthWeekIsOdd;
 													break;
@@ -2713,7 +2713,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 						var firstMondayInMonthWeekIsOdd = 0;
 						if (selectedEvenOdd.HasValue)
 						{
-							if (selectedCycle == (short)WeekCycles.Jumping)
+							if (selectedCycle == (short)WeekCycles.OnceInMonth)
 							{
 								firstMondayInMonthWeekIsOdd = daysOfMonth.First(x => (x.DayOfWeek == DayOfWeek.Monday && (x.CalendarWeekISO() % 2 == 0) == selectedEvenOdd.Value)).CalendarWeekISO();
 							}
@@ -2749,12 +2749,12 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 
 										switch ((WeekCycles)selectedCycle)
 										{
-											case WeekCycles.Even:
+											case WeekCycles.TwoWeeks:
 												{
 													outOfCycle = calWeekEven != selectedEvenOdd.Value;
 													break;
 												}
-											case WeekCycles.Jumping:
+											case WeekCycles.OnceInMonth:
 												{
 													outOfCycle = calWeek != firstMondayInMonthWeekIsOdd;
 													break;

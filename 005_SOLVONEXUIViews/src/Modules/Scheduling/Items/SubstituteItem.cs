@@ -3,7 +3,6 @@ using Prism.Commands;
 using Prism.Events;
 using System;
 using System.Linq;
-using SOLVONEX.UI.Views.Modules.Scheduling.Enums;
 using SOLVONEX.Modules.DataModel;
 
 namespace SOLVONEX.UI.Views.Modules.Scheduling.Items

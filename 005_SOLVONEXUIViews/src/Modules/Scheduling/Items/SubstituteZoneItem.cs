@@ -1,7 +1,6 @@
 using Prism.Mvvm;
 using Prism.Commands;
 using Prism.Events;
-using SOLVONEX.UI.Views.Modules.Scheduling.Enums;
 using SOLVONEX.Modules.DataModel;
 
 namespace SOLVONEX.UI.Views.Modules.Scheduling.Items

@@ -34,8 +34,8 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 
         public bool IsReadOnly
         {
-            // HoursTarget and DayRate rows reject paste and clear operations.
-            get { return RowType == WeekRowType.HoursTarget || RowType == WeekRowType.DayRate; }
+            // HoursTotal and DayRate rows reject paste and clear operations.
+            get { return RowType == WeekRowType.HoursTotal || RowType == WeekRowType.DayRate; }
         }
 
         public ZoneScheduleSettingsViewVM Parent { get; private set; }

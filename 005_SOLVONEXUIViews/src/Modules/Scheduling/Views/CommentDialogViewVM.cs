@@ -4,7 +4,6 @@ using SOLVONEX.SharedLibrary.LegacyServiceLocation;
 using SOLVONEX.SharedLibrary.Services;
 using SOLVONEX.UI.Views.Common;
 using SOLVONEX.UI.Views.Dialogs.Events;
-using SOLVONEX.UI.Views.Extensions;
 using Microsoft.Extensions.Logging;
 using Prism.Commands;
 using Prism.Events;

@@ -1,3 +1,4 @@
+using SOLVONEX.SharedLibrary.Events;
 using SOLVONEX.SharedLibrary.LegacyServiceLocation;
 using SOLVONEX.SharedLibrary.Services;
 using SOLVONEX.UI.Views.Modules.Lists.Helper;

@@ -4,6 +4,8 @@ using SOLVONEX.SharedLibrary.LegacyServiceLocation;
 using SOLVONEX.UI.Views.Dialogs.Events;
 using Prism.Events;
 using Prism.Navigation.Regions;
+using System.Windows;
+using System.Windows.Controls;
 
 namespace SOLVONEX.UI.Views.Modules.Scheduling.Views;
 

@@ -1,13 +1,13 @@
 using SOLVONEX.SharedLibrary.DependencyInjection;
 using SOLVONEX.SharedLibrary.Events;
 using SOLVONEX.SharedLibrary.LegacyServiceLocation;
-using SOLVONEX.SharedLibrary.Models;
 using SOLVONEX.UI.Views.Dialogs.Events;
 using Microsoft.Extensions.Logging;
 using Prism.Events;
 using Prism.Navigation.Regions;
 using System.Printing;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Xps;
 
 namespace SOLVONEX.UI.Views.Modules.Scheduling.Views;

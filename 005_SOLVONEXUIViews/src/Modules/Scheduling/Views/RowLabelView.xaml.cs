@@ -1,3 +1,5 @@
+using System.Windows.Controls;
+
 namespace SOLVONEX.UI.Views.Modules.Scheduling.Views;
 
 /// <summary>

@@ -1,4 +1,5 @@
 using SOLVONEX.SharedLibrary.DependencyInjection;
+using System.Windows.Controls;
 
 namespace SOLVONEX.UI.Views.Modules.Scheduling.Views;
 

@@ -1,11 +1,9 @@
-using SOLVONEX.SharedLibrary.Controls;
 using SOLVONEX.SharedLibrary.DependencyInjection;
 using SOLVONEX.SharedLibrary.Events;
 using SOLVONEX.SharedLibrary.Helper;
 using SOLVONEX.UI.Views.Dialogs.Events;
 using SOLVONEX.UI.Views.Modules.Common.Scheduling;
 using SOLVONEX.UI.Views.Modules.Scheduling.Items;
-using Itenso.TimePeriod;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Mvvm;

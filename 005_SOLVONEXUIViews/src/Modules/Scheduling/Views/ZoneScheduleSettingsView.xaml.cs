@@ -1,13 +1,6 @@
-using SOLVONEX.Scheduling.Classification;
 using SOLVONEX.SharedLibrary;
-using SOLVONEX.SharedLibrary.StaticExtensions;
 using SOLVONEX.UI.Controls;
-using SOLVONEX.UI.Controls.Dialogs;
-using SOLVONEX.UI.Services;
 using SOLVONEX.UI.Views.Modules.Scheduling.Items;
-using SOLVONEX.UI.Views.Modules.Scheduling.ViewModels;
-using SOLVONEX.UI.Views.Services;
-using Itenso.TimePeriod;
 using Prism.Events;
 using Prism.Ioc;
 using System.Windows;
