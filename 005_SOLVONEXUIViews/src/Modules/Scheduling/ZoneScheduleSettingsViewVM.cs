@@ -165,8 +165,10 @@ public class ZoneScheduleSettingsViewVM : ChildViewModel<ZoneScheduleViewVM, S_Z
     {
         var z = Child;
         var employeeId = SelectedEmployee?.Child.E_EmployeeID;
+        // Only "T" can be chosen; with nothing chosen a stored false stays as it is.
+        var isActualBilling = SelectedActualBilling?.IsActualBilling ?? (z.IsActualBilling == true ? null : z.IsActualBilling);
         var changed = z.E_EmployeeID != employeeId || z.TY_S_EmployeeTaxTypeID != SelectedEmployeeTaxType?.TY_S_EmployeeTaxTypeID ||
-            z.IsActualBilling != SelectedActualBilling?.IsActualBilling || z.TY_S_WeekCycleID != SelectedWeekCycle?.TY_S_WeekCycleID ||
+            z.IsActualBilling != isActualBilling || z.TY_S_WeekCycleID != SelectedWeekCycle?.TY_S_WeekCycleID ||
             z.IsCycleEven != SelectedEvenOddItem?.IsEven || z.IsKeyObject != SelectedKeyObjectItem?.IsKeyObject ||
             z.TY_S_ExportSpecialWageTypeID != SelectedExportSpecialWageTypeItem?.Id ||
             z.LimitationDate != LimitationDate || z.DischargeDate != DischargeDate || z.HourlyRate != HourlyRate || z.HoursTarget != HoursTarget ||
@@ -177,7 +179,7 @@ public class ZoneScheduleSettingsViewVM : ChildViewModel<ZoneScheduleViewVM, S_Z
         {
             z.E_EmployeeID = employeeId;
             z.TY_S_EmployeeTaxTypeID = SelectedEmployeeTaxType?.TY_S_EmployeeTaxTypeID;
-            z.IsActualBilling = SelectedActualBilling?.IsActualBilling;
+            z.IsActualBilling = isActualBilling;
             z.TY_S_WeekCycleID = SelectedWeekCycle?.TY_S_WeekCycleID;
             z.IsCycleEven = SelectedEvenOddItem?.IsEven;
             z.IsKeyObject = SelectedKeyObjectItem?.IsKeyObject;
