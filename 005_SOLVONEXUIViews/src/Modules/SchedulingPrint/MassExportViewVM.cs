@@ -242,7 +242,7 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint
                                 for (var index = 0; index < selectedObjects.Count; index += maxParallelQueryTasks)
                                 {
                                     var printTasks = selectedObjects.Skip(index).Take(maxParallelQueryTasks).ToList().Select(x => PrintTask.Run(false, false, false, false,
-                                        year, month, x.C_ObjectID, null, null, ++taskId, selectedObjects.Count, monthDataResult: GetResultForObject(exportTask.MonthDataResult, x.C_ObjectID))).ToList();
+                                        year, month, x.C_ObjectID, null, null, ++taskId, selectedObjects.Count, monthScheduleResult: GetResultForObject(exportTask.MonthDataResult, x.C_ObjectID))).ToList();
 
                                     Task.WaitAll(printTasks.Cast<Task>().ToArray());
 
@@ -338,7 +338,7 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint
                                 for (var index = 0; index < employeesToProcess.Count; index += maxParallelQueryTasks)
                                 {
                                     var printTasks = employeesToProcess.Skip(index).Take(maxParallelQueryTasks).ToList().Select(x => PrintTask.Run(false, true, false, false,
-                                        year, month, x.ObjectId, null, x.EmployeeId, ++taskId, selectedEmployees.Count, monthDataResult: GetResultForObject(exportTask.MonthDataResult, x.ObjectId))).ToList();
+                                        year, month, x.ObjectId, null, x.EmployeeId, ++taskId, selectedEmployees.Count, monthScheduleResult: GetResultForObject(exportTask.MonthDataResult, x.ObjectId))).ToList();
 
                                     Task.WaitAll(printTasks.Cast<Task>().ToArray());
 
@@ -449,7 +449,7 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint
                                 for (var index = 0; index < selectedObjects.Count; index += maxParallelQueryTasks)
                                 {
                                     var printTasks = selectedObjects.Skip(index).Take(maxParallelQueryTasks).ToList().Select(x => PrintTask.Run(true, false, false, false,
-                                        year, month, x.C_ObjectID, null, null, ++taskId, selectedObjects.Count, monthDataResult: GetResultForObject(exportTask.MonthDataResult, x.C_ObjectID))).ToList();
+                                        year, month, x.C_ObjectID, null, null, ++taskId, selectedObjects.Count, monthScheduleResult: GetResultForObject(exportTask.MonthDataResult, x.C_ObjectID))).ToList();
 
                                     Task.WaitAll(printTasks.Cast<Task>().ToArray());
 

@@ -2,7 +2,6 @@ using SOLVONEX.UI.Views.Modules.SchedulingPrint.Items;
 using SOLVONEX.SharedLibrary.DependencyInjection;
 using System.Windows.Controls;
 
-using SOLVONEX.UI.Views.Base;
 
 namespace SOLVONEX.UI.Views.Modules.SchedulingPrint
 {

@@ -8,7 +8,7 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
 {
     public class BillingPartItem : BindableBase
     {
-        public BillingPartItem(DayRowItem parent, S_DayAdditionDetails sourceAdditionDetailItem)
+        public BillingPartItem(DayRowItem parent, S_DayAdditionDetails sourceAdditionDetailItem = null)
         {
             Parent = parent;
             SourceAdditionDetailItem = sourceAdditionDetailItem;

@@ -4,7 +4,6 @@ using SOLVONEX.SharedLibrary;
 using SOLVONEX.SharedLibrary.Extensions;
 using SOLVONEX.SharedLibrary.Helper;
 using SOLVONEX.SharedLibrary.Services;
-using SOLVONEX.SharedLibrary.Views.LogWindow;
 using SOLVONEX.UI.Views.Modules.Common.Scheduling;
 using SOLVONEX.UI.Views.Modules.Scheduling.Helper;
 using Prism.Mvvm;
@@ -90,7 +89,7 @@ public class DayRowItem : BindableBase
 
     public bool DoNotCountAdditionDetailItems { get; set; } = false;
 
-    public string HoursDisplay => ShowHours && string.IsNullOrWhiteSpace(HoursTargetDisplay) ? HoursTarget.GetStringFromDouble() : HoursTargetDisplay;
+    public string HoursDisplay => ShowHours && string.IsNullOrWhiteSpace(HoursTargetDisplay) ? PrimitiveConversions.GetStringFromDouble(HoursTarget) : HoursTargetDisplay;
 
     public string? HoursPercentageDisplay { get; set; }
 
@@ -462,7 +461,7 @@ public class DayRowItem : BindableBase
                     // In a two-week cycle, the working week is the first Monday of the month whose
                     // ISO week parity matches IsCycleEven. Only days in that one calendar week
                     // count.
-                    if (selectedEvenOdd.HasValue && selectedWeekCycle.HasValue && selectedWeekCycle == (short)GlobalEnums.WeekCycles.TwoWeek)
+                    if (selectedEvenOdd.HasValue && selectedWeekCycle.HasValue && selectedWeekCycle == (short)SharedLibrary.GlobalEnums.WeekCycles.OnceInMonth)
                     {
                         calendarWeekToStartWith = dates.First(x => x.DayOfWeek == DayOfWeek.Monday && x.CalendarWeekISO() % 2 == 0 == selectedEvenOdd.Value).CalendarWeekISO();
                     }
@@ -490,10 +489,10 @@ public class DayRowItem : BindableBase
 
                                     switch (selectedWeekCycle)
                                     {
-                                        case (int)GlobalEnums.WeekCycles.OneWeek:
+                                        case (int)SharedLibrary.GlobalEnums.WeekCycles.TwoWeeks:
                                             continueLoop = cwEven != selectedEvenOdd;
                                             break;
-                                        case (int)GlobalEnums.WeekCycles.TwoWeek:
+                                        case (int)SharedLibrary.GlobalEnums.WeekCycles.OnceInMonth:
                                             continueLoop = cw != calendarWeekToStartWith;
                                             break;
                                     }
@@ -580,7 +579,7 @@ public class DayRowItem : BindableBase
                     var monthDischarge = prevMonthZoneSchedule.DischargeDate;
                     var calendarWeekToEndWith = 0;
 
-                    if (selectedEvenOdd.HasValue && selectedWeekCycle.HasValue && selectedWeekCycle == (short)GlobalEnums.WeekCycles.TwoWeek)
+                    if (selectedEvenOdd.HasValue && selectedWeekCycle.HasValue && selectedWeekCycle == (short)SharedLibrary.GlobalEnums.WeekCycles.OnceInMonth)
                     {
                         calendarWeekToEndWith = dates.First(x => x.DayOfWeek == DayOfWeek.Monday && x.CalendarWeekISO() % 2 == 0 == selectedEvenOdd.Value).CalendarWeekISO();
                     }
@@ -608,10 +607,10 @@ public class DayRowItem : BindableBase
 
                                     switch (selectedWeekCycle)
                                     {
-                                        case (int)GlobalEnums.WeekCycles.OneWeek:
+                                        case (int)SharedLibrary.GlobalEnums.WeekCycles.TwoWeeks:
                                             continueLoop = cwEven != selectedEvenOdd;
                                             break;
-                                        case (int)GlobalEnums.WeekCycles.TwoWeek:
+                                        case (int)SharedLibrary.GlobalEnums.WeekCycles.OnceInMonth:
                                             continueLoop = cw != calendarWeekToEndWith;
                                             break;
                                     }
@@ -682,7 +681,7 @@ public class DayRowItem : BindableBase
                                 IsTimeIndeterminate = true,
                                 RelatedDay = today,
                                 WageType = deviationWageType,
-                                DayType = DayType.WorkDay
+                                DayType = DayType.NormalDay
                             });
 
                             DoNotCountAdditionDetailItems = true;
@@ -701,7 +700,7 @@ public class DayRowItem : BindableBase
                             IsTimeIndeterminate = true,
                             RelatedDay = today,
                             WageType = WageType.HolidayUnproductive,
-                            DayType = DayType.WorkDay
+                            DayType = DayType.NormalDay
                         });
 
                         DoNotCountAdditionDetailItems = true;
@@ -905,7 +904,7 @@ public class DayRowItem : BindableBase
                         IsTimeIndeterminate = true,
                         RelatedDay = today,
                         WageType = WageType.Productive,
-                        DayType = DayType.WorkDay
+                        DayType = DayType.NormalDay
                     });
                 }
 
@@ -922,7 +921,7 @@ public class DayRowItem : BindableBase
                         IsTimeIndeterminate = true,
                         RelatedDay = today,
                         WageType = WageType.NightAddition,
-                        DayType = DayType.WorkDay
+                        DayType = DayType.NormalDay
                     });
                 }
 
@@ -939,7 +938,7 @@ public class DayRowItem : BindableBase
                         IsTimeIndeterminate = true,
                         RelatedDay = today,
                         WageType = WageType.SundayAddition,
-                        DayType = DayType.WeekendDay
+                        DayType = DayType.Sunday
                     });
                 }
 
@@ -963,7 +962,7 @@ public class DayRowItem : BindableBase
             // Case: Guthaben (Add-Off)
             else if (HoursTarget != null)
             {
-                DayType dayType = DayType.WorkDay;
+                DayType dayType = DayType.NormalDay;
                 WageType wageType = WageType.Productive;
                 if (DayType == DayType.PublicHoliday)
                 {
@@ -972,7 +971,7 @@ public class DayRowItem : BindableBase
                 }
                 else if (DayOfWeek == DayOfWeek.Sunday)
                 {
-                    dayType = DayType.WeekendDay;
+                    dayType = DayType.Sunday;
                     wageType = WageType.SundayAddition;
                 }
                 else if (BillingParts.Any(x => x.IsOverNight))

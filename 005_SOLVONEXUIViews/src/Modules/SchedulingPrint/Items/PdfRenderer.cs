@@ -30,7 +30,9 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
         private static readonly PdfGridCellStyle _CELL_STYLE_ALIGN_MEDIUM;
         private static readonly PdfGridCellStyle _CELL_STYLE_ALIGN_SMALL;
         private static readonly PdfStringFormat _CENTER = new PdfStringFormat(PdfTextAlignment.Center, PdfVerticalAlignment.Middle);
-        private static readonly System.Drawing.Color G1_D = SOLVONEX.UI.Controls.ColorExtension.GetDrawingColor(SOLVONEX.UI.Controls.BrushNames.GREEN_1);
+        // BrushNames.G1 (#A2C434) and R1 (#FF6464) of the controls' ColorExtension, written out: that
+        // table is parsed by WPF, which the tests (Linux) cannot load.
+        private static readonly System.Drawing.Color G1_D = System.Drawing.Color.FromArgb(0xA2, 0xC4, 0x34);
         private static readonly PdfBrush _GREEN = new PdfSolidBrush(new PdfColor(G1_D.R, G1_D.G, G1_D.B));
         private static readonly PdfPen _INVISIBLE_PEN = PdfPens.Transparent;
         private static readonly PdfStringFormat _LEFT = new PdfStringFormat(PdfTextAlignment.Left, PdfVerticalAlignment.Middle);
@@ -41,7 +43,7 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
         private static readonly PdfFont _PRINT_MEDIUM = new PdfStandardFont(_PDF_FONT_FAMILIY, 9);
         private static readonly PdfFont _PRINT_SMALL = new PdfStandardFont(_PDF_FONT_FAMILIY, 7.5f);
         private static readonly PdfFont _PRINT_SMALL_BOLD = new PdfStandardFont(_PDF_FONT_FAMILIY, 7.5f, PdfFontStyle.Bold);
-        private static readonly System.Drawing.Color R1_D = SOLVONEX.UI.Controls.ColorExtension.GetDrawingColor(SOLVONEX.UI.Controls.BrushNames.GREEN_1);
+        private static readonly System.Drawing.Color R1_D = System.Drawing.Color.FromArgb(0xFF, 0x64, 0x64);
         private static readonly PdfBrush _RED = new PdfSolidBrush(new PdfColor(R1_D.R, R1_D.G, R1_D.B));
         private static readonly PdfPen _RED_PEN = new PdfPen(PdfBrushes.Red, 1f);
         /// <summary>
@@ -280,7 +282,7 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
                 {
                     row.Style.BackgroundBrush = _GREEN;
                 }
-                else if (day.DayType == SOLVONEX.SharedLibrary.Helper.DayType.PublicHolidaySunday)
+                else if (day.DayType == SOLVONEX.SharedLibrary.Helper.DayType.Holiday)
                 {
                     row.Style.BackgroundBrush = _RED;
                 }

@@ -1,6 +1,5 @@
 using Prism.Mvvm;
 using SOLVONEX.Modules.DataModel;
-using SOLVONEX.SharedLibrary.Artifacts.Helper;
 using SOLVONEX.SharedLibrary.Helper;
 
 namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
@@ -326,7 +325,7 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
             }
 
             decimal value = 0;
-            bool isTwoWeekCycle = ZoneSchedule.TY_S_WeekCycleID == (short)ECycle.TwoWeeks;
+            bool isTwoWeekCycle = ZoneSchedule.TY_S_WeekCycleID == (short)SharedLibrary.GlobalEnums.WeekCycles.OnceInMonth;
             bool isActualBillingOrTwoWeekCycle = isActualBillingTypeT || isTwoWeekCycle;
 
             // With actual billing or a two-week cycle the charge is the sum of the real calculated
@@ -344,7 +343,7 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
             }
             else
             {
-                var isCycleEven = ZoneSchedule.TY_S_WeekCycleID == (short)ECycle.Even;
+                var isCycleEven = ZoneSchedule.TY_S_WeekCycleID == (short)SharedLibrary.GlobalEnums.WeekCycles.TwoWeeks;
                 foreach (var dayController in DayControllers.Values)
                 {
                     if (dayController.HoursTotal != null)
@@ -382,7 +381,7 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
                             var invalidTargetHoursCountDays = Parent.DayRows.Count(x =>
                                 x.HasHoursTarget &&
                                 x.DayOfWeek == dayController.DayOfWeek &&
-                                x.Day.Day > maxValidWorkDate.Value.Day);
+                                x.Day.DayOfMonth > maxValidWorkDate.Value.Day);
 
                             // Each target day of this weekday after the end date is taken back at
                             // the full weekday rate; e.g. two such Mondays at 50.00 remove 100.00.
@@ -413,9 +412,9 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
                     else if (dr.DayType == DayType.Holiday && dr.SubstituteAddition > 0)
                     {
                         // Holiday surplus hours only reduce the charge when a deviation is set and
-                        // it is not the Marticulated one; the deduction is limited to the day's
+                        // it is not the productive ("P") one; the deduction is limited to the day's
                         // target rate.
-                        if (dr.TY_S_HoursRealDeviationID != null && dr.TY_S_HoursRealDeviationID.Value != (short)EHoursDeviation.Marticulated)
+                        if (dr.TY_S_HoursRealDeviationID != null && dr.SelectedHoursRealDeviation.ShortName != "P")
                         { 
                             decimal dayRateTarget = GetDayRate(dr.HoursTarget.Value);
                             decimal dayRateAddition = GetDayRate(dr.SubstituteAddition.Value);

@@ -177,7 +177,7 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
 
                         // On a bank holiday without target hours or deviation but with a
                         // substitute addition, the holiday sum is not reduced.
-                        if (part.DayType == DayType.BankHoliday && !dayItem.HoursTarget.HasValue && !dayItem.TY_S_HoursRealDeviationID.HasValue && dayItem.SubstituteAddition.GetValueOrDefault() > 0 && sumTypeId == (short)SummaryTypeId.Holiday && correctedHours < 0)
+                        if (part.DayType == DayType.PublicHoliday && !dayItem.HoursTarget.HasValue && !dayItem.TY_S_HoursRealDeviationID.HasValue && dayItem.SubstituteAddition.GetValueOrDefault() > 0 && sumTypeId == (short)SummaryTypeId.Holiday && correctedHours < 0)
                         {
                             continue;
                         }
@@ -189,7 +189,7 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
                                 continue;
                             }
 
-                            if (dayItem.DayType == DayType.BankHoliday && dayItem.HoursTarget.HasValue && dayItem.PublicHolidayWageIsGranted == false)
+                            if (dayItem.DayType == DayType.PublicHoliday && dayItem.HoursTarget.HasValue && dayItem.PublicHolidayWageIsGranted == false)
                             {
                                 continue;
                             }
@@ -198,7 +198,7 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
                         // Deductions from additional sums for bank holiday parts apply only on the
                         // day the part relates to, so a part spilling into another day is not
                         // deducted twice.
-                        if (rule.Include == false && rule.RefersToAdditionalSum && rule.OnlyHandleForNoDeviation && part.DayType == DayType.BankHoliday && part.RelatedDay != dayItem.Day.Day)
+                        if (rule.Include == false && rule.RefersToAdditionalSum && rule.OnlyHandleForNoDeviation && part.DayType == DayType.PublicHoliday && part.RelatedDay != dayItem.Day.Day)
                         {
                             continue;
                         }
