@@ -62,7 +62,7 @@ public class EmployeeItem : BindableBase
                                           DisplayName,
                                           employee.EmployeeNumber
                                           );
-            LegacyServiceLocation.ServiceLocator.Current.GetInstance<IEventAggregator>().GetEvent<PubSubEvent<IShowUserDialogEvent>>().Publish(showUserDialogEvent);
+            SharedLibrary.LegacyServiceLocation.ServiceLocator.Current.GetInstance<IEventAggregator>().GetEvent<PubSubEvent<IShowUserDialogEvent>>().Publish(showUserDialogEvent);
         }
     }
 }

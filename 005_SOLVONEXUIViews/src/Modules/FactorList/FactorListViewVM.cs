@@ -29,7 +29,7 @@ using System.Windows;
 
 namespace SOLVONEX.UI.Views.Modules.FactorList
 {
-    [RegisterDependency(reuse: DependencyReuse.Scoped)]
+    [RegisterDependency(DependencyReuse.Scoped)]
     public class FactorListViewVM : NavigationAwareViewModel
     {
         #region Backing Fields
@@ -378,78 +378,10 @@ namespace SOLVONEX.UI.Views.Modules.FactorList
                             .SelectMany(x => x.ResultPageModels)
                             .ToList();
 
-                        var sb = new StringBuilder();
                         this.LastMessageID = this.DialogService.ShowDialog($"Erstellen von {pms.Count} Faktoren (dieser Vorgang kann sehr lange dauern)",
                             false).ID;
 
-
-                        foreach (var pm in pms)
-                        {
-                            // Every weekday starts at 0, so each CSV column always has a number
-                            // and the "-" fallback in the output line is never reached.
-                            var dict = new Dictionary<DayOfWeek, double>
-                            {
-                                { DayOfWeek.Monday, 0 },
-                                { DayOfWeek.Tuesday, 0 },
-                                { DayOfWeek.Wednesday, 0 },
-                                { DayOfWeek.Thursday, 0 },
-                                { DayOfWeek.Friday, 0 },
-                                { DayOfWeek.Saturday, 0 },
-                                { DayOfWeek.Sunday, 0 }
-                            };
-                            foreach (var zone in pm.EmployeeZones)
-                            {
-                                foreach (KeyValuePair<DayOfWeek, string> zoneWeekRule in zone.WeekRules)
-                                {
-                                    // The value is text such as "8h"; the "h" is stripped before
-                                    // parsing. A null, empty or unparsable value counts as 0 and
-                                    // therefore adds nothing to the day. Parsing uses the current
-                                    // culture, so the decimal separator follows the machine
-                                    // settings.
-                                    var weeklyMinutes = double.TryParse(zoneWeekRule.Value?.Replace("h",
-                                        string.Empty), out var minutes)
-                                        ? minutes
-                                        : 0.0;
-                                    // Converts a per-rule hours value into a weekly share: a
-                                    // two-weekly rule counts half, a monthly rule is spread over
-                                    // 4.35 weeks. Example: "8h" monthly gives 8 / 4.35 = 1.84;
-                                    // "8h" every two weeks gives 4.00. Weekly currently falls
-                                    // through to the same halving as every-two-weeks, so a weekly
-                                    // "8h" also yields 4.00.
-                                    switch (zone.RuleTypeFactor)
-                                    {
-                                        case RuleTypeFactor.Weekly:
-                                        case RuleTypeFactor.EveryTwoWeeks:
-                                            {
-                                                weeklyMinutes = Math.Round(weeklyMinutes / 2,
-                                                    2,
-                                                    MidpointRounding.AwayFromZero);
-                                                break;
-                                            }
-                                        case RuleTypeFactor.OnceInMonth:
-                                            {
-                                                weeklyMinutes = Math.Round(weeklyMinutes / 4.35, 2, MidpointRounding.AwayFromZero);
-                                                break;
-                                            }
-                                    }
-
-                                    // Only positive amounts are added, so a negative parsed value
-                                    // never lowers a weekday's sum.
-                                    if (weeklyMinutes > 0)
-                                    {
-                                        dict[zoneWeekRule.Key] += weeklyMinutes;
-                                    }
-                                }
-                            }
-
-                            // One semicolon-separated line per page model: number, default cost
-                            // unit, Monday to Sunday factors with two decimals, then total work
-                            // days and total work time. Number formatting follows the current
-                            // culture, so a comma may appear as the decimal separator.
-                            sb.AppendLine($"{pm.Number};{pm.DefaultCostUnit};{(dict.TryGetValue(DayOfWeek.Monday, out var _monday) ? _monday.ToString("F2") : "-")};{(dict.TryGetValue(DayOfWeek.Tuesday, out var _tuesday) ? _tuesday.ToString("F2") : "-")};{(dict.TryGetValue(DayOfWeek.Wednesday, out var _wednesday) ? _wednesday.ToString("F2") : "-")};{(dict.TryGetValue(DayOfWeek.Thursday, out var _thursday) ? _thursday.ToString("F2") : "-")};{(dict.TryGetValue(DayOfWeek.Friday, out var _friday) ? _friday.ToString("F2") : "-")};{(dict.TryGetValue(DayOfWeek.Saturday, out var _saturday) ? _saturday.ToString("F2") : "-")};{(dict.TryGetValue(DayOfWeek.Sunday, out var _sunday) ? _sunday.ToString("F2") : "-")};{pm.TotalWeekWorkDays};{pm.TotalWeekWorkTime}");
-                        }
-
-                        return Tuple.Create(sb.ToString(),
+                        return Tuple.Create(CreateCsvExport(pms),
                             pms.Count);
                     },
                 result =>
@@ -505,6 +437,80 @@ namespace SOLVONEX.UI.Views.Modules.FactorList
                 });
         }
 
+        /// <summary>
+        /// The CSV lines of the factor export, one per page model.
+        /// </summary>
+        public static string CreateCsvExport(List<EmployeeFactors> pms)
+        {
+            var sb = new StringBuilder();
+
+            foreach (var pm in pms)
+            {
+                // Every weekday starts at 0, so each CSV column always has a number
+                // and the "-" fallback in the output line is never reached.
+                var dict = new Dictionary<DayOfWeek, double>
+                {
+                    { DayOfWeek.Monday, 0 },
+                    { DayOfWeek.Tuesday, 0 },
+                    { DayOfWeek.Wednesday, 0 },
+                    { DayOfWeek.Thursday, 0 },
+                    { DayOfWeek.Friday, 0 },
+                    { DayOfWeek.Saturday, 0 },
+                    { DayOfWeek.Sunday, 0 }
+                };
+                foreach (var zone in pm.EmployeeZones)
+                {
+                    foreach (KeyValuePair<DayOfWeek, string> zoneWeekRule in zone.WeekRules)
+                    {
+                        // The value is text such as "8h"; the "h" is stripped before
+                        // parsing. A null, empty or unparsable value counts as 0 and
+                        // therefore adds nothing to the day. Parsing uses the current
+                        // culture, so the decimal separator follows the machine
+                        // settings.
+                        var weeklyMinutes = double.TryParse(zoneWeekRule.Value?.Replace("h",
+                            string.Empty), out var minutes)
+                            ? minutes
+                            : 0.0;
+                        // Converts a per-rule hours value into a weekly share: a
+                        // two-weekly rule counts half, a monthly rule is spread over
+                        // 4.35 weeks. Example: "8h" monthly gives 8 / 4.35 = 1.84;
+                        // "8h" every two weeks gives 4.00; a weekly "8h" stays 8.00.
+                        switch (zone.RuleTypeFactor)
+                        {
+                            case RuleTypeFactor.TwoWeeksOdd:
+                            case RuleTypeFactor.TwoWeeksEven:
+                                {
+                                    weeklyMinutes = Math.Round(weeklyMinutes / 2,
+                                        2,
+                                        MidpointRounding.AwayFromZero);
+                                    break;
+                                }
+                            case RuleTypeFactor.OnceInMonth:
+                                {
+                                    weeklyMinutes = Math.Round(weeklyMinutes / 4.35, 2, MidpointRounding.AwayFromZero);
+                                    break;
+                                }
+                        }
+
+                        // Only positive amounts are added, so a negative parsed value
+                        // never lowers a weekday's sum.
+                        if (weeklyMinutes > 0)
+                        {
+                            dict[zoneWeekRule.Key] += weeklyMinutes;
+                        }
+                    }
+                }
+
+                // One semicolon-separated line per page model: number, default cost
+                // unit, Monday to Sunday factors with two decimals, then total work
+                // days and total work time. Number formatting follows the current
+                // culture, so a comma may appear as the decimal separator.
+                sb.AppendLine($"{pm.Number};{pm.DefaultCostUnit};{(dict.TryGetValue(DayOfWeek.Monday, out var _monday) ? _monday.ToString("F2") : "-")};{(dict.TryGetValue(DayOfWeek.Tuesday, out var _tuesday) ? _tuesday.ToString("F2") : "-")};{(dict.TryGetValue(DayOfWeek.Wednesday, out var _wednesday) ? _wednesday.ToString("F2") : "-")};{(dict.TryGetValue(DayOfWeek.Thursday, out var _thursday) ? _thursday.ToString("F2") : "-")};{(dict.TryGetValue(DayOfWeek.Friday, out var _friday) ? _friday.ToString("F2") : "-")};{(dict.TryGetValue(DayOfWeek.Saturday, out var _saturday) ? _saturday.ToString("F2") : "-")};{(dict.TryGetValue(DayOfWeek.Sunday, out var _sunday) ? _sunday.ToString("F2") : "-")};{pm.TotalWeekWorkDays};{pm.TotalWeekWorkTime}");
+            }
+
+            return sb.ToString();
+        }
+
         private void Initialize()
         {
             this.SelectedEmployees.CollectionChanged += this.OnSelectedEmployeesCollectionChanged;
@@ -524,8 +530,8 @@ namespace SOLVONEX.UI.Views.Modules.FactorList
             this.CurrentUser = this.StatusService.CurrentUser;
             this.UserAccessLevel = (UserAccessLevel)this.CurrentUser.TY_U_UserAccessTypeID;
 
-            this.IsAdmin = this.UserAccessLevel == UserAccessLevel.Systembetreuer
-                           || this.UserAccessLevel == UserAccessLevel.Administrator;
+            this.IsAdmin = this.UserAccessLevel == UserAccessLevel.Admin
+                           || this.UserAccessLevel == UserAccessLevel.CentralUser;
 
             PdfFile = null;
 

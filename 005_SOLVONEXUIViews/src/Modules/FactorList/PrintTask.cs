@@ -41,7 +41,7 @@ public class PrintTask
     {
         this.ResultPageModels = [];
         this.FactorsCalculator = new EmployeeFactorCalculator();
-        this.DataService = LegacyServiceLocation.ServiceLocator.Current.GetInstance<IDataService>();
+        this.DataService = SharedLibrary.LegacyServiceLocation.ServiceLocator.Current.GetInstance<IDataService>();
     }
 
     private void LoadData()

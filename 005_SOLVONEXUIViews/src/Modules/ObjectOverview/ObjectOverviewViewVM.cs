@@ -141,7 +141,7 @@ namespace SOLVONEX.UI.Views.Modules.ObjectOverview
         public ISchedulingLookupsDataResult SchedulingLookups { get; private set; }
         public ObservableCollection<ObjectOverviewItem> SelectedObjects { get; } = new ObservableCollection<ObjectOverviewItem>();
         public INavigationStatusService StatusService { get; }
-        public GlobalEnums.UserAccessLevel UserAccessLevel { get; set; }
+        public SharedLibrary.GlobalEnums.UserAccessLevel UserAccessLevel { get; set; }
 
         #endregion Public Properties
 
@@ -269,8 +269,8 @@ namespace SOLVONEX.UI.Views.Modules.ObjectOverview
             CurrentUser = StatusService.CurrentUser;
             // The user's access type ID is cast directly to the enum, so both must share the same
             // numbering.
-            UserAccessLevel = (GlobalEnums.UserAccessLevel)CurrentUser.TY_U_UserAccessTypeID;
-            IsAdmin = UserAccessLevel == GlobalEnums.UserAccessLevel.Admin || UserAccessLevel == GlobalEnums.UserAccessLevel.ReadOnlyAdmin;
+            UserAccessLevel = (SharedLibrary.GlobalEnums.UserAccessLevel)CurrentUser.TY_U_UserAccessTypeID;
+            IsAdmin = UserAccessLevel == SharedLibrary.GlobalEnums.UserAccessLevel.Admin || UserAccessLevel == SharedLibrary.GlobalEnums.UserAccessLevel.ReadOnly;
             // Lookups and the site list are loaded only once the data service is ready; until then
             // Objects stays empty.
             DataService.ContinueInitialized(OnDataServiceInitialized);

@@ -46,7 +46,7 @@ namespace SOLVONEX.UI.Views.Modules.ReportingV2
             // completes with whatever state was set before the failure.
             try
             {
-                this.MonthScheduleResult = this.DataService.SchedulingRepository.GetSchedulingForMonthAndObjectSync(this.ObjectID, this.Month, this.Year);
+                this.MonthScheduleResult = this.DataService.SchedulingRepository.GetSchedulingForMonthAndObjectSync(this.ObjectID, this.Month, this.Year, false);
                 this.CurrentMonthSchedule = this.MonthScheduleResult.S_MonthSchedules.FirstOrDefault(x => x.Month == this.Month && x.Year == this.Year);
 
                 // If the month has no schedule, the zone, employee and result lists stay unset,

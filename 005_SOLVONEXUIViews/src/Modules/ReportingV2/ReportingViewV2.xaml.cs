@@ -26,10 +26,9 @@ using SOLVONEX.SharedLibrary.DependencyInjection;
 using SOLVONEX.SharedLibrary.Services;
 using SOLVONEX.UI.Controls;
 using SOLVONEX.UI.Views.Common;
-using SOLVONEX.UI.Views.Common.ViewModels;
 using SOLVONEX.UI.Views.Common.Views;
 
-using static SOLVONEX.SharedLibrary.GlobalEnums;
+using SOLVONEX.SharedLibrary.GlobalEnums;
 
 namespace SOLVONEX.UI.Views.Modules.ReportingV2
 {
@@ -450,6 +449,27 @@ namespace SOLVONEX.UI.Views.Modules.ReportingV2
                     Objects.Add(new ObjectItem(obj));
                 }
             }
+        }
+
+        /// <summary>
+        /// Creates the commands, the month selector and the page collection the viewer is bound
+        /// to, reads the user's access level and loads the lookups once the data service is ready.
+        /// </summary>
+        private void Initialize()
+        {
+            PrintSelectionCommand = new DelegateCommand(PrintSelection);
+            SaveCommand = new DelegateCommand(Save, CanSave);
+            OpenCommand = new DelegateCommand(Open, CanOpen);
+            MonthSelectorVM = new MonthSelectorVM();
+            MonthSelectorVM.MonthChanged += MonthSelectorVM_MonthChanged;
+            MonthSelectorVM.YearChanged += MonthSelectorVM_YearChanged;
+            CurrentUser = StatusService.CurrentUser;
+            UserAccessLevel = (UserAccessLevel)CurrentUser.TY_U_UserAccessTypeID;
+            IsAdmin = UserAccessLevel == UserAccessLevel.Admin || UserAccessLevel == UserAccessLevel.CentralUser;
+            SelectedEmployee = new Items.EmployeeItem(null);
+            ResultViews = new DeferrableCollection<ResultViewModel>();
+            SelectedObjects.CollectionChanged += OnSelectedObjectsCollectionChanged;
+            DataService.ContinueInitialized(LoadLookups);
         }
 
         private void LoadLookups(IDataService dataService)

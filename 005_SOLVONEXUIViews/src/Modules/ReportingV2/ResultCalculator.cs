@@ -3,6 +3,7 @@ using SOLVONEX.SharedLibrary.Extensions;
 using SOLVONEX.SharedLibrary.GlobalEnums;
 using SOLVONEX.SharedLibrary.Services;
 using SOLVONEX.UI.Views.Modules.ReportingV2.Items;
+using SOLVONEX.UI.Views.Modules.ReportingV2.Views;
 using Microsoft.Extensions.Logging;
 using System;
 using System.Collections.Generic;
@@ -15,7 +16,7 @@ namespace SOLVONEX.UI.Views.Modules.ReportingV2
     {
         public const int MAX_ROWS_PER_PAGE = 34;
 
-        public static IList<ResultViewModel> Calculate(ReportTask parent)
+        public static IList<ResultViewModel> Calculate(IResultCalculatorParent parent)
         {
             var result = new List<ResultViewModel>();
             var dataRepository = parent.DataService.DataRepository;
@@ -99,9 +100,9 @@ namespace SOLVONEX.UI.Views.Modules.ReportingV2
                                     WeekCycles cycle = (WeekCycles)zone.TY_S_WeekCycleID;
                                     bool isCycleEven = (bool)zone.IsCycleEven;
                                     short weekOfYear = 0;
-                                    if (cycle == WeekCycles.per_weeks)
+                                    if (cycle == WeekCycles.OnceInMonth)
                                     {
-                                        // For per_weeks the single active week is the first Monday
+                                        // For OnceInMonth the single active week is the first Monday
                                         // of the month whose calendar-week parity matches
                                         // IsCycleEven; First throws when no such Monday exists,
                                         // which ends the whole report in the catch block.
@@ -117,14 +118,13 @@ namespace SOLVONEX.UI.Views.Modules.ReportingV2
                                         var isActive = false;
                                         switch (cycle)
                                         {
-                                            case WeekCycles.odd_weeks_odd_years:
-                                            case WeekCycles.even_weeks_even_years:
+                                            case WeekCycles.TwoWeeks:
                                                 // A day is removed when its week parity differs from
                                                 // the zone's parity, so only weeks matching
                                                 // IsCycleEven remain.
                                                 isActive = relatedDay.IsCalendarWeekEven() != isCycleEven;
                                                 break;
-                                            case WeekCycles.per_weeks:
+                                            case WeekCycles.OnceInMonth:
                                                 // Every day outside the one chosen ISO week is
                                                 // removed, leaving at most seven days for the month.
                                                 isActive = relatedDay.CalendarWeekISO() != weekOfYear;

@@ -1,7 +1,6 @@
 using SOLVONEX.Modules.DataModel;
 using SOLVONEX.SharedLibrary.Events;
 using SOLVONEX.SharedLibrary.LegacyServiceLocation;
-using SOLVONEX.UI.Views.Modules.Scheduling.ViewModels;
 using SOLVONEX.UI.Views.Modules.Scheduling.Views;
 using Prism.Commands;
 using Prism.Events;

@@ -17,7 +17,6 @@ using SOLVONEX.SharedLibrary.Helper;
 using SOLVONEX.SharedLibrary.Services;
 using SOLVONEX.UI.Views.Common;
 using SOLVONEX.UI.Views.Common.Views;
-using SOLVONEX.UI.Views.Constants;
 using SOLVONEX.UI.Views.Modules.SchedulingPrint.Items;
 using SOLVONEX.UI.Views.Modules.YearOverviewWeekHours.Print;
 using SOLVONEX.UI.Views.Modules.YearOverviewWeekHours.Print.Model;
@@ -254,7 +253,7 @@ namespace SOLVONEX.UI.Views.Modules.YearOverviewWeekHours
             // The access type ID is cast directly to the enum.
             UserAccessLevel = (UserAccessLevel)CurrentUser.TY_U_UserAccessTypeID;
             // Both administrators and schedule-management supervisors count as admin here.
-            IsAdmin = UserAccessLevel == UserAccessLevel.Administrator || UserAccessLevel == UserAccessLevel.Schedule_Manaement_Supervisor;
+            IsAdmin = UserAccessLevel == UserAccessLevel.Admin || UserAccessLevel == UserAccessLevel.CentralUser;
             
             // The nested callbacks fix the order. Lookups need refreshed repository data, and the
             // manager selector needs the lookups before employees can be filtered.

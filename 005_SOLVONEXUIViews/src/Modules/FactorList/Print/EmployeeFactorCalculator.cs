@@ -124,20 +124,18 @@ public class EmployeeFactorCalculator
                                 // full weekly hours.
                                 if (zoneSchedule.IsCycleEven != null)
                                 {
-                                    var weekCycles = (GlobalEnums.WeekCycles)zoneSchedule.TY_S_WeekCycleID.Value;
+                                    var weekCycles = (SharedLibrary.GlobalEnums.WeekCycles)zoneSchedule.TY_S_WeekCycleID.Value;
                                     switch (weekCycles)
                                     {
-                                        case GlobalEnums.WeekCycles.Weekly:
-                                            break;
-                                        case GlobalEnums.WeekCycles.AlternateWeekly:
+                                        case SharedLibrary.GlobalEnums.WeekCycles.TwoWeeks:
                                             ruleType = "14-tägig" + (zoneSchedule.IsCycleEven.Value ? " ger. KW" : " ung. KW");
                                             // Spreads a fortnightly plan over an average month of
                                             // 4.35 weeks and counts two occurrences, e.g. 8 h
                                             // becomes 8 / 4.35 * 2 ≈ 3.68 h.
                                             weekWorkTime = weekWorkTime / 4.35f * 2;
-                                            ruleTypeFactor = zoneSchedule.IsCycleEven.Value ? RuleTypeFactor.Alternate2 : RuleTypeFactor.Alternate1;
+                                            ruleTypeFactor = zoneSchedule.IsCycleEven.Value ? RuleTypeFactor.TwoWeeksEven : RuleTypeFactor.TwoWeeksOdd;
                                             break;
-                                        case GlobalEnums.WeekCycles.Monthly:
+                                        case SharedLibrary.GlobalEnums.WeekCycles.OnceInMonth:
                                             ruleType = "1x monatlich " + (zoneSchedule.IsCycleEven.Value ? " ger. KW" : " ung. KW");
                                             // A monthly plan occurs once per 4.35 weeks, e.g. 8 h
                                             // becomes ≈ 1.84 h.

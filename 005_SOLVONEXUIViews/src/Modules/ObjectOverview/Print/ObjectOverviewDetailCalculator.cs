@@ -2,7 +2,7 @@ using SOLVONEX.Modules.DataModel;
 using SOLVONEX.SharedLibrary.Extensions;
 using SOLVONEX.SharedLibrary.Services;
 using SOLVONEX.UI.Views.Modules.ObjectOverview.Print.Model;
-using static SOLVONEX.SharedLibrary.GlobalEnums;
+using SOLVONEX.SharedLibrary.GlobalEnums;
 
 namespace SOLVONEX.UI.Views.Modules.ObjectOverview.Print;
 
@@ -65,7 +65,7 @@ public class ObjectOverviewDetailCalculator
         // Only schedules for the requested month and year are used, even if the result holds other
         // months.
         var monthSchedules = SchedulingMonthDataResult.S_MonthSchedules.Where(x => x.Month == Month && x.Year == Year).ToList();
-        var startDayCounter = SOLVONEX.SharedLibrary.GlobalValues.One;
+        var startDayCounter = 1;
         // Builds every date of the month. The day count is the last day of the month, found by
         // stepping to the first of next month and back one day (28 to 31).
         var monthDaysInRange = Enumerable.Range(startDayCounter,new DateTime((int)Year, (int)Month, 1).AddMonths(1).AddDays(-1).Day).Select(x => new DateTime((int)Year, (int)Month, x)).ToList();
@@ -111,7 +111,7 @@ public class ObjectOverviewDetailCalculator
                             {
                                 switch (zoneSchedule.TY_S_WeekCycleID)
                                 {
-                                    case (int)WeekCycles.TWICE_A_MONTH:
+                                    case (int)WeekCycles.TwoWeeks:
                                         ruleString = "14-tägig" + (zoneSchedule.IsCycleEven.Value ? " ger. KW" : " ung. KW");
                                         // Weekly hours are spread over an average of 4.35 weeks
                                         // per month and doubled for a two-week cycle. Example: 10h
@@ -119,7 +119,7 @@ public class ObjectOverviewDetailCalculator
                                         weekWorkTime = (weekWorkTime / 4.35f) * 2;
                                         factor = zoneSchedule.IsCycleEven.Value ? RuleTypeFactor.TwoWeeksEven : RuleTypeFactor.TwoWeeksOdd;
                                         break;
-                                    case (int)WeekCycles.ONCE_A_MONTH:
+                                    case (int)WeekCycles.OnceInMonth:
                                         ruleString = "1x monatlich " + (zoneSchedule.IsCycleEven.Value ? " ger. KW" : " ung. KW");
                                         weekWorkTime /= 4.35f;
                                         factor = RuleTypeFactor.OnceInMonth;

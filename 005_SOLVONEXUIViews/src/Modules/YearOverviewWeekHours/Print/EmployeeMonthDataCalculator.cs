@@ -105,17 +105,17 @@ public class EmployeeMonthDataCalculator
                     {
                         if (zoneSchedule.IsCycleEven != null)
                         {
-                            GlobalEnums.WeekCycles cycle = (GlobalEnums.WeekCycles)zoneSchedule.TY_S_WeekCycleID.Value;
+                            SharedLibrary.GlobalEnums.WeekCycles cycle = (SharedLibrary.GlobalEnums.WeekCycles)zoneSchedule.TY_S_WeekCycleID.Value;
                             switch (cycle)
                             {
-                                case GlobalEnums.WeekCycles.FourteenDay:
+                                case SharedLibrary.GlobalEnums.WeekCycles.TwoWeeks:
                                     curRuleType = "14-tägig" + (zoneSchedule.IsCycleEven.Value ? " ger. KW" : " ung. KW");
                                     // Spreads fortnightly hours over 4.35 weeks a month, twice a
                                     // month: 8h gives 8 / 4.35 * 2 ≈ 3.68h a week.
                                     workTime = (workTime / 4.35F) * 2;
-                                    ruleFactornTypeFactor = zoneSchedule.IsCycleEven.Value ? RuleTypeFactor.FourteenDayOdd : RuleTypeFactor.FourteenEven;
+                                    ruleFactornTypeFactor = zoneSchedule.IsCycleEven.Value ? RuleTypeFactor.TwoWeeksEven : RuleTypeFactor.TwoWeeksOdd;
                                     break;
-                                case GlobalEnums.WeekCycles.Monthly:
+                                case SharedLibrary.GlobalEnums.WeekCycles.OnceInMonth:
                                     curRuleType = "1x monatlich " + (zoneSchedule.IsCycleEven.Value ? " ger. KW" : " ung. KW");
                                     // Once a month: 8h gives 8 / 4.35 ≈ 1.84h a week.
                                     workTime = (workTime / 4.35F);

@@ -1,5 +1,4 @@
 using SOLVONEX.Modules.DataModel;
-using SOLVONEX.Modules.DataModel.Types;
 using SOLVONEX.SharedLibrary.Extensions;
 using Prism.Mvvm;
 

@@ -17,7 +17,7 @@ namespace SOLVONEX.UI.Views.Modules.ObjectOverview.Print.Model
         /// A null Employee prints as "-" in the employee column.
         /// </summary>
         public E_Employees? Employee { get; set; } = null!;
-        public RuleTypeFactor RuleTypeFactor { get; internal set; } = null!;
+        public RuleTypeFactor RuleTypeFactor { get; internal set; }
         /// <summary>
         /// Only weekdays that are present get printed, and each value is shown as-is in its
         /// Monday-to-Sunday column.

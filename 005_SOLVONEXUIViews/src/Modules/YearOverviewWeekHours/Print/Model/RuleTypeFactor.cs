@@ -1,6 +1,4 @@
 using SOLVONEX.SharedLibrary.Helper;
-using SOLVONEX.SharedLibrary.Types;
-using SOLVONEX.UI.Views.Modules.Employees.Items;
 using SOLVONEX.UI.Views.Modules.Scheduling.Items;
 using DevExpress.Data.Filtering;
 
