@@ -166,8 +166,8 @@ namespace SOLVONEX.UI.Views.Modules.YearOverviewWeekHours
                 row.Cells[1].Value = $"{workzoneDataElement.Key.Item1} R{workzoneDataElement.Key.Item2}";
 
                 DateTime target = new DateTime((short)year, (short)month, 1);
-                // Column 2 holds the selected month and column 13 holds eleven months back. This
-                // is the reverse of the header, which lists the oldest month first in column 2.
+                // Column 13 holds the selected month and column 2 eleven months back, as in the
+                // header, which lists the oldest month first.
                 for (int i = 0; i < 12; i++)
                 {
                     DateTime index = target.AddMonths(-i);
@@ -176,7 +176,7 @@ namespace SOLVONEX.UI.Views.Modules.YearOverviewWeekHours
                     if (workzoneDataElement.Value.TryGetValue(index, out var weekWorkTime))
                     {
                         // zone
-                        row.Cells[2 + i].Value = $"{weekWorkTime.ToString("F")}h";
+                        row.Cells[13 - i].Value = $"{weekWorkTime.ToString("F")}h";
                     }
                 }
 
