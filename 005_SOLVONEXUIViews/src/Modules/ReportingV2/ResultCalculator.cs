@@ -322,11 +322,16 @@ namespace SOLVONEX.UI.Views.Modules.ReportingV2
             }
             catch (Exception ex)
             {
-                MessageBox.Show("Fehler bei der Auswertung der Daten im angegeben Zeitraum!");
+                ShowError();
                 logger.LogError(ex, "[ResultCalculator] error during evaluation of object {ObjectId} in {Month}.{Year}", objectId, month, year);
             }
 
             return result;
         }
+
+        /// <summary>
+        /// Apart from Calculate, so that the calculation itself names no WPF type.
+        /// </summary>
+        private static void ShowError() => MessageBox.Show("Fehler bei der Auswertung der Daten im angegeben Zeitraum!");
     }
 }
