@@ -36,7 +36,7 @@ public class ZoneScheduleSettingsViewVM : ChildViewModel<ZoneScheduleViewVM, S_Z
     private int? _deviantCostUnit;
     private string _surveillance, _information, _notes, _notesDevisionManager;
     private bool? _isJumper;
-    private bool _showFlatChargeWarning, _isFlatChargeDisplayed, _isLoading;
+    private bool _showFlatChargeWarning, _isLoading;
     private string _flatCharge, _craftTypeSummary, _sumVt, _employeeWarning, _timeConflicts;
 
     public ZoneScheduleSettingsViewVM(ZoneScheduleViewVM parent) : base(parent, parent.ZoneSchedule)
@@ -111,7 +111,6 @@ public class ZoneScheduleSettingsViewVM : ChildViewModel<ZoneScheduleViewVM, S_Z
     public bool? IsJumper { get => _isJumper; set => SetProperty(ref _isJumper, value, Recalculate); }
 
     public bool ShowFlatChargeWarning { get => _showFlatChargeWarning; set => SetProperty(ref _showFlatChargeWarning, value); }
-    public bool IsFlatChargeDisplayed { get => _isFlatChargeDisplayed; private set => SetProperty(ref _isFlatChargeDisplayed, value); }
     public string FlatCharge { get => _flatCharge; private set => SetProperty(ref _flatCharge, value); }
     public string CraftTypeSummary { get => _craftTypeSummary; private set => SetProperty(ref _craftTypeSummary, value); }
     public string SumVt { get => _sumVt; private set => SetProperty(ref _sumVt, value); }
@@ -295,7 +294,6 @@ public class ZoneScheduleSettingsViewVM : ChildViewModel<ZoneScheduleViewVM, S_Z
     {
         var isTaxTypeN = SelectedEmployeeTaxType?.TaxType == "N";
         var isActualBilling = SelectedActualBilling?.IsActualBilling == true;
-        IsFlatChargeDisplayed = HourlyRate != null && isTaxTypeN && !isActualBilling && IsJumper != true;
         if (HourlyRate == null || !isTaxTypeN)
         {
             FlatCharge = null;
