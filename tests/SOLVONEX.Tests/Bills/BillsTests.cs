@@ -27,7 +27,7 @@ public class BillsTests
     /// The program's DataService on the SQLite context; the lookups come from the test's
     /// repository, as [dbo].[GetDataRepository] would load them.
     /// </summary>
-    private sealed class Service(TestRepository repository) : DataService(NullLogger.Instance, null, new Dialogs()), IDataService
+    private sealed class Service(TestRepository repository) : DataService(NullLogger.Instance, null, new DataLayer.Dialogs()), IDataService
     {
         IDataRepository IDataService.DataRepository => repository;
     }
