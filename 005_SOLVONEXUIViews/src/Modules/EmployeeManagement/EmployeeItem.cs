@@ -72,7 +72,7 @@ public class EmployeeItem : ChildViewModel<EmployeeManagementViewVM, E_Employees
   /// last, so loading values does not call Parent.RefreshCommands.
   /// </summary>
   private void OnIsSelectedChanged() {
-    if (IsSelectedInitialized == false && IsSelected == true) {
+    if (IsInitialized == false && IsSelected == true) {
       ClearGenderCommand = new(ClearGender);
       ClearEmployeeTaxTypeCommand = new(ClearEmployeeTaxType);
       ClearWorkUnitCommand = new(ClearWorkUnit);
@@ -451,6 +451,7 @@ public class EmployeeItem : ChildViewModel<EmployeeManagementViewVM, E_Employees
           BirthCountry == Child.BirthCountry &&
           AddressStreet == Child.AddressStreet &&
           AddressZipCode == Child.AddressZipCode &&
+          AddressCity == Child.AddressCity &&
           Citizenship == Child.Citizenship &&
           Gender == Child.Gender &&
           WorkingHoursPerUnit == Child.WorkingHoursPerUnit &&
@@ -519,6 +520,7 @@ public class EmployeeItem : ChildViewModel<EmployeeManagementViewVM, E_Employees
       BirthCountry = Child.BirthCountry;
       AddressStreet = Child.AddressStreet;
       AddressZipCode = Child.AddressZipCode;
+      AddressCity = Child.AddressCity;
       Citizenship = Child.Citizenship;
       Gender = Child.Gender;
       WorkingHoursPerUnit = Child.WorkingHoursPerUnit;

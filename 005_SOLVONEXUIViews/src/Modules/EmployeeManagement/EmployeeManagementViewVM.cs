@@ -287,6 +287,7 @@ public class EmployeeManagementViewVM : NavigationAwareViewModel
 				                                                                                      LookupsResult = result;
 
 				                                                                                      ObjectSelectorVM = new ObjectSelectorVM(DataService, StatusService, null);
+				                                                                                      RaisePropertyChanged(nameof(ObjectSelectorVM));
 
 				                                                                                      DataService.DataRepository.Refresh(
 				                                                                                                                         () =>

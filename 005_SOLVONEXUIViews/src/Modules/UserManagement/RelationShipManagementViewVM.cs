@@ -63,7 +63,7 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
 
             switch (this.RelationShipType)
             {
-                case RelationshipTypes.Supervisor:
+                case RelationshipTypes.CentralUserToDivisionManager:
                     // Find checks tracked entities before querying the store, so a relation added
                     // earlier in this session is found again and not added twice.
                     var supervisorRelation = this.Parent.Parent.DataService.Context.U_SupervisorRelations.Find(y,x);
@@ -102,7 +102,7 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
                         this.Parent.Parent.DataResult.U_SupervisorRelations.Remove(supervisorRelation);
                     }
                     break;
-                case RelationshipTypes.Employee:
+                case RelationshipTypes.DivisionManagerToEmployee:
                     var employerRelation = this.Parent.Parent.DataService.Context.U_EmployeeRelations.Find(y, x);
                     if (hasRelationShip)
                     {
@@ -138,21 +138,21 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
                 // The three site types share one table and differ only by relation type ID. That
                 // ID is part of the key, so one user can hold the same object as fixed team,
                 // flexible team and location lead at the same time.
-                case RelationshipTypes.ObjectFixedTeam:
-                case RelationshipTypes.ObjectFlexibleTeam:
-                case RelationshipTypes.ObjectLocationLead:
+                case RelationshipTypes.DivisionManagerToObjects:
+                case RelationshipTypes.CentralUserToObjects:
+                case RelationshipTypes.ReadOnlyUserToObjects:
                     short objectRelationTypeID;
                     // This mapping must match the one in Initialize, or the list would show one
                     // type's assignments while saving another's.
                     switch (this.RelationShipType)
                     {
-                        case RelationshipTypes.ObjectFixedTeam:
+                        case RelationshipTypes.DivisionManagerToObjects:
                             objectRelationTypeID = (short)1; //Stammteam
                             break;
-                        case RelationshipTypes.ObjectFlexibleTeam:
+                        case RelationshipTypes.CentralUserToObjects:
                             objectRelationTypeID = (short)2; //Wechselteam
                             break;
-                        case RelationshipTypes.ObjectLocationLead:
+                        case RelationshipTypes.ReadOnlyUserToObjects:
                             objectRelationTypeID = (short)3; //Standortleiter
                             break;
                         default:
@@ -209,7 +209,7 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
             var parentUserID = this.Parent.Child.U_UserID;
             switch (this.RelationShipType)
             {
-                case RelationshipTypes.Supervisor:
+                case RelationshipTypes.CentralUserToDivisionManager:
                     this.RelationShipManagementName = "Zugeordnete Bereichsleiter";
                     // Access type 3 selects the users offered as division managers; the dictionary
                     // gives fast lookup for the filter below.
@@ -237,7 +237,7 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
 
                     break;
 
-                case RelationshipTypes.Employee:
+                case RelationshipTypes.DivisionManagerToEmployee:
                     this.RelationShipManagementName = "Zugeordnete Arbeitnehmer";
 
                     var employeeIds = this.Parent.Parent.DataResult.U_EmployeeRelations
@@ -257,20 +257,20 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
 
                     break;
 
-                case RelationshipTypes.ObjectFixedTeam:
-                case RelationshipTypes.ObjectFlexibleTeam:
-                case RelationshipTypes.ObjectLocationLead:
+                case RelationshipTypes.DivisionManagerToObjects:
+                case RelationshipTypes.CentralUserToObjects:
+                case RelationshipTypes.ReadOnlyUserToObjects:
                     // Same type mapping as in UpdateRelationShip; the two must stay in step.
                     short objectRelationTypeID;
                     switch (this.RelationShipType)
                     {
-                        case RelationshipTypes.ObjectFixedTeam:
+                        case RelationshipTypes.DivisionManagerToObjects:
                             objectRelationTypeID = (short)1; //Stammteam
                             break;
-                        case RelationshipTypes.ObjectFlexibleTeam:
+                        case RelationshipTypes.CentralUserToObjects:
                             objectRelationTypeID = (short)2; //Wechselteam
                             break;
-                        case RelationshipTypes.ObjectLocationLead:
+                        case RelationshipTypes.ReadOnlyUserToObjects:
                             objectRelationTypeID = (short)3; //Standortleiter
                             break;
                         default:

@@ -56,7 +56,7 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
         {
             get
             {
-                return TokenHelper.GetTokenString(this.Child.H_Created, this.Child.H_CreatedTokenID, TokenType.CreationToken);
+                return TokenHelper.GetTokenString(this.Child.H_Created, this.Child.H_CreatedTokenID, TokenType.Created);
             }
         }
 
@@ -187,7 +187,7 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
             get
             {
                 return TokenHelper.GetTokenString(this.Child.H_LastUpdate, this.Child.H_LastUpdateTokenID,
-                    TokenType.UpdateToken);
+                    TokenType.Updated);
             }
         }
 
@@ -244,11 +244,11 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
         /// </summary>
         public bool AcceptChanges()
         {
-            if (this.FirstNameValidator.State != ValidationState<UserItem>.ValidationResult.Error
-                && this.LastNameValidator.State != ValidationState<UserItem>.ValidationResult.Error
-                && this.LoginNameValidator.State != ValidationState<UserItem>.ValidationResult.Error
-                && this.TokenValidator.State != ValidationState<UserItem>.ValidationResult.Error
-                && this.PasswordValidator.State != ValidationState<UserItem>.ValidationResult.Error)
+            if (this.FirstNameValidator.State != ValidationResult.Error
+                && this.LastNameValidator.State != ValidationResult.Error
+                && this.LoginNameValidator.State != ValidationResult.Error
+                && this.TokenValidator.State != ValidationResult.Error
+                && this.PasswordValidator.State != ValidationResult.Error)
             {
                 // Copies matching property names from this view model onto the tracked entity.
                 // That is why the edit properties carry the entity's column names.
@@ -330,12 +330,12 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
             {
                 if (string.IsNullOrWhiteSpace(validate.Target.LastName))
                 {
-                    validate.State = ValidationState<UserItem>.ValidationResult.Error;
+                    validate.State = ValidationResult.Error;
                     validate.Message = "Sie müssen einen Nachnamen eintragen.";
                 }
                 else
                 {
-                    validate.State = ValidationState<UserItem>.ValidationResult.OK;
+                    validate.State = ValidationResult.OK;
                     validate.Message = null;
                 }
             });
@@ -344,12 +344,12 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
             {
                 if (string.IsNullOrWhiteSpace(validate.Target.FirstName))
                 {
-                    validate.State = ValidationState<UserItem>.ValidationResult.Error;
+                    validate.State = ValidationResult.Error;
                     validate.Message = "Sie müssen einen Vornamen eintragen.";
                 }
                 else
                 {
-                    validate.State = ValidationState<UserItem>.ValidationResult.OK;
+                    validate.State = ValidationResult.OK;
                     validate.Message = null;
                 }
             });
@@ -358,12 +358,12 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
             {
                 if (string.IsNullOrWhiteSpace(validate.Target.Token))
                 {
-                    validate.State = ValidationState<UserItem>.ValidationResult.Error;
+                    validate.State = ValidationResult.Error;
                     validate.Message = "Sie müssen ein Handzeichen eintragen.";
                 }
                 else
                 {
-                    validate.State = ValidationState<UserItem>.ValidationResult.OK;
+                    validate.State = ValidationResult.OK;
                     validate.Message = null;
                 }
             });
@@ -374,18 +374,18 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
 
                 if (string.IsNullOrWhiteSpace(loginName))
                 {
-                    validate.State = ValidationState<UserItem>.ValidationResult.Error;
+                    validate.State = ValidationResult.Error;
                     validate.Message = "Sie müssen einen Login-Namen eintragen.";
                 }
                 else if (!string.IsNullOrWhiteSpace(loginName) &&
                          this.Parent.Users.Any(x => x.LoginName == loginName && !ReferenceEquals(x, this)))
                 {
-                    validate.State = ValidationState<UserItem>.ValidationResult.Error;
+                    validate.State = ValidationResult.Error;
                     validate.Message = "Dieser Login-Name ist bereits vergeben.";
                 }
                 else
                 {
-                    validate.State = ValidationState<UserItem>.ValidationResult.OK;
+                    validate.State = ValidationResult.OK;
                     validate.Message = null;
                 }
             });
@@ -396,17 +396,17 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
                 // existing user an empty field means "keep the current password".
                 if (validate.Target.Child.Password == null && string.IsNullOrWhiteSpace(this.NewPassword))
                 {
-                    validate.State = ValidationState<UserItem>.ValidationResult.Error;
+                    validate.State = ValidationResult.Error;
                     validate.Message = "Sie müssen ein Passwort festlegen.";
                 }
                 else if (!string.IsNullOrWhiteSpace(this.NewPassword) && NewPassword.Length < 6)
                 {
-                    validate.State = ValidationState<UserItem>.ValidationResult.Error;
+                    validate.State = ValidationResult.Error;
                     validate.Message = "Das Passwort muss aus mindestens 6 Zeichen bestehen.";
                 }
                 else
                 {
-                    validate.State = ValidationState<UserItem>.ValidationResult.OK;
+                    validate.State = ValidationResult.OK;
                     validate.Message = null;
                 }
             });
@@ -431,7 +431,7 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
 
         /// <summary>
         /// Clearing first means switching access levels drops the previous assignments, including
-        /// unsaved edits in them. Levels not listed, and SystemAdmin, get no relationship lists.
+        /// unsaved edits in them. Levels not listed, and Admin, get no relationship lists.
         /// </summary>
         public void RefreshRelationships()
         {
@@ -441,27 +441,23 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
             // TY_U_UserAccessTypeID keys.
             switch ((UserAccessLevel) this.TY_U_UserAccessTypeID)
             {
-                case UserAccessLevel.SystemAdmin:
+                case UserAccessLevel.Admin:
                     break;
-                case UserAccessLevel.WEV:
+                case UserAccessLevel.CentralUser:
                     this.Relationships.Add(
-                        new RelationShipManagementViewVM(RelationshipTypes.FA_WEV, (UserItem) this));
-                    this.Relationships.Add(new RelationShipManagementViewVM(RelationshipTypes.FA_NOE,
+                        new RelationShipManagementViewVM(RelationshipTypes.CentralUserToDivisionManager, (UserItem) this));
+                    this.Relationships.Add(new RelationShipManagementViewVM(RelationshipTypes.CentralUserToObjects,
                         (UserItem) this));
                     break;
-                // Both levels share the same pair of relationship types.
-                case UserAccessLevel.WEV_STMK:
-                case UserAccessLevel.WEV_OOE_BURG:
+                case UserAccessLevel.DivisionManager:
                     this.Relationships.Add(
-                        new RelationShipManagementViewVM(RelationshipTypes.FA_WINSTEIGER, (UserItem) this));
-                    this.Relationships.Add(new RelationShipManagementViewVM(RelationshipTypes.FA_TIEFENBACH,
+                        new RelationShipManagementViewVM(RelationshipTypes.DivisionManagerToEmployee, (UserItem) this));
+                    this.Relationships.Add(new RelationShipManagementViewVM(RelationshipTypes.DivisionManagerToObjects,
                         (UserItem) this));
                     break;
-                // Both levels get a single zone relationship.
-                case UserAccessLevel.WEV_STMK_WINSTEIGER:
-                case UserAccessLevel.WEV_STMK_TIEFENBACH:
+                case UserAccessLevel.ReadOnlyObjectsLimited:
                     this.Relationships.Add(
-                        new RelationShipManagementViewVM(RelationshipTypes.Zone, (UserItem) this));
+                        new RelationShipManagementViewVM(RelationshipTypes.ReadOnlyUserToObjects, (UserItem) this));
                     break;
                 default:
                     break;

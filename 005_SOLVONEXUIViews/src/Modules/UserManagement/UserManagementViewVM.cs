@@ -1,4 +1,3 @@
-using SOLVONEX.Modules.DataLayer.Repositories;
 using SOLVONEX.Modules.DataModel;
 using SOLVONEX.SharedLibrary.DependencyInjection;
 using SOLVONEX.SharedLibrary.FeatureFlags;
@@ -13,7 +12,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Printing;
 using System.Windows;
 using System.Windows.Data;
 
