@@ -8,6 +8,7 @@ using System.Windows.Data;
 using SOLVONEX.Modules.DataModel;
 using SOLVONEX.SharedLibrary.Events;
 using SOLVONEX.SharedLibrary.LegacyServiceLocation;
+using SOLVONEX.SharedLibrary.Services;
 using SOLVONEX.UI.Views.Dialogs.Events;
 
 using Prism.Commands;
@@ -85,92 +86,101 @@ public class ReplaceEmployeeVM : BindableBase
 		    MessageBoxResult.Yes)
 		{
 			var sourceEntry = Parent.SelectedEmployee.Child;
-			// The source is deactivated and unapproved on the tracked entity now, but this is only
-			// written by the DataRepository save at the end of the chain.
-			sourceEntry.IsActive = false;
-			sourceEntry.IsApproved = false;
-			sourceEntry.H_LastUpdate = DateTime.Now;
-			sourceEntry.H_LastUpdateTokenID = Parent.StatusService.CurrentUser.U_UserID;
 
-			var sourceEmployeeID = sourceEntry.E_EmployeeID;
-			var targetEmployeeID = SelectedDuplicateItem.Employee.E_EmployeeID;
-
-			Parent.DataService.ExecuteAsyncOperation(
-			                                         ds =>
-			                                         {
-				                                         // The query step loads the source's zone schedules
-				                                         // and the user links of both employees. The update
-				                                         // step below changes them on the UI side.
-				                                         var emps = ds.Context.S_ZoneSchedules.Where(x => x.E_EmployeeID == sourceEmployeeID).ToList();
-				                                         var rels = ds.Context.U_EmployeeRelations.Where(x => x.E_EmployeeID == sourceEmployeeID || x.E_EmployeeID == targetEmployeeID).ToList();
-
-				                                         return Tuple.Create(emps, rels);
-			                                         },
-			                                         result =>
-			                                         {
-				                                         var sourceRelations = result.Result.Item2.Where(x => x.E_EmployeeID == sourceEmployeeID).ToList();
-				                                         var targetRelations = result.Result.Item2.Where(x => x.E_EmployeeID == targetEmployeeID).ToList();
-
-				                                         foreach (var sourceRelation in sourceRelations)
-				                                         {
-					                                         // A user link is copied to the target only if that
-					                                         // user is not already linked to it, so the target
-					                                         // never gets a duplicate user link. The source's own
-					                                         // links are left unchanged.
-					                                         var existingTargetRelation = targetRelations.FirstOrDefault(x => x.U_UserID == sourceRelation.U_UserID);
-					                                         if (existingTargetRelation == null)
-					                                         {
-						                                         Parent.DataService.Context.U_EmployeeRelations.Add(
-						                                                                                            new U_EmployeeRelations
-						                                                                                            {
-							                                                                                            E_EmployeeID = targetEmployeeID,
-							                                                                                            U_UserID = sourceRelation.U_UserID,
-							                                                                                            H_Created = DateTime.Now,
-							                                                                                            H_CreatedTokenID = Parent.StatusService.CurrentUser.U_UserID,
-							                                                                                            TY_U_EmployeeRelationTypeID = 1
-						                                                                                            });
-					                                         }
-				                                         }
-
-				                                         // Each loaded schedule is repointed to the target
-				                                         // employee.
-				                                         foreach (var emp in result.Result.Item1)
-				                                         {
-					                                         emp.E_EmployeeID = targetEmployeeID;
-				                                         }
-
-				                                         // The context holding the schedule and link changes
-				                                         // is saved first. The repository save then runs
-				                                         // whatever the first result was, because
-				                                         // saveSchedules is not checked.
-				                                         Parent.DataService.SaveChanges(
-				                                                                        saveSchedules =>
-				                                                                        {
-					                                                                        Parent.DataService.DataRepository.SaveChanges(
-					                                                                                                                      saveSuccess =>
-					                                                                                                                      {
-						                                                                                                                      if (saveSuccess)
-						                                                                                                                      {
-							                                                                                                                      Parent.DataService.DataRepository.E_Employees.Remove(sourceEmployeeID);
-							                                                                                                                      // Parent.SelectedEmployee is read when the callback
-							                                                                                                                      // runs. If the selection changed during the
-							                                                                                                                      // asynchronous saves, a different row would be
-							                                                                                                                      // removed.
-							                                                                                                                      Parent.Employees.Remove(Parent.SelectedEmployee);
-						                                                                                                                      }
-						                                                                                                                      else
-							                                                                                                                      MessageBox.Show("Bestätigen fehlgeschlagen.");
-					                                                                                                                      },
-					                                                                                                                      "Arbeitnehmer ersetzen durch " + SelectedDuplicateItem.DisplayName + "...",
-					                                                                                                                      "SOLVONEX.UI.Views.Modules.EmployeeManagement.ReplaceEmployeeVM.ApplyDuplicate(Employee)");
-				                                                                        },
-				                                                                        "Speichern der Änderungen an den Stundenlisten.",
-				                                                                        "SOLVONEX.UI.Views.Modules.EmployeeManagement.ReplaceEmployeeVM.ApplyDuplicate(Schedules)");
-			                                         },
-			                                         true,
-			                                         "Lade bestehende Stundenlisten des zu ersetzenen Arbeitnehmers.",
-			                                         "SOLVONEX.UI.Views.Modules.EmployeeManagement.ReplaceEmployeeVM.ApplyDuplicate(Processing)");
+			Replace(Parent.DataService, Parent.StatusService.CurrentUser.U_UserID, sourceEntry, SelectedDuplicateItem,
+			        saveSuccess =>
+			        {
+				        if (saveSuccess)
+				        {
+					        Parent.DataService.DataRepository.E_Employees.Remove(sourceEntry.E_EmployeeID);
+					        // Parent.SelectedEmployee is read when the callback runs. If the selection
+					        // changed during the asynchronous saves, a different row would be removed.
+					        Parent.Employees.Remove(Parent.SelectedEmployee);
+				        }
+				        else
+					        MessageBox.Show("Bestätigen fehlgeschlagen.");
+			        });
 		}
+	}
+
+	/// <summary>
+	/// The data steps of the merge: deactivates the source, copies its user links to the target,
+	/// repoints its zone schedules and saves. completedAction gets the result of the last save.
+	/// </summary>
+	public static void Replace(IDataService dataService, int userID, E_Employees sourceEntry, DuplicateItem target, Action<bool> completedAction)
+	{
+		// The source is deactivated and unapproved on the tracked entity now, but this is only
+		// written by the DataRepository save at the end of the chain.
+		sourceEntry.IsActive = false;
+		sourceEntry.IsApproved = false;
+		sourceEntry.H_LastUpdate = DateTime.Now;
+		sourceEntry.H_LastUpdateTokenID = userID;
+
+		var sourceEmployeeID = sourceEntry.E_EmployeeID;
+		var targetEmployeeID = target.Employee.E_EmployeeID;
+
+		dataService.ExecuteAsyncOperation(
+		                                         ds =>
+		                                         {
+			                                         // The query step loads the source's zone schedules
+			                                         // and the user links of both employees. The update
+			                                         // step below changes them on the UI side.
+			                                         var emps = ds.Context.S_ZoneSchedules.Where(x => x.E_EmployeeID == sourceEmployeeID).ToList();
+			                                         var rels = ds.Context.U_EmployeeRelations.Where(x => x.E_EmployeeID == sourceEmployeeID || x.E_EmployeeID == targetEmployeeID).ToList();
+
+			                                         return Tuple.Create(emps, rels);
+		                                         },
+		                                         result =>
+		                                         {
+			                                         var sourceRelations = result.Result.Item2.Where(x => x.E_EmployeeID == sourceEmployeeID).ToList();
+			                                         var targetRelations = result.Result.Item2.Where(x => x.E_EmployeeID == targetEmployeeID).ToList();
+
+			                                         foreach (var sourceRelation in sourceRelations)
+			                                         {
+				                                         // A user link is copied to the target only if that
+				                                         // user is not already linked to it, so the target
+				                                         // never gets a duplicate user link. The source's own
+				                                         // links are left unchanged.
+				                                         var existingTargetRelation = targetRelations.FirstOrDefault(x => x.U_UserID == sourceRelation.U_UserID);
+				                                         if (existingTargetRelation == null)
+				                                         {
+					                                         dataService.Context.U_EmployeeRelations.Add(
+					                                                                                            new U_EmployeeRelations
+					                                                                                            {
+						                                                                                            E_EmployeeID = targetEmployeeID,
+						                                                                                            U_UserID = sourceRelation.U_UserID,
+						                                                                                            H_Created = DateTime.Now,
+						                                                                                            H_CreatedTokenID = userID,
+						                                                                                            TY_U_EmployeeRelationTypeID = 1
+					                                                                                            });
+				                                         }
+			                                         }
+
+			                                         // Each loaded schedule is repointed to the target
+			                                         // employee.
+			                                         foreach (var emp in result.Result.Item1)
+			                                         {
+				                                         emp.E_EmployeeID = targetEmployeeID;
+			                                         }
+
+			                                         // The context holding the schedule and link changes
+			                                         // is saved first. The repository save then runs
+			                                         // whatever the first result was, because
+			                                         // saveSchedules is not checked.
+			                                         dataService.SaveChanges(
+			                                                                        saveSchedules =>
+			                                                                        {
+				                                                                        dataService.DataRepository.SaveChanges(
+				                                                                                                                      completedAction,
+				                                                                                                                      "Arbeitnehmer ersetzen durch " + target.DisplayName + "...",
+				                                                                                                                      "SOLVONEX.UI.Views.Modules.EmployeeManagement.ReplaceEmployeeVM.ApplyDuplicate(Employee)");
+			                                                                        },
+			                                                                        "Speichern der Änderungen an den Stundenlisten.",
+			                                                                        "SOLVONEX.UI.Views.Modules.EmployeeManagement.ReplaceEmployeeVM.ApplyDuplicate(Schedules)");
+		                                         },
+		                                         true,
+		                                         "Lade bestehende Stundenlisten des zu ersetzenen Arbeitnehmers.",
+		                                         "SOLVONEX.UI.Views.Modules.EmployeeManagement.ReplaceEmployeeVM.ApplyDuplicate(Processing)");
 	}
 
 	void Initialize()

@@ -286,7 +286,7 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
                     // automatisms run only after both.
                     DataService.SaveChanges((_) =>
                     {
-                        CheckAutomatisms(selectedUser);
+                        CheckAutomatisms(selectedUser, () => MessageBox.Show("Für den internen Benutzer wurde alles automatisch angelegt (Bereichsleiter, Arbeitnehmer, Kostenstelle)"));
                     },
                     "Speichern der Benutzer-Beziehungen.",
                     "SOLVONEX.UI.Views.Modules.UserManagement.UserManagementViewVM.SaveUser(Relations)");
@@ -304,9 +304,10 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
         /// <summary>
         /// For a newly saved internal user (access type 2), builds a cost centre, a work zone, a
         /// second user with "bl" in its login, an employee and the linking relations. This runs
-        /// only when the feature flag both exists and is enabled.
+        /// only when the feature flag both exists and is enabled. completedAction runs after the last
+        /// save succeeded.
         /// </summary>
-        private void CheckAutomatisms(UserItem userItem)
+        public void CheckAutomatisms(UserItem userItem, Action completedAction)
         {
             if (userItem.IsNewUser && userItem.TY_U_UserAccessTypeID == 2 // newly created and internal User
 				&& FeatureFlags.HasFeatureFlag(FeatureFlags.UsersEnableInternalUserAutomatism) 
@@ -440,7 +441,7 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
 								Users.Add(new UserItem(this, newInternalUser, false));
 								userItem.RefreshRelationships();
 
-								MessageBox.Show("Für den internen Benutzer wurde alles automatisch angelegt (Bereichsleiter, Arbeitnehmer, Kostenstelle)");
+								completedAction();
 							}
 						},
 						"Lege automatisierte Benutzerstrukturen an",
