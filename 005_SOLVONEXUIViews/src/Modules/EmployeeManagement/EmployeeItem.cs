@@ -82,28 +82,28 @@ public class EmployeeItem : ChildViewModel<EmployeeManagementViewVM, E_Employees
       AddEmployeeFactorCommand = new(AddEmployeeFactor);
       LastNameValidator = new(this, validate => {
         if (string.IsNullOrWhiteSpace(validate.Target.LastName)) {
-          validate.State = ValidationResult.Error;
+          validate.State = ValidationState<EmployeeItem>.Invalid;
           validate.Message = "Sie müssen einen Nachnamen eintragen.";
         } else {
-          validate.State = ValidationResult.OK;
+          validate.State = ValidationState<EmployeeItem>.Valid;
           validate.Message = null;
         }
       });
       FirstNameValidator = new(this, validate => {
         if (string.IsNullOrWhiteSpace(validate.Target.FirstName)) {
-          validate.State = ValidationResult.Error;
+          validate.State = ValidationState<EmployeeItem>.Invalid;
           validate.Message = "Sie müssen einen Vornamen eintragen.";
         } else {
-          validate.State = ValidationResult.OK;
+          validate.State = ValidationState<EmployeeItem>.Valid;
           validate.Message = null;
         }
       });
       EmployeeNumberValidator = new(this, validate => {
         if (validate.Target.EmployeeNumber == null) {
-          validate.State = ValidationResult.Error;
+          validate.State = ValidationState<EmployeeItem>.Invalid;
           validate.Message = "Sie müssen eine Arbeitnehmernummer eintragen.";
         } else {
-          validate.State = ValidationResult.OK;
+          validate.State = ValidationState<EmployeeItem>.Valid;
           validate.Message = null;
         }
       });
@@ -315,9 +315,9 @@ public class EmployeeItem : ChildViewModel<EmployeeManagementViewVM, E_Employees
   /// and nothing is written then.
   /// </summary>
   public bool AcceptChanges() {
-    if (FirstNameValidator?.State != ValidationResult.Error &&
-        LastNameValidator?.State != ValidationResult.Error &&
-        EmployeeNumberValidator?.State != ValidationResult.Error) {
+    if (FirstNameValidator?.State != ValidationState<EmployeeItem>.Invalid &&
+        LastNameValidator?.State != ValidationState<EmployeeItem>.Invalid &&
+        EmployeeNumberValidator?.State != ValidationState<EmployeeItem>.Invalid) {
       // A pay-category change without a back-dated start asks for confirmation, because it applies
       // to the current and all later months; Cancel aborts the whole save.
       if (ChangeTaxTypeFrom == null)

@@ -244,11 +244,11 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
         /// </summary>
         public bool AcceptChanges()
         {
-            if (this.FirstNameValidator.State != ValidationResult.Error
-                && this.LastNameValidator.State != ValidationResult.Error
-                && this.LoginNameValidator.State != ValidationResult.Error
-                && this.TokenValidator.State != ValidationResult.Error
-                && this.PasswordValidator.State != ValidationResult.Error)
+            if (this.FirstNameValidator.State != ValidationState<UserItem>.Invalid
+                && this.LastNameValidator.State != ValidationState<UserItem>.Invalid
+                && this.LoginNameValidator.State != ValidationState<UserItem>.Invalid
+                && this.TokenValidator.State != ValidationState<UserItem>.Invalid
+                && this.PasswordValidator.State != ValidationState<UserItem>.Invalid)
             {
                 // Copies matching property names from this view model onto the tracked entity.
                 // That is why the edit properties carry the entity's column names.
@@ -330,12 +330,12 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
             {
                 if (string.IsNullOrWhiteSpace(validate.Target.LastName))
                 {
-                    validate.State = ValidationResult.Error;
+                    validate.State = ValidationState<UserItem>.Invalid;
                     validate.Message = "Sie müssen einen Nachnamen eintragen.";
                 }
                 else
                 {
-                    validate.State = ValidationResult.OK;
+                    validate.State = ValidationState<UserItem>.Valid;
                     validate.Message = null;
                 }
             });
@@ -344,12 +344,12 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
             {
                 if (string.IsNullOrWhiteSpace(validate.Target.FirstName))
                 {
-                    validate.State = ValidationResult.Error;
+                    validate.State = ValidationState<UserItem>.Invalid;
                     validate.Message = "Sie müssen einen Vornamen eintragen.";
                 }
                 else
                 {
-                    validate.State = ValidationResult.OK;
+                    validate.State = ValidationState<UserItem>.Valid;
                     validate.Message = null;
                 }
             });
@@ -358,12 +358,12 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
             {
                 if (string.IsNullOrWhiteSpace(validate.Target.Token))
                 {
-                    validate.State = ValidationResult.Error;
+                    validate.State = ValidationState<UserItem>.Invalid;
                     validate.Message = "Sie müssen ein Handzeichen eintragen.";
                 }
                 else
                 {
-                    validate.State = ValidationResult.OK;
+                    validate.State = ValidationState<UserItem>.Valid;
                     validate.Message = null;
                 }
             });
@@ -374,18 +374,18 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
 
                 if (string.IsNullOrWhiteSpace(loginName))
                 {
-                    validate.State = ValidationResult.Error;
+                    validate.State = ValidationState<UserItem>.Invalid;
                     validate.Message = "Sie müssen einen Login-Namen eintragen.";
                 }
                 else if (!string.IsNullOrWhiteSpace(loginName) &&
                          this.Parent.Users.Any(x => x.LoginName == loginName && !ReferenceEquals(x, this)))
                 {
-                    validate.State = ValidationResult.Error;
+                    validate.State = ValidationState<UserItem>.Invalid;
                     validate.Message = "Dieser Login-Name ist bereits vergeben.";
                 }
                 else
                 {
-                    validate.State = ValidationResult.OK;
+                    validate.State = ValidationState<UserItem>.Valid;
                     validate.Message = null;
                 }
             });
@@ -396,17 +396,17 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
                 // existing user an empty field means "keep the current password".
                 if (validate.Target.Child.Password == null && string.IsNullOrWhiteSpace(this.NewPassword))
                 {
-                    validate.State = ValidationResult.Error;
+                    validate.State = ValidationState<UserItem>.Invalid;
                     validate.Message = "Sie müssen ein Passwort festlegen.";
                 }
                 else if (!string.IsNullOrWhiteSpace(this.NewPassword) && NewPassword.Length < 6)
                 {
-                    validate.State = ValidationResult.Error;
+                    validate.State = ValidationState<UserItem>.Invalid;
                     validate.Message = "Das Passwort muss aus mindestens 6 Zeichen bestehen.";
                 }
                 else
                 {
-                    validate.State = ValidationResult.OK;
+                    validate.State = ValidationState<UserItem>.Valid;
                     validate.Message = null;
                 }
             });
