@@ -119,7 +119,7 @@ namespace SOLVONEX.UI.Views.Modules.CustomsList.Print
 
                 int firstCalendarWeek = 0;
 
-                if (zoneSchedule.IsCycleEven != null && cycle != null && cycle.TY_S_WeekCycleID == (short)WeekCycles.Two)
+                if (zoneSchedule.IsCycleEven != null && cycle != null && cycle.TY_S_WeekCycleID == (short)WeekCycles.OnceInMonth)
                 {
                     // In a two-week cycle, the worked week is the ISO week of the first Monday in
                     // the month whose week parity equals IsCycleEven. For example, if that Monday
@@ -163,12 +163,12 @@ namespace SOLVONEX.UI.Views.Modules.CustomsList.Print
 
                         switch ((WeekCycles)cycle.TY_S_WeekCycleID)
                         {
-                            case WeekCycles.AlternatingWeeks:
+                            case WeekCycles.TwoWeeks:
                                 // Alternating weeks: a day keeps its weekday schedule only when
                                 // its calendar week parity matches IsCycleEven.
                                 isCycleSkipped = workdayPart.Day.IsCalendarWeekEven() != (bool)zoneSchedule.IsCycleEven;
                                 break;
-                            case WeekCycles.Two:
+                            case WeekCycles.OnceInMonth:
                                 // Two-week cycle: every day outside the anchor week chosen above
                                 // loses its weekday schedule.
                                 isCycleSkipped = workdayPart.Day.CalendarWeekISO() != firstCalendarWeek;
@@ -422,7 +422,7 @@ namespace SOLVONEX.UI.Views.Modules.CustomsList.Print
                             // A block longer than 6 hours gets a 0.5 h break, and its end is
                             // pushed back by that break. For example, 7 h starting at 08:00 ends
                             // at 15:30.
-                            if (vtItem.VtHours > 6 && (part.WorkBreak ?? 0) <= 0)
+                            if (vtItem.VtHours > 6 && part.WorkBreak <= 0)
                             {
                                 part.WorkBreak = .5;
                                 workBreakOffset = .5;
@@ -490,7 +490,7 @@ namespace SOLVONEX.UI.Views.Modules.CustomsList.Print
 
                                             double workBreakOffset = 0;
 
-                                            if (chunk > 6 && (part.WorkBreak ?? 0) <= 0)
+                                            if (chunk > 6 && part.WorkBreak <= 0)
                                             {
                                                 part.WorkBreak = .5;
                                                 workBreakOffset = .5;
@@ -537,7 +537,7 @@ namespace SOLVONEX.UI.Views.Modules.CustomsList.Print
 
                                 double workBreakOffset = 0;
 
-                                if (restVtHours > 6 && (part.WorkBreak ?? 0) <= 0)
+                                if (restVtHours > 6 && part.WorkBreak <= 0)
                                 {
                                     part.WorkBreak = .5;
                                     workBreakOffset = .5;
@@ -568,7 +568,7 @@ namespace SOLVONEX.UI.Views.Modules.CustomsList.Print
                             WorkHoursAddtional = vtItem.VtHours,
                         };
 
-                        if (vtItem.VtHours > 6 && (part.WorkBreak ?? 0) <= 0)
+                        if (vtItem.VtHours > 6 && part.WorkBreak <= 0)
                         {
                             part.WorkBreak = .5;
                         }
