@@ -91,7 +91,7 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
         }
 
         public string Created =>
-            TokenHelper.GetTokenString(Child.H_Created, Child.H_CreatedTokenID, TokenType.USER);
+            TokenHelper.GetTokenString(Child.H_Created, Child.H_CreatedTokenID, TokenType.Created);
 
         public override string DisplayName => $"{Child.CompanyNumber} - {Child.CompanyName} ({ObjectCount})";
 
@@ -117,7 +117,7 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
         public string SelectionDisplayName => Parent.DisplayName + " - " + DisplayName;
 
         public string Updated => TokenHelper.GetTokenString(
-                Child.H_LastUpdate, Child.H_LastUpdateTokenID, TokenType.AUTH);
+                Child.H_LastUpdate, Child.H_LastUpdateTokenID, TokenType.Updated);
 
         private void InitTree()
         {
@@ -146,8 +146,8 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
 
             // A null validator is not equal to Error, so this check only blocks when a validator
             // exists and reports an error.
-            if ((CompanyNameValidator?.State != ValidationBase.Error
-                && CompanyNumberValidator?.State != ValidationBase.Error))
+            if ((CompanyNameValidator?.State != ValidationState<CompanyItem>.Invalid
+                && CompanyNumberValidator?.State != ValidationState<CompanyItem>.Invalid))
             {
                 // SetValues copies this view model's properties onto the tracked entity wherever
                 // the property names match. Renaming a property here silently stops it from being
@@ -231,12 +231,12 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
             {
                 if (string.IsNullOrWhiteSpace(validate.Target.CompanyName))
                 {
-                    validate.State = ValidationBase.Error;
+                    validate.State = ValidationState<CompanyItem>.Invalid;
                     validate.Message = "Sie müssen einen Betriebsnamen eintragen";
                 }
                 else
                 {
-                    validate.State = ValidationBase.None;
+                    validate.State = ValidationState<CompanyItem>.Valid;
                     validate.Message = null;
                 }
             });
@@ -244,12 +244,12 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
             {
                 if (CompanyNumber <= 0)
                 {
-                    validate.State = ValidationBase.Error;
+                    validate.State = ValidationState<CompanyItem>.Invalid;
                     validate.Message = "Sie müssen eine gültige Betriebsnummer eintragen";
                 }
                 else
                 {
-                    validate.State = ValidationBase.None;
+                    validate.State = ValidationState<CompanyItem>.Valid;
                     validate.Message = null;
                 }
             });
