@@ -9,7 +9,7 @@ using SOLVONEX.UI.Views.Common.Views;
 using SOLVONEX.UI.Views.Modules.Lists.Helper;
 using SOLVONEX.UI.Views.Modules.Lists.Items;
 using SOLVONEX.UI.Views.Modules.Lists.Views;
-using SOLVONEX.UI.Views.Modules.Overview.Helper;
+using SOLVONEX.UI.Views.Modules.Lists.Views.MassMonthApply;
 using Microsoft.Extensions.Logging;
 using Prism.Events;
 using Prism.Navigation.Regions;
@@ -114,7 +114,7 @@ namespace SOLVONEX.UI.Views.Modules.Lists
             // with UserAccessLevel.
             UserAccessLevel = (UserAccessLevel)CurrentUser.TY_U_UserAccessTypeID;
             // Managers count as admins here, not only administrators.
-            IsAdmin = UserAccessLevel == UserAccessLevel.Administrator || UserAccessLevel == UserAccessLevel.Manager;
+            IsAdmin = UserAccessLevel == UserAccessLevel.Admin || UserAccessLevel == UserAccessLevel.CentralUser;
             HasUserWriteAccess = StatusService.HasUserWriteAccess;
             MonthSelectorVM = new MonthSelectorVM();
 
@@ -129,7 +129,7 @@ namespace SOLVONEX.UI.Views.Modules.Lists
         {
             // Internal service users get only the notes and rest time lists, and everyone else
             // gets the full set. ListTypeItems[0] therefore differs between the two branches.
-            if (UserAccessLevel == UserAccessLevel.InternalService)
+            if (UserAccessLevel == UserAccessLevel.ReadOnlyObjectsLimited)
             {
                 ListTypeItems = new ObservableCollection<ListTypeItem>
                 {
@@ -176,9 +176,10 @@ namespace SOLVONEX.UI.Views.Modules.Lists
                 DataService.SchedulingRepository.GetSchedulingLookups(CurrentUser, result =>
                 {
                     SchedulingLookups = result;
-                    // A new selector is built on every navigation to this view, so any earlier
-                    // filter choice is not kept.
-                    DevisionManagerSelectorVM = new DevisionManagerSelectorVM(DataService.DataRepository, SchedulingLookups);
+                    // The selector is built on the first visit and kept, so the list pages stay
+                    // subscribed to the one selector and the filter choice is kept.
+                    DevisionManagerSelectorVM ??= new DevisionManagerSelectorVM(DataService.DataRepository, SchedulingLookups);
+                    RaisePropertyChanged(nameof(DevisionManagerSelectorVM));
                     IsInitialized = true;
                     // The first entry is selected on every visit. Its view is shown and its
                     // OnSelected runs, and this only happens once the selector exists.

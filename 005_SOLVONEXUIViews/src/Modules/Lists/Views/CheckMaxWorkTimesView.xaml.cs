@@ -84,9 +84,7 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views
             }
             else
             {
-                // This needs WorkingEmployees from an earlier load, because it is still null
-                // before the first successful load.
-                WorkingEmployees.Clear();
+                WorkingEmployees = [];
                 completedAction?.Invoke();
             }
         }

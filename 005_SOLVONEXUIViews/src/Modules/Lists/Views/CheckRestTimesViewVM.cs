@@ -4,7 +4,6 @@ using System.Collections.ObjectModel ;
 using System.Linq ;
 using System.Windows.Data ;
 using DevExpress.Mvvm ;
-using SOLVONEX.UI.Dialogues ;
 using SOLVONEX.UI.Views.Modules.Lists.Helper ;
 using SOLVONEX.UI.Views.Modules.Lists.Views.CheckRestTimes.Items ;
 using SOLVONEX.SharedLibrary ;
@@ -13,7 +12,6 @@ using SOLVONEX.SharedLibrary.Extensions ;
 using SOLVONEX.SharedLibrary.Helper ;
 using SOLVONEX.SharedLibrary.LegacyServiceLocation ;
 using SOLVONEX.SharedLibrary.Services ;
-using SOLVONEX.SharedLibrary.Views ;
 
 namespace SOLVONEX.UI.Views.Modules.Lists.Views ; 
 /// <summary>
@@ -74,7 +72,7 @@ public class CheckRestTimesViewVM : ListViewTypeVMBase
     {
         if ( MonthSelectorVM.SelectedYear == 0 || MonthSelectorVM.SelectedMonth is null )
         {
-            WorkingEmployees.Clear ( ) ; 
+            WorkingEmployees = [ ] ; 
             completedAction? .Invoke ( ) ;
             return ;
         }

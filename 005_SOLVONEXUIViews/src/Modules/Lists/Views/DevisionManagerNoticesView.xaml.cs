@@ -1,10 +1,8 @@
 using Microsoft.Data.SqlClient;
-using SOLVONEX.UI.Views.Documents;
 using SOLVONEX.UI.Views.Modules.Lists.Views;
 using SOLVONEX.SharedLibrary;
 using SOLVONEX.SharedLibrary.DependencyInjection;
 using SOLVONEX.SharedLibrary.Extensions;
-using SOLVONEX.UI.Controls.Views;
 
 namespace SOLVONEX.UI.Views.Modules.Lists.Views;
 [RegisterDependency(null, DependencyReuse.Singleton, null, ViewName = nameof(DevisionManagerNoticesView))]

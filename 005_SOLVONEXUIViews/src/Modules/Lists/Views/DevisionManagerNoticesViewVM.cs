@@ -1,10 +1,10 @@
 using SOLVONEX.Modules.DataModel;
 using SOLVONEX.SharedLibrary;
 using SOLVONEX.SharedLibrary.Extensions;
-using SOLVONEX.UI.Views.Modules.Lists.Controls.Filters;
 using SOLVONEX.UI.Views.Modules.Lists.Helper;
 using SOLVONEX.UI.Views.Modules.Lists.Views.DevisionManagerNotices.Items;
 using Prism.Commands;
+using Microsoft.EntityFrameworkCore;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -215,12 +215,29 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views
 			if (IsSelected && MonthSelectorVM.IsMonthSelected && DevisionManagerSelectorVM.IsDevisionManagerSelected)
 			{
 				var beginTime = new DateTime(MonthSelectorVM.SelectedYear, MonthSelectorVM.SelectedMonth.Month, 1);
+				var objects = Parent.GetFilteredObjects();
+				var repository = DataService.DataRepository;
 				Parent.DataService.ExecuteAsyncOperation(dataService =>
 				{
+					// The zone schedules of the month on the filtered sites, with their zone and site.
+					List<S_ZoneSchedules> schedules;
+					lock (dataService.Context)
+						schedules = dataService.Context.S_ZoneSchedules.Include(x => x.C_WorkZone).ThenInclude(x => x.C_Object)
+							.Where(x => x.NotesDevisionManager != null && x.S_MonthSchedule.Year == beginTime.Year && x.S_MonthSchedule.Month == beginTime.Month && objects.Contains(x.S_MonthSchedule.C_ObjectID))
+							.ToList();
 					return
-					dataService.GetQueryable<S_ZoneSchedules>()
+					schedules
 					.Where(x => !string.IsNullOrWhiteSpace(x.NotesDevisionManager))
-					.Select(x => new UncheckedNoticeItem(this, x))
+					.Select(x => new UncheckedNoticeItem(this)
+					{
+						Employee = repository.E_Employees.TryGetValue(x.E_EmployeeID ?? default, out var employee) ? employee : default,
+						UpdateUser = x.H_LastUpdateTokenID is int user && repository.U_Users.TryGetValue(user, out var updateUser) ? updateUser : default,
+						S_ZoneSchedules = x,
+						NotesApplyNextMonth = x.NotesDevisionManagerApplyNextMonth,
+						C_WorkZones = x.C_WorkZone,
+						C_Object = x.C_WorkZone.C_Object,
+						CurrentMonth = beginTime
+					})
 					.ToList();
 				}, result =>
 				{

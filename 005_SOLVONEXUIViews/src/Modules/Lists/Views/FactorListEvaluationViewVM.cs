@@ -133,7 +133,7 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views
             }
             else
             {
-                WorkingEmployees.Clear();
+                WorkingEmployees = [];
                 completedAction?.Invoke();
             }
         }

@@ -103,7 +103,7 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views
             }
             else
             {
-                WorkingEmployees.Clear();
+                WorkingEmployees = [];
                 completedAction?.Invoke();
             }
         }

@@ -1,10 +1,9 @@
-using DevExpress.Mvvm.UI;
 using SOLVONEX.Modules.DataModel;
-using SOLVONEX.Modules.DataLayer.DatabaseEntities;
 using SOLVONEX.SharedLibrary.GlobalEnums;
 using SOLVONEX.UI.Views.Modules.Lists.Helper;
 using Prism.Commands;
 using Prism.Events;
+using Microsoft.EntityFrameworkCore;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -108,12 +107,15 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views
             // selected when the save completed, even if the selector changes meanwhile.
             var year = MonthSelectorVM.SelectedYear;
             var month = MonthSelectorVM.SelectedMonth.Month;
+            var first = new DateTime(year, month, 1);
             Parent.DataService.ExecuteAsyncOperation(ds =>
             {
-                // Only public zone schedules with a limitation that belong to a schedule just
-                // locked in the selected month are returned.
-                return 
-                    (ds.DataRepository.S_ZoneSchedules.Values.Where(x => x.S_MonthSchedule.Year == year && x.S_MonthSchedule.Month == month && x.IsPublic && x.HasLimitation && lockedMonthScheduleIds.Contains(x.S_MonthScheduleID)).ToList());
+                // Only staffed zone schedules of a schedule just locked in the selected month
+                // whose limitation date lies in that month are returned.
+                lock (ds.Context)
+                    return ds.Context.S_ZoneSchedules.Include(x => x.S_MonthSchedule)
+                        .Where(x => x.S_MonthSchedule.Year == year && x.S_MonthSchedule.Month == month && x.E_EmployeeID != null && x.LimitationDate >= first && x.LimitationDate < first.AddMonths(1) && lockedMonthScheduleIds.Contains(x.S_MonthScheduleID))
+                        .ToList();
             }, (result) =>
             {
                 if (result.IsSuccessful)
@@ -125,8 +127,6 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views
                             {
                                 string cost = DataService.DataRepository.C_Objects.TryGetValue(x.S_MonthSchedule.C_ObjectID, out var cObj) ? $"{cObj.CostUnit} - {cObj.Name}" : "???";
                                 string orga = DataService.DataRepository.C_WorkZones.TryGetValue(x.C_WorkZoneID, out var cWorkZone) ? $"R{cWorkZone.Number}" : "???";
-                                // E_EmployeeID.Value throws if a limitation row has no employee
-                                // assigned.
                                 string emp = DataService.DataRepository.E_Employees.TryGetValue(x.E_EmployeeID.Value, out var cEmp) ? $"{cEmp.EmployeeNumber} - {cEmp.LastName}, {cEmp.FirstName}" : "???";
                                 return $"{cost}: {orga}: {emp}: {x.LimitationDate:dd.MM.yyyy}";
                             })
@@ -164,12 +164,12 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views
         {
             // Locking needs at least one listed object, an access level other than Read and write
             // access.
-            return LockedObjects.Any() && Parent.UserAccessLevel != UserAccessLevel.Read && Parent.HasUserWriteAccess;
+            return LockedObjects.Any() && Parent.UserAccessLevel != UserAccessLevel.ReadOnly && Parent.HasUserWriteAccess;
         }
 
         private bool CanApplySelected()
         {
-            return LockedObjects.Any(x => x.IsSelected) && Parent.UserAccessLevel != UserAccessLevel.Read && Parent.HasUserWriteAccess;
+            return LockedObjects.Any(x => x.IsSelected) && Parent.UserAccessLevel != UserAccessLevel.ReadOnly && Parent.HasUserWriteAccess;
         }
 
         #endregion Command-Methods
@@ -244,27 +244,30 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views
                 int year = MonthSelectorVM.SelectedYear;
                 int month = MonthSelectorVM.SelectedMonth.Month;
 
-                // The first day of the month only carries year and month into the query; the day
-                // is never compared.
+                // The first day of the month carries year and month into the items.
                 DateTime beginTime = new DateTime(year, month, 1);
+
+                var objects = Parent.GetFilteredObjects();
+                var repository = DataService.DataRepository;
 
                 Parent.DataService.ExecuteAsyncOperation(ds =>
                 {
-                    // Objects are limited to the company of the selected division and matched to
-                    // month schedules and public month accounts of the chosen month. An object
-                    // with several schedules or accounts in that month yields one item per
-                    // combination.
-                    return (from oObj in ds.DataRepository.O_Objects
-                            where oObj.Value.C_Object.CompanyID == Parent.SelectedDivision.C_Company.C_CompanyID
-                            join cObj in ds.DataRepository.C_Objects on oObj.Value.C_ObjectID equals cObj.Value.C_ObjectID
-                            join sObj in ds.DataRepository.S_MonthSchedules on cObj.Value.C_ObjectID equals sObj.C_ObjectID
-                            join mAcc in ds.DataRepository.O_MonthAccounts on oObj.Value.O_ObjectID equals mAcc.O_ObjectID
-                            where mAcc.Year == beginTime.Year && mAcc.Month == beginTime.Month && mAcc.IsPublic && sObj.Month == beginTime.Month && sObj.Year == beginTime.Year
-                            select new LockedObjectItem(Parent)
+                    // The month schedules of the chosen month on the filtered sites, each with its
+                    // site and company from the cache; a site the cache does not know is left out.
+                    List<S_MonthSchedules> schedules;
+                    lock (ds.Context)
+                        schedules = ds.Context.S_MonthSchedules.Where(x => x.Year == year && x.Month == month && objects.Contains(x.C_ObjectID)).ToList();
+
+                    return (from sObj in schedules
+                            where repository.C_Objects.ContainsKey(sObj.C_ObjectID)
+                            let cObj = repository.C_Objects[sObj.C_ObjectID]
+                            where repository.C_Companies.ContainsKey(cObj.C_CompanyID)
+                            select new LockedObjectItem(this)
                             {
-                                Object = oObj.Value,
-                                MonthAccount = mAcc,
-                                Schedule = sObj
+                                Object = cObj,
+                                Company = repository.C_Companies[cObj.C_CompanyID],
+                                Schedule = sObj,
+                                CurrentMonth = beginTime
                             })
                             .ToList();
 

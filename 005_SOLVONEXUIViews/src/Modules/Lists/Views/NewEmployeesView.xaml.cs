@@ -1,3 +1,4 @@
+using SOLVONEX.SharedLibrary.DependencyInjection;
 using SOLVONEX.UI.Views.Modules.Lists.Views.NewEmployees.Items;
 using Prism.Mvvm;
 using System.Collections.ObjectModel;
@@ -7,6 +8,18 @@ using System.Windows.Data;
 
 namespace SOLVONEX.UI.Views.Modules.Lists.Views
 {
+	/// <summary>
+	/// Shown in the lists' display region, whose data context is the selected list's view model.
+	/// </summary>
+	[RegisterDependency(ViewName = nameof(NewEmployeesView))]
+	public partial class NewEmployeesView : System.Windows.Controls.UserControl
+	{
+		public NewEmployeesView()
+		{
+			InitializeComponent();
+		}
+	}
+
 	/// <summary>
 	/// Lists unapproved active employees beside approved active ones so duplicates can be spotted
 	/// by comparing names.

@@ -1,5 +1,4 @@
 using SOLVONEX.SharedLibrary.DependencyInjection;
-using SOLVONEX.UI.SharedLibrary.DependencyInjection;
 using SOLVONEX.UI.Views.Modules.Lists.Views.UnapprovedItems;
 using System.Windows;
 

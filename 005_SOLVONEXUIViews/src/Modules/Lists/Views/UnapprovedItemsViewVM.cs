@@ -1,5 +1,4 @@
 using SOLVONEX.Modules.DataModel;
-using SOLVONEX.SharedLibrary.DateTimeHelper;
 using SOLVONEX.SharedLibrary.Services;
 using SOLVONEX.UI.Views.Modules.Lists.Views.UnapprovedItems;
 using Prism.Commands;

@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using SOLVONEX.SharedLibrary.DependencyInjection;
-using SOLVONEX.UI.SharedLibrary.DependencyInjection;
 
 namespace SOLVONEX.UI.Views.Modules.Lists.Views
 {

@@ -12,6 +12,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Data;
 using SOLVONEX.SharedLibrary.Helper;
+using Microsoft.EntityFrameworkCore;
 
 namespace SOLVONEX.UI.Views.Modules.Lists.Views
 {
@@ -208,7 +209,7 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views
         {
             // Requires at least one item, a non-guest user and write access.
             return UnchekedNoticesItems.Any()
-                && Parent.UserAccessLevel != UserAccessLevel.Guest
+                && Parent.UserAccessLevel != UserAccessLevel.ReadOnly
                 && Parent.HasUserWriteAccess;
         }
 
@@ -221,7 +222,7 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views
             // Re-evaluated by each item's IsSelected setter, so it turns on as soon as one item is
             // ticked.
             return UnchekedNoticesItems.Any(x => x.IsSelected)
-                && Parent.UserAccessLevel != UserAccessLevel.Guest
+                && Parent.UserAccessLevel != UserAccessLevel.ReadOnly
                  && Parent.HasUserWriteAccess;
         }
 
@@ -300,18 +301,23 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views
                 int year = MonthSelectorVM.SelectedYear;
                 int month = MonthSelectorVM.SelectedMonth.Month;
 
-                // Only year and month are compared below; the first day just carries them into the
-                // query and the items.
+                // The first day carries year and month into the items.
                 DateTime beginTime = new DateTime(year, month, 1);
+                var objects = Parent.GetFilteredObjects();
 
                 // The query runs in the background; the second callback fills the collection, and
                 // the flag and texts are handed to the data service.
                 Parent.DataService.ExecuteAsyncOperation((dataServive) =>
                 {
-                    var uncheckedNotices = dataServive.DataRepository.S_ZoneSchedules.Values
+                    // The zone schedules of the month on the filtered sites, with their zone and site.
+                    List<SOLVONEX.Modules.DataModel.S_ZoneSchedules> schedules;
+                    lock (dataServive.Context)
+                        schedules = dataServive.Context.S_ZoneSchedules.Include(x => x.C_WorkZone).ThenInclude(x => x.C_Object)
+                            .Where(x => x.Notes != null && x.S_MonthSchedule.Year == year && x.S_MonthSchedule.Month == month && objects.Contains(x.S_MonthSchedule.C_ObjectID))
+                            .ToList();
+
+                    var uncheckedNotices = schedules
                    .Where(x => !string.IsNullOrWhiteSpace(x.Notes))
-                   .Where(x => x.BeginDate.Month == beginTime.Month
-                       && x.BeginDate.Year == beginTime.Year)
                    .Select(schedule => new UncheckedNoticeItem(this)
                    {
                        Employee = Parent.DataService.DataRepository.E_Employees

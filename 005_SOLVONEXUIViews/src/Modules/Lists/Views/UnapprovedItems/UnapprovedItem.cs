@@ -44,7 +44,7 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views.UnapprovedItems
         /// <summary>
         /// Readable description of the edit token
         /// </summary>
-        public string EditToken => TokenHelper.GetTokenString(DaySchedule.H_LastUpdate, DaySchedule.H_LastUpdateTokenID, TokenType.Simple);
+        public string EditToken => TokenHelper.GetTokenString(DaySchedule.H_LastUpdate, DaySchedule.H_LastUpdateTokenID, TokenType.Updated);
         /// <summary>
         /// The Tooltip for the EditToken Label
         /// </summary>

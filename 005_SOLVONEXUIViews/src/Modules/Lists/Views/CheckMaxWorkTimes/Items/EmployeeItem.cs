@@ -145,7 +145,7 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views.CheckMaxWorkTimes.Items
                                         hours    = workday.WorkHoursTarget + workday.WorkHoursAddtional;
                                     }
                                 }
-                                else if (workday.DayType == DayType.Abzug && workday.WorkHoursPlanned > 0 && !workday.IsDeviation)
+                                else if (workday.DayType == DayType.PublicHoliday && workday.WorkHoursPlanned > 0 && !workday.IsDeviation)
                                 {
                                     dutyName = "Fx";
                                     hours    = workday.WorkHoursTarget;
@@ -156,7 +156,7 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views.CheckMaxWorkTimes.Items
                                     if (workday.WorkHoursAddtional < 0)
                                         hours = Math.Max(0, (hours + workday.WorkHoursAddtional));
                                 }
-                                else if (workday.DayType == DayType.Abzug && workday.WorkHoursAddtional > 0 && !workday.IsDeviation)
+                                else if (workday.DayType == DayType.PublicHoliday && workday.WorkHoursAddtional > 0 && !workday.IsDeviation)
                                 {
                                     dutyName = "Fx";
                                     hours    = workday.WorkHoursAddtional;

@@ -89,10 +89,10 @@ public class CostUnitZeroItem : BindableBase
 
     private void Initialize()
     {
-        // Apply is enabled only for non-Taskforce users with write access and only while the
+        // Apply is enabled only for users other than restricted readers with write access and only while the
         // edited cost unit differs from the one on the schedule.
         ApplyItemCommand = new DelegateCommand(ApplyItem, () =>
-                        Parent.Parent.UserAccessLevel != SharedLibrary.GlobalEnums.UserAccessLevel.TaskforceUser && Parent.HasUserWriteAccess && (DeviantCostUnit != S_ZoneSchedules.DeviantCostUnit)
+                        Parent.Parent.UserAccessLevel != SharedLibrary.GlobalEnums.UserAccessLevel.ReadOnlyObjectsLimited && Parent.HasUserWriteAccess && (DeviantCostUnit != S_ZoneSchedules.DeviantCostUnit)
                         );
         NavigateToObjectCommand = new DelegateCommand(NavigateToObject);
         IsInitialized = true;

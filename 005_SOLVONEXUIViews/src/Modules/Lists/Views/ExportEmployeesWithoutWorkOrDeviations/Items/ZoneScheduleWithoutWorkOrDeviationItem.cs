@@ -1,5 +1,4 @@
 using SOLVONEX.UI.Views.Modules.Scheduling.Views;
-using SOLVONEX.UI.Views.Lists.Views.ListDeviationsAndNotWorked;
 using SOLVONEX.Modules.DataModel;
 using SOLVONEX.SharedLibrary.Events;
 using SOLVONEX.SharedLibrary.LegacyServiceLocation;

@@ -1,7 +1,3 @@
-using SOLVONEX.UI.Views.Modules.Lists.Views.ListEmployeeTimeValues;
-using SOLVONEX.UI.Views.Modules.Timesheets.Print;
-using SOLVONEX.UI.Views.Modules.Timesheets.Print.Model;
-using SOLVONEX.UI.Views.Modules.Timesheets.Print.Render;
 using SOLVONEX.SharedLibrary;
 using SOLVONEX.SharedLibrary.Events;
 using SOLVONEX.SharedLibrary.Helper;

@@ -1,5 +1,4 @@
 using SOLVONEX.Modules.DataModel;
-using SOLVONEX.UI.Views.Modules.LongList.ViewsModels;
 using Prism.Commands;
 using Prism.Mvvm;
 using System;

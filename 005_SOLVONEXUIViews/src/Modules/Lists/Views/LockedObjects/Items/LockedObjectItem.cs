@@ -64,9 +64,9 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views.LockedObjects.Items
 
         private void Initialize()
         {
-            // Users at the BTLeiter access level may never lock or unlock, even when they have
+            // Division managers may never lock or unlock, even when they have
             // write access.
-            ApplyItemCommand = new DelegateCommand<string>(ApplyItem, obj => Parent.Parent.UserAccessLevel != SharedLibrary.GlobalEnums.UserAccessLevel.BTLeiter && Parent.HasUserWriteAccess);
+            ApplyItemCommand = new DelegateCommand<string>(ApplyItem, obj => Parent.Parent.UserAccessLevel != SharedLibrary.GlobalEnums.UserAccessLevel.DivisionManager && Parent.HasUserWriteAccess);
             NavigateToObjectCommand = new DelegateCommand(NavigateToObject);
         }
 

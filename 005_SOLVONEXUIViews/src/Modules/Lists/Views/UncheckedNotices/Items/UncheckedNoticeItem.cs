@@ -144,7 +144,7 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views.UncheckedNotices.Items
             {
                 // Checked once when the button asks; it is not re-checked when access changes
                 // later.
-                return Parent.Parent.UserAccessLevel != SharedLibrary.GlobalEnums.UserAccessLevel.Guest
+                return Parent.Parent.UserAccessLevel != SharedLibrary.GlobalEnums.UserAccessLevel.ReadOnly
                      && Parent.HasUserWriteAccess;
             });
             NavigateToObjectCommand = new DelegateCommand(NavigateToObject);

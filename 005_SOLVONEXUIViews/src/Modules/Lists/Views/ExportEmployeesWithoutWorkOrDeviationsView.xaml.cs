@@ -1,0 +1,17 @@
+using SOLVONEX.SharedLibrary.DependencyInjection;
+using System.Windows.Controls;
+
+namespace SOLVONEX.UI.Views.Modules.Lists.Views
+{
+    /// <summary>
+    /// Shown in the lists' display region, whose data context is the selected list's view model.
+    /// </summary>
+    [RegisterDependency(ViewName = nameof(ExportEmployeesWithoutWorkOrDeviationsView))]
+    public partial class ExportEmployeesWithoutWorkOrDeviationsView : UserControl
+    {
+        public ExportEmployeesWithoutWorkOrDeviationsView()
+        {
+            InitializeComponent();
+        }
+    }
+}
