@@ -273,4 +273,47 @@ public class ListsTests
 
         Assert.Equal(["Personalnummer;Name;Vorname", "3;Leer;Lea"], page.CreateExportData());
     }
+    /// <summary>
+    /// October 2025, every week: Max works Monday 14:00-23:00, Tuesday 06:00-10:00 and Wednesday
+    /// 05:00-19:00 (14 h); Eva works Monday to Wednesday 06:00-14:00.
+    /// </summary>
+    private (E_Employees Max, E_Employees Eva) Weeks()
+    {
+        var max = Zone(_ctx, 2025, 10, 101, 1000);
+        var eva = Zone(_ctx, 2025, 10, 201, 2000);
+        foreach (var (zone, day, from, to) in new[] { (max, 1, 14, 23), (max, 2, 6, 10), (max, 3, 5, 19), (eva, 1, 6, 14), (eva, 2, 6, 14), (eva, 3, 6, 14) })
+            _ctx.Add(new S_WeekDaySchedules { S_ZoneSchedule = zone, DayOfWeek = (short)day, HoursTotal = to - from, WorkStart = new(from, 0, 0), WorkEnd = new(to, 0, 0) });
+        _ctx.Store();
+        return (_ctx.E_Employees.Find(1000), _ctx.E_Employees.Find(2000));
+    }
+
+    [Fact]
+    public void MaxWorkTimeFlagsADayOverThirteenHoursAndPassesEightHourDays()
+    {
+        var (max, eva) = Weeks();
+        var page = new CheckMaxWorkTimesViewVM(Parent(2025, 10));
+        var items = new[] { max, eva }.Select(x => new UI.Views.Modules.Lists.Views.CheckMaxWorkTimes.Items.EmployeeItem(page, x)).ToArray();
+
+        foreach (var item in items)
+            World.Wait<bool>(done => item.LoadData(() => done(true)));
+
+        Assert.Equal((14, new DateTime(2025, 10, 1), true), (items[0].MaxDayWork, items[0].MaxDayDay, items[0].MaxDayWorkExceedsLimit));
+        Assert.Equal((8, false), (items[1].MaxDayWork, items[1].MaxDayWorkExceedsLimit));
+    }
+
+    [Fact]
+    public void RestTimeFlagsSevenHoursBetweenMondayAndTuesdayAndPassesSixteen()
+    {
+        var (max, eva) = Weeks();
+        var page = new CheckRestTimesViewVM(Parent(2025, 10));
+        var items = new[] { max, eva }.Select(x => new UI.Views.Modules.Lists.Views.CheckRestTimes.Items.EmployeeItem(page, x)).ToArray();
+
+        foreach (var item in items)
+            World.Wait<bool>(done => item.LoadData(() => done(true)));
+
+        Assert.True(items[0].RestTimeFallsBelowLimit);
+        Assert.StartsWith("Ruhezeit von 11h unterschritten:", items[0].RestTimeStatus);
+        Assert.Contains("Ende: 06.10. 23:00 Beginn: 07.10. 06:00", items[0].RestTimeStatus);
+        Assert.Equal((false, "Keine Ruhezeit-Verletzung"), (items[1].RestTimeFallsBelowLimit, items[1].RestTimeStatus));
+    }
 }
