@@ -274,13 +274,13 @@ public class ListsTests
         Assert.Equal(["Personalnummer;Name;Vorname", "3;Leer;Lea"], page.CreateExportData());
     }
     /// <summary>
-    /// October 2025, every week: Max works Monday 14:00-23:00, Tuesday 06:00-10:00 and Wednesday
+    /// October 2025 (or the given month), every week: Max works Monday 14:00-23:00, Tuesday 06:00-10:00 and Wednesday
     /// 05:00-19:00 (14 h); Eva works Monday to Wednesday 06:00-14:00.
     /// </summary>
-    private (E_Employees Max, E_Employees Eva) Weeks()
+    private (E_Employees Max, E_Employees Eva) Weeks(short month = 10)
     {
-        var max = Zone(_ctx, 2025, 10, 101, 1000);
-        var eva = Zone(_ctx, 2025, 10, 201, 2000);
+        var max = Zone(_ctx, 2025, month, 101, 1000);
+        var eva = Zone(_ctx, 2025, month, 201, 2000);
         foreach (var (zone, day, from, to) in new[] { (max, 1, 14, 23), (max, 2, 6, 10), (max, 3, 5, 19), (eva, 1, 6, 14), (eva, 2, 6, 14), (eva, 3, 6, 14) })
             _ctx.Add(new S_WeekDaySchedules { S_ZoneSchedule = zone, DayOfWeek = (short)day, HoursTotal = to - from, WorkStart = new(from, 0, 0), WorkEnd = new(to, 0, 0) });
         _ctx.Store();
@@ -315,5 +315,29 @@ public class ListsTests
         Assert.StartsWith("Ruhezeit von 11h unterschritten:", items[0].RestTimeStatus);
         Assert.Contains("Ende: 06.10. 23:00 Beginn: 07.10. 06:00", items[0].RestTimeStatus);
         Assert.Equal((false, "Keine Ruhezeit-Verletzung"), (items[1].RestTimeFallsBelowLimit, items[1].RestTimeStatus));
+    }
+    /// <summary>
+    /// September and October alike, but Max's default site was the Schule (4712) until October:
+    /// only his row is flagged and printed.
+    /// </summary>
+    [Fact]
+    public void FactorListCheckFlagsAChangedCostUnitAndPrintsTheFlaggedRows()
+    {
+        Weeks(9);
+        var (max, eva) = Weeks();
+        _ctx.Add(new H_E_Employees { AuditType = "U", AuditDate = new DateTime(2025, 1, 15), E_EmployeeID = 1000, C_ObjectID = 20 });
+        _ctx.Add(new H_E_Employees { AuditType = "U", AuditDate = new DateTime(2025, 10, 1), E_EmployeeID = 1000, C_ObjectID = 10 });
+        var page = new FactorListEvaluationViewVM(Parent(2025, 10));
+        var items = new[] { max, eva }.Select(x => new UI.Views.Modules.Lists.Views.FactorListEvaluation.Items.EmployeeItem(page, x)).ToList();
+
+        foreach (var item in items)
+            World.Wait<bool>(done => item.LoadData(() => done(true)));
+
+        Assert.Equal(("4712", "4711", true, true), (items[0].PreviousMonthCostUnit, items[0].CurrentMonthCostUnit, items[0].CurrentMonthCostUnitChanged, items[0].IsSelectedForPrinting));
+        Assert.Equal(("4712", "4712", false), (items[1].PreviousMonthCostUnit, items[1].CurrentMonthCostUnit, items[1].IsSelectedForPrinting));
+        using var pdf = UglyToad.PdfPig.PdfDocument.Open(new UI.Views.Modules.Lists.Views.FactorListEvaluation.Items.PdfRenderer().Render(2025, 10, [.. items.Where(x => x.IsSelectedForPrinting)]));
+        var text = string.Join(" ", pdf.GetPages().SelectMany(p => p.GetWords()).Select(w => w.Text));
+        Assert.Contains("Muster", text);
+        Assert.DoesNotContain("Beispiel", text);
     }
 }

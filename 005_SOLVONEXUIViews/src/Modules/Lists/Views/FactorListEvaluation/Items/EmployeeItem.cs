@@ -315,9 +315,11 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views.FactorListEvaluation.Items
                     PreviousMonthResult = result.Item1;
                     CurrentMonthResult = result.Item2;
 
-                    // A null cost unit becomes "fehlt", which CurrentMonthCostUnitChanged
-                    // deliberately ignores.
-                    PreviousMonthCostUnit = result.Item3?.ToString() ?? "fehlt";
+                    // The repository names the previous month's default site; its cost unit is
+                    // what the current month's is compared with. A missing one becomes "fehlt",
+                    // which CurrentMonthCostUnitChanged deliberately ignores.
+                    PreviousMonthCostUnit = result.Item3 is int objectID && Parent.DataService.DataRepository.C_Objects.TryGetValue(objectID, out var previousObject)
+                        ? previousObject.CostUnit.ToString() : "fehlt";
                     ContractWeekWorkTime = result.Item4;
 
                     Refresh();
