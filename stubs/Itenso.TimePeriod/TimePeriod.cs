@@ -6,7 +6,6 @@ public interface ITimePeriod
 {
     DateTime Start { get; }
     DateTime End { get; }
-    TimeSpan Duration { get; }
 }
 
 public class TimeRange : ITimePeriod
@@ -36,7 +35,6 @@ public class TimePeriodCollection : List<ITimePeriod>, ITimePeriod
 
     public DateTime Start => Count == 0 ? DateTime.MinValue : this.Min(p => p.Start);
     public DateTime End => Count == 0 ? DateTime.MaxValue : this.Max(p => p.End);
-    public TimeSpan Duration => End - Start;
 }
 
 public class TimeCalendar { }

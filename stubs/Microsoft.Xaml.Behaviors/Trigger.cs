@@ -23,14 +23,11 @@ namespace Microsoft.Xaml.Behaviors
 
         void IAttachable.Detach()
         {
-            OnDetaching();
             Actions.Attach(null);
             AssociatedObject = null;
         }
 
         protected virtual void OnAttached() { }
-
-        protected virtual void OnDetaching() { }
 
         protected void InvokeActions(object parameter)
         {
@@ -42,11 +39,9 @@ namespace Microsoft.Xaml.Behaviors
 
     public abstract class TriggerAction : Freezable, IAttachable
     {
-        protected DependencyObject AssociatedObject { get; private set; }
+        void IAttachable.Attach(DependencyObject associatedObject) { }
 
-        void IAttachable.Attach(DependencyObject associatedObject) => AssociatedObject = associatedObject;
-
-        void IAttachable.Detach() => AssociatedObject = null;
+        void IAttachable.Detach() { }
 
         protected internal abstract void Invoke(object parameter);
 

@@ -19,9 +19,9 @@ public class PdfPaddings
     }
 
     public float Left { get; set; }
-    public float Top { get; set; }
+    public float Top { get; }
     public float Right { get; set; }
-    public float Bottom { get; set; }
+    public float Bottom { get; }
 
     internal PdfPaddings Copy() => (PdfPaddings)MemberwiseClone();
 }
@@ -165,11 +165,6 @@ public class PdfGridLayoutFormat
     public RectangleF PaginateBounds { get; set; }
 }
 
-public class PdfGridLayoutResult : PdfLayoutResult
-{
-    internal PdfGridLayoutResult(RectangleF bounds) : base(bounds) { }
-}
-
 public class PdfGrid
 {
     private static readonly PdfFont DefaultFont = new PdfStandardFont(PdfFontFamily.Helvetica, 8);
@@ -189,14 +184,14 @@ public class PdfGrid
 
     public void Draw(PdfGraphics graphics, float x, float y) => Layout(null, graphics, x, y, null);
 
-    public PdfGridLayoutResult Draw(PdfPage page, float x, float y) => Layout(page, page.Graphics, x, y, null);
+    public PdfLayoutResult Draw(PdfPage page, float x, float y) => Layout(page, page.Graphics, x, y, null);
 
     // Breaks onto new pages of the document where a row would pass the bottom of the paginate
     // bounds; there the grid goes on at their top left, below the header rows if RepeatHeader.
-    public PdfGridLayoutResult Draw(PdfPage page, PointF location, PdfGridLayoutFormat format) =>
+    public PdfLayoutResult Draw(PdfPage page, PointF location, PdfGridLayoutFormat format) =>
         Layout(page, page.Graphics, location.X, location.Y, format);
 
-    private PdfGridLayoutResult Layout(PdfPage page, PdfGraphics g, float x, float y, PdfGridLayoutFormat format)
+    private PdfLayoutResult Layout(PdfPage page, PdfGraphics g, float x, float y, PdfGridLayoutFormat format)
     {
         float top = y, bottom = format?.PaginateBounds.Bottom ?? float.MaxValue;
         foreach (var header in Headers) y = DrawRow(g, Cells(header), x, y);
@@ -215,7 +210,7 @@ public class PdfGrid
             y = DrawRow(g, cells, x, y);
             empty = false;
         }
-        return new PdfGridLayoutResult(new RectangleF(x, top, Columns.Sum(c => c.Width), y - top));
+        return new PdfLayoutResult(new RectangleF(x, top, Columns.Sum(c => c.Width), y - top));
     }
 
     private record Cell(float X, float Width, PdfGridCellStyle Style, PdfPaddings Padding, PdfFont Font, PdfStringFormat Format, List<string> Lines);

@@ -30,7 +30,4 @@ public abstract class BindableBase : INotifyPropertyChanged
         => OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
 
     protected virtual void OnPropertyChanged(PropertyChangedEventArgs args) => PropertyChanged?.Invoke(this, args);
-
-    protected virtual void OnPropertyChanged([CallerMemberName] string propertyName = null)
-        => OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
 }

@@ -7,7 +7,7 @@ using Prism.Ioc;
 
 namespace Prism.Container.DryIoc;
 
-public class ContainerExtension : IContainerExtension, IServiceProvider, IServiceProviderIsService
+public class ContainerExtension : IContainerRegistry, IContainerProvider, IServiceProvider, IServiceProviderIsService
 {
     private readonly IServiceCollection _services = new ServiceCollection();
     private readonly Dictionary<string, Type> _views = new();

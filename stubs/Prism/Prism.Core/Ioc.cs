@@ -30,10 +30,6 @@ public interface IContainerProvider
     object Resolve(Type type, string name);
 }
 
-public interface IContainerExtension : IContainerRegistry, IContainerProvider
-{
-}
-
 public static class ContainerExtensions
 {
     public static void Register<T>(this IContainerRegistry registry, Func<T> factoryMethod)

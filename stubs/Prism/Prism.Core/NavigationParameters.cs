@@ -10,15 +10,7 @@ public class NavigationParameters : IEnumerable<KeyValuePair<string, object>>
 
     public NavigationParameters() { }
 
-    public object this[string key]
-    {
-        get => _entries.FirstOrDefault(e => e.Key == key).Value;
-        set
-        {
-            var i = _entries.FindIndex(e => e.Key == key);
-            if (i >= 0) _entries[i] = new(key, value); else _entries.Add(new(key, value));
-        }
-    }
+    public object this[string key] => _entries.FirstOrDefault(e => e.Key == key).Value;
 
     public void Add(string key, object value) => _entries.Add(new(key, value));
 
