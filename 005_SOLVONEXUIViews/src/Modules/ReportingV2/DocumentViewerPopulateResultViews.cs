@@ -217,7 +217,9 @@ namespace SOLVONEX.UI.Views.Modules.ReportingV2
                 var tempFile = TempFile = new FileInfo(Path.GetTempFileName());
                 results = Results.Select(x => x).ToArray();
 
-                TaskHelper.ExecuteAsync(() =>
+                // The pages are WPF elements: they are built on the behaviour's STA thread (made anew
+                // after an unload disposed it).
+                Task.Factory.StartNew(() =>
                 {
                     var localResults = results;
 
@@ -304,7 +306,7 @@ namespace SOLVONEX.UI.Views.Modules.ReportingV2
 
                     // CRITICAL: Give events time to propagate and XPS cache to release
                     Thread.Sleep(1000);
-                }, () =>
+                }, CancellationToken.None, TaskCreationOptions.None, StaScheduler ??= new StaTaskScheduler(1)).ContinueWith(_ =>
                 {
                     Process = 100;
 
@@ -343,7 +345,7 @@ namespace SOLVONEX.UI.Views.Modules.ReportingV2
 
                     // CRITICAL: Force garbage collection after document assignment
                     GC.Collect();
-                });
+                }, StaticSyncContext.SyncScheduler);
             }
             else
             {
