@@ -873,6 +873,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling
             RefreshDayItemsForObject();
             ReloadMonthSchedule();
             FlatChargeLimit = DataService.DataRepository.GetFlatChargeLimit(MonthSelectorVM.SelectedYear, MonthSelectorVM.SelectedMonth!.Month);
+            RaisePropertyChanged(nameof(FlatChargeLimit));
 
             ExportDataCommand.RaiseCanExecuteChanged();
         }
