@@ -1,3 +1,5 @@
+using System.Diagnostics;
+using System.Windows;
 using SOLVONEX.SharedLibrary.Events;
 using SOLVONEX.SharedLibrary.Regions;
 using SOLVONEX.SharedLibrary.Services;
@@ -15,11 +17,7 @@ namespace SOLVONEX.Shell
     /// </summary>
     public class NavigationModule : IModule
     {
-        private string _lastMenuView;
-
         private IRegionManager RegionManager { get; set; }
-
-        private INavigationStatusService StatusService { get; set; }
 
         public void RegisterTypes(IContainerRegistry containerRegistry)
         {
@@ -28,10 +26,9 @@ namespace SOLVONEX.Shell
         public void OnInitialized(IContainerProvider containerProvider)
         {
             RegionManager = containerProvider.Resolve<IRegionManager>();
-            StatusService = containerProvider.Resolve<INavigationStatusService>();
             var aggregator = containerProvider.Resolve<IEventAggregator>();
 
-            aggregator.GetEvent<PubSubEvent<IChangeMenuViewEvent>>().Subscribe(e => Navigate(RegionNames.MAIN_REGION, _lastMenuView = e.AssociatedView), ThreadOption.UIThread, true);
+            aggregator.GetEvent<PubSubEvent<IChangeMenuViewEvent>>().Subscribe(e => Navigate(RegionNames.MAIN_REGION, e.AssociatedView), ThreadOption.UIThread, true);
             aggregator.GetEvent<PubSubEvent<IShowUserDialogEvent>>().Subscribe(OnShowUserDialog, ThreadOption.UIThread, true);
             aggregator.GetEvent<PubSubEvent<ICloseUserDialogEvent>>().Subscribe(_ => RegionManager.Regions[RegionNames.DIALOG_REGION].RemoveAll(), ThreadOption.UIThread, true);
             aggregator.GetEvent<PubSubEvent<IShowVersionDialogEvent>>().Subscribe(_ => Navigate(RegionNames.DIALOG_REGION, WellKnownViews.VERSION_DIALOG_VIEW), ThreadOption.UIThread, true);
@@ -60,28 +57,23 @@ namespace SOLVONEX.Shell
         }
 
         /// <summary>
-        /// The menu picks its first entry when it is created; after a later login the view chosen
-        /// last is shown again.
+        /// The menu, created here, picks its first entry, which replaces the login in MainRegion.
         /// </summary>
         private void OnUserLogin(IUserLoginEvent e)
         {
             Navigate(RegionNames.HEADER_REGION, WellKnownViews.HEADER_VIEW);
             Navigate(RegionNames.MENU_REGION, WellKnownViews.MENU_VIEW);
-            if (_lastMenuView != null)
-                Navigate(RegionNames.MAIN_REGION, _lastMenuView);
         }
 
         /// <summary>
-        /// Writes the logout time, empties the shell and shows the login again.
+        /// The menu, the lists and the schedule are singletons that read the user's rights once: the
+        /// program starts anew at the login, and this instance ends through its closing path, which
+        /// writes the logout time and saves the open schedule.
         /// </summary>
         private void OnUserLogout(IUserLogoutEvent e)
         {
-            StatusService.SetCurrentUser(null, _ =>
-            {
-                foreach (var region in new[] { RegionNames.HEADER_REGION, RegionNames.MENU_REGION, RegionNames.DIALOG_REGION, RegionNames.MAIN_REGION })
-                    RegionManager.Regions[region].RemoveAll();
-                Navigate(RegionNames.MAIN_REGION, WellKnownViews.LOGIN_VIEW);
-            });
+            Process.Start(Environment.ProcessPath!, Environment.GetCommandLineArgs().Skip(1));
+            Application.Current.MainWindow.Close();
         }
     }
 }
