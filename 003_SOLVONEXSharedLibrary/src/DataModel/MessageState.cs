@@ -8,7 +8,5 @@ public enum MessageState : short
 {
     Uncommitted = 1,
     Read = 2,
-    Forwarded = 3,
-    Answered = 4,
     Deleted = 5
 }

@@ -54,7 +54,7 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views
             {
                 FileName = $"{DateTime.Now:yyyy-MM-dd_HH-mm}_Mitarbeiter_ohne_Fehl-Produktivzeiten_{MonthSelectorVM.SelectedYear}-{MonthSelectorVM.SelectedMonth.Month}.csv",
                 DefaultExt = "csv",
-                Filter = "Excel Export|*.csv",
+                Filter = "CSV|*.csv",
                 InitialDirectory = Environment.GetFolderPath(Environment.SpecialFolder.Desktop),
                 Title = "Bitte wählen Sie den Speicherort und den Dateinamen für die Export-Datei"
             };
