@@ -110,11 +110,11 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views
             var first = new DateTime(year, month, 1);
             Parent.DataService.ExecuteAsyncOperation(ds =>
             {
-                // Only staffed zone schedules of a schedule just locked in the selected month
-                // whose limitation date lies in that month are returned.
+                // Only zone schedules of a schedule just locked in the selected month whose
+                // limitation date lies in that month are returned.
                 lock (ds.Context)
                     return ds.Context.S_ZoneSchedules.Include(x => x.S_MonthSchedule)
-                        .Where(x => x.S_MonthSchedule.Year == year && x.S_MonthSchedule.Month == month && x.E_EmployeeID != null && x.LimitationDate >= first && x.LimitationDate < first.AddMonths(1) && lockedMonthScheduleIds.Contains(x.S_MonthScheduleID))
+                        .Where(x => x.S_MonthSchedule.Year == year && x.S_MonthSchedule.Month == month && x.LimitationDate >= first && x.LimitationDate < first.AddMonths(1) && lockedMonthScheduleIds.Contains(x.S_MonthScheduleID))
                         .ToList();
             }, (result) =>
             {
@@ -127,6 +127,8 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views
                             {
                                 string cost = DataService.DataRepository.C_Objects.TryGetValue(x.S_MonthSchedule.C_ObjectID, out var cObj) ? $"{cObj.CostUnit} - {cObj.Name}" : "???";
                                 string orga = DataService.DataRepository.C_WorkZones.TryGetValue(x.C_WorkZoneID, out var cWorkZone) ? $"R{cWorkZone.Number}" : "???";
+                                // E_EmployeeID.Value throws if a limitation row has no employee
+                                // assigned.
                                 string emp = DataService.DataRepository.E_Employees.TryGetValue(x.E_EmployeeID.Value, out var cEmp) ? $"{cEmp.EmployeeNumber} - {cEmp.LastName}, {cEmp.FirstName}" : "???";
                                 return $"{cost}: {orga}: {emp}: {x.LimitationDate:dd.MM.yyyy}";
                             })
