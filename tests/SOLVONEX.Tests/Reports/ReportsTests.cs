@@ -94,7 +94,7 @@ public class FactorListTests
         ReportsWorld.Zone(ctx, 10, 2025, 3, 102, 2000, null, null, (0, 5)).IsJumper = true;
         ReportsWorld.Start(ctx);
         // As FactorListViewVM.PrintSelection and ExportSelection join them.
-        return ctx.E_Employees.OrderBy(x => x.EmployeeNumber).Select(x => Factor.PrintTask.Run(2025, 3, x).Result).ToList();
+        return ctx.E_Employees.OrderBy(x => x.EmployeeNumber).ToList().Select(x => Factor.PrintTask.Run(2025, 3, x).Result).ToList();
     }
 
     [Fact]
