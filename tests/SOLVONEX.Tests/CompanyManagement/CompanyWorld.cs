@@ -13,11 +13,9 @@ namespace SOLVONEX.Tests.CompanyManagement;
 /// The program's DataService on World's SQLite context with a TestRepository in place of DataRepository.Instance, filled
 /// from the context as [dbo].[GetDataRepository] fills it. The service locator serves both; the admin (user 1) is logged in.
 /// </summary>
-public class CompanyWorld : DispatchProxy
+public class CompanyWorld : WithRepository
 {
-    private IDataService _service;
-
-    public TestRepository Repository { get; private set; }
+    public new TestRepository Repository => (TestRepository)base.Repository;
 
     public INavigationStatusService Status { get; private set; }
 
@@ -38,9 +36,7 @@ public class CompanyWorld : DispatchProxy
         foreach (var user in ctx.U_Users.Local)
             user.IsActive = true;
         ctx.Store();
-        var world = (CompanyWorld)(object)Create<IDataService, CompanyWorld>();
-        world._service = World.Service(ctx);
-        world.Repository = new TestRepository
+        var world = (CompanyWorld)(object)Create<CompanyWorld>(World.Service(ctx), new TestRepository
         {
             Context = ctx,
             C_Companies = ctx.C_Companies.Where(x => x.IsActive).ToDictionary(x => x.C_CompanyID),
@@ -51,7 +47,7 @@ public class CompanyWorld : DispatchProxy
             TY_COM_SpecialHolidays = ctx.TY_COM_SpecialHolidays.ToDictionary(x => x.TY_COM_SpecialHolidayID),
             TY_COM_WorkUnits = ctx.TY_COM_WorkUnits.ToDictionary(x => x.TY_COM_WorkUnitID),
             U_Users = ctx.U_Users.ToDictionary(x => x.U_UserID),
-        };
+        });
         var provider = new ServiceCollection().AddSingleton<IEventAggregator>(new EventAggregator()).AddSingleton(world.Data)
             .AddSingleton<INavigationStatusService, NavigationStatusService>().BuildServiceProvider();
         ServiceLocator.Current.SetServiceProvider(provider);
@@ -62,14 +58,12 @@ public class CompanyWorld : DispatchProxy
 
     protected override object Invoke(MethodInfo method, object[] args)
     {
-        if (method.Name == "get_DataRepository")
-            return Repository;
         if (method.Name == nameof(IDataService.SaveChanges))
         {
             Saved.Reset();
             var completed = (Action<bool>)args[0];
             args[0] = (Action<bool>)(result => { completed?.Invoke(result); Saved.Set(); });
         }
-        return method.Invoke(_service, args);
+        return base.Invoke(method, args);
     }
 }

@@ -1,3 +1,4 @@
+using System.Reflection;
 using Microsoft.Extensions.Logging.Abstractions;
 using SOLVONEX.Modules.DataLayer;
 using SOLVONEX.Modules.DataModel;
@@ -60,6 +61,12 @@ public static class World
         return service;
     }
 
+    /// <summary>
+    /// The same service with the test's lookup cache in place of DataRepository.Instance, which
+    /// [dbo].[GetDataRepository] fills (SQL Server only).
+    /// </summary>
+    public static IDataService Service(TimeScheduleEntities context, IDataRepository repository) => WithRepository.Create(Service(context), repository);
+
     public static T Wait<T>(Action<Action<T>> call)
     {
         var done = new TaskCompletionSource<T>();
@@ -110,5 +117,38 @@ public static class World
     {
         ctx.SaveChanges();
         ctx.ChangeTracker.Clear();
+    }
+}
+
+/// <summary>
+/// Hands every IDataService call on to the program's DataService but for the lookup cache, which it
+/// answers from the test's repository; Initialize calls back at once, the context being in place.
+/// </summary>
+public class WithRepository : DispatchProxy
+{
+    private IDataService _service;
+
+    protected IDataRepository Repository { get; private set; }
+
+    public static IDataService Create(IDataService service, IDataRepository repository) => Create<WithRepository>(service, repository);
+
+    protected static IDataService Create<TProxy>(IDataService service, IDataRepository repository) where TProxy : WithRepository
+    {
+        var proxy = Create<IDataService, TProxy>();
+        ((WithRepository)(object)proxy)._service = service;
+        ((WithRepository)(object)proxy).Repository = repository;
+        return proxy;
+    }
+
+    protected override object Invoke(MethodInfo method, object[] args)
+    {
+        if (method.Name == "get_DataRepository")
+            return Repository;
+        if (method.Name == nameof(IDataService.Initialize))
+        {
+            ((Action)args[0])?.Invoke();
+            return null;
+        }
+        return method.Invoke(_service, args);
     }
 }

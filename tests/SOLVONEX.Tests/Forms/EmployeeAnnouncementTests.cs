@@ -1,6 +1,5 @@
 using System.Net;
 using System.Net.Sockets;
-using System.Reflection;
 using ellenex.Stundenlisten.Services.Api;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -108,26 +107,6 @@ public class EmployeeAnnouncementTests
     }
 
     /// <summary>
-    /// The program's DataService on SQLite with the test's lookup cache in place of DataRepository.Instance.
-    /// </summary>
-    public class WithRepository : DispatchProxy
-    {
-        private DataService _service;
-        private IDataRepository _repository;
-
-        public static IDataService Create(DataService service, IDataRepository repository)
-        {
-            var proxy = Create<IDataService, WithRepository>();
-            ((WithRepository)(object)proxy)._service = service;
-            ((WithRepository)(object)proxy)._repository = repository;
-            return proxy;
-        }
-
-        protected override object Invoke(MethodInfo method, object[] args) =>
-            method.Name == "get_DataRepository" ? _repository : method.Invoke(_service, args);
-    }
-
-    /// <summary>
     /// Menu "Formulare" for the division manager (user 2): FormsViewVM navigated to, its first form
     /// selected; the mail goes to <paramref name="apiBaseAddress"/>.
     /// </summary>
@@ -149,7 +128,7 @@ public class EmployeeAnnouncementTests
             TY_E_EmployeeFileTypes = ctx.TY_E_EmployeeFileTypes.ToDictionary(x => x.TY_E_EmployeeFileTypeID),
             TY_S_EmployeeTaxTypes = ctx.TY_S_EmployeeTaxTypes.ToDictionary(x => x.TY_S_EmployeeTaxTypeID),
         };
-        var dataService = WithRepository.Create(World.Service(ctx), repository);
+        var dataService = World.Service(ctx, repository);
         ServiceLocator.Current.SetServiceProvider(new ServiceCollection().AddSingleton<IEventAggregator>(new EventAggregator()).AddSingleton(dataService)
             .AddSingleton<INavigationStatusService, NavigationStatusService>()
             .AddSingleton<IApiService>(new ApiService(new ApiSettings(apiBaseAddress, "geheim"), NullLogger<ApiService>.Instance)).BuildServiceProvider());

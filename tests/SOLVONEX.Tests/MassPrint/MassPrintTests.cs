@@ -66,7 +66,7 @@ public class MassPrintTests
                                        Rule(WageType.NightAddition, SummaryTypeId.NightAdditionWithTax, true), Rule(WageType.SundayAddition, SummaryTypeId.Hours),
                                        Rule(WageType.SundayAddition, SummaryTypeId.SundayAddition), Rule(WageType.HolidayUnproductive, SummaryTypeId.Holiday)]
         };
-        ServiceLocator.Current.SetServiceProvider(new ServiceCollection().AddSingleton<IEventAggregator>(new EventAggregator()).AddSingleton<IDataService>(new Service(ctx, repository))
+        ServiceLocator.Current.SetServiceProvider(new ServiceCollection().AddSingleton<IEventAggregator>(new EventAggregator()).AddSingleton(World.Service(ctx, repository))
             .AddSingleton<ILogger>(NullLogger.Instance).AddSingleton<ILoadingDialogService>(new DataLayer.Dialogs()).AddSingleton<INavigationStatusService, NavigationStatusService>().BuildServiceProvider());
         return ctx;
     }
@@ -75,20 +75,6 @@ public class MassPrintTests
     /// The program's DataService on the SQLite context, with the test's lookups in place of
     /// DataRepository.Instance; the context is there, so initializing has nothing left to do.
     /// </summary>
-    private sealed class Service : DataService, IDataService
-    {
-        public Service(TimeScheduleEntities context, IDataRepository repository) : base(NullLogger.Instance, null, new DataLayer.Dialogs())
-        {
-            DataRepository = repository;
-            typeof(DataService).GetProperty(nameof(Context))!.SetValue(this, context);
-            typeof(DataService).GetProperty(nameof(IsContextInitialized))!.SetValue(this, true);
-        }
-
-        public new IDataRepository DataRepository { get; }
-
-        public new void Initialize(Action completedAction = null) => completedAction?.Invoke();
-    }
-
     private static PrintTask Print(bool printEmptyWorkZones = false, bool refreshBilling = false, bool refreshCalculation = false) =>
         PrintTask.Run(printEmptyWorkZones, false, refreshBilling, refreshCalculation, 2025, 5, 10, null, null, 1, 1).Result;
 
