@@ -89,12 +89,12 @@ public static class HolidayCalculator
         else
         {
             holidayInformation = stat == null ? HolidayInformation.None : new HolidayInformation(stat.Date, stat.Holiday);
-            // Sunday takes priority over a static holiday that was not official for this state, so
-            // a Sunday is always Holiday.
+            // A static holiday that is not official for this state is a Holiday, as a Sunday is;
+            // any other day is a NormalDay.
             holidayInformation.ObjectDayType = date.DayOfWeek == DayOfWeek.Sunday
                 ? DayType.Holiday
                 : stat != null
-                    ? DayType.PublicHoliday
+                    ? DayType.Holiday
                     : DayType.NormalDay;
         }
         holidays[date] = holidayInformation;

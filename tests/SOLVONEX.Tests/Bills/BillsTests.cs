@@ -17,7 +17,8 @@ namespace SOLVONEX.Tests.Bills;
 /// <summary>
 /// October 2025 of employee 1000 (Muster, Max) in Bavaria: zone 4711 R1 works Thursdays and
 /// Fridays 06:00-14:30, zone 4712 R1 Sundays 18:00-22:00. Unexcused absence ("UE", denies the
-/// holiday next to it) on Thu 2nd before the holiday Fri 3rd; Fri 31st is a holiday as well. Sun
+/// holiday next to it) on Thu 2nd before the holiday Fri 3rd; Fri 31st is Reformationstag, which
+/// Bavaria does not make statutory. Sun
 /// 12th: 2 h window cleaning (GR) 14:00-16:00 in 4712 and 3 h substitution "VT 2" in 4711; Sat
 /// 18th: 7 h substitution "VT 1" in 4711 on a day with no timed work.
 /// </summary>
@@ -78,7 +79,7 @@ public class BillsTests
 
         var zones = bill.EmployeeWorkzones.ToDictionary(x => x.CostUnit);
         // 10 Thursdays and Fridays of 8 h: the absence removes the 2nd's hours and, as the working
-        // day before, the holiday's on the 3rd; the 31st stays paid. Plus 3 + 7 h substitution.
+        // day before, the holiday's on the 3rd; the 31st is worked. Plus 3 + 7 h substitution.
         Assert.Equal(74, zones[4711].ZoneSum);
         Assert.Equal("UE", zones[4711].Workdays[new(2025, 10, 3)].WorkDisplay);
         Assert.Equal("8,00", zones[4711].Workdays[new(2025, 10, 31)].WorkDisplay);
@@ -116,8 +117,11 @@ public class BillsTests
         // runs on SQL Server only; failing that the part stays without times, with a break above 6 h.
         var saturday = list.EmployeeWorkzones.SelectMany(x => x.Workdays).Single(x => x.Day == new DateTime(2025, 10, 18));
         Assert.Equal((null, null, 0.5, " VT 1 [X]"), (saturday.WorkStart, saturday.WorkEnd, saturday.WorkBreak, saturday.Hint));
-        // Holidays without "P" are not listed; the absence is kept but not printed.
-        Assert.DoesNotContain(list.EmployeeWorkzones.SelectMany(x => x.Workdays), x => x.Day.Day is 3 or 31);
+        // Statutory holidays without "P" are not listed, a holiday the state does not make statutory
+        // is; the absence is kept but not printed.
+        Assert.DoesNotContain(list.EmployeeWorkzones.SelectMany(x => x.Workdays), x => x.Day.Day == 3);
+        var reformationDay = list.EmployeeWorkzones.SelectMany(x => x.Workdays).Single(x => x.Day.Day == 31);
+        Assert.Equal((new(6, 0, 0), new(14, 30, 0)), (reformationDay.WorkStart, reformationDay.WorkEnd));
         Assert.False(list.HasIntersections());
 
         var text = Text(new Customs.PdfRenderer().Render([list], false));

@@ -31,7 +31,7 @@ public class CompanyWorld : WithRepository
         var ctx = World.Create();
         ctx.Add(new TY_COM_WorkUnits { TY_COM_WorkUnitID = 1, Name = "Stunde" });
         ctx.Add(new S_CraftTypes { S_CraftTypeID = 1, Name = "Reinigung", ShortName = "RE", IsActive = true });
-        ctx.Add(new TY_COM_SpecialHolidays { TY_COM_SpecialHolidayID = 1, Name = "Augsburger Friedensfest", Description = "Augsburg", TY_COM_FederalStateID = 1, IsActive = true });
+        ctx.Add(new TY_COM_SpecialHolidays { TY_COM_SpecialHolidayID = 1, Name = "Augsburger Friedensfest", Description = "Augsburg", TY_COM_FederalStateID = 2, IsActive = true });
         arrange?.Invoke(ctx);
         foreach (var user in ctx.U_Users.Local)
             user.IsActive = true;

@@ -42,6 +42,6 @@ public class SettingsTests
 
         world.Context.ChangeTracker.Clear();
         var saved = world.Context.TY_COM_SpecialHolidays.Single(x => x.Name == "Fronleichnam");
-        Assert.Equal((new DateTime(2026, 6, 4), (short?)1, false, true, 1), (saved.YearlyDate, saved.TY_COM_FederalStateID, saved.DefaultGrantHoliday, saved.IsActive, saved.H_LastUpdateTokenID));
+        Assert.Equal((new DateTime(2026, 6, 4), (short?)2, false, true, 1), (saved.YearlyDate, saved.TY_COM_FederalStateID, saved.DefaultGrantHoliday, saved.IsActive, saved.H_LastUpdateTokenID));
     }
 }

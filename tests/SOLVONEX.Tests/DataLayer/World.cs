@@ -79,14 +79,14 @@ public static class World
     {
         var ctx = SqliteDb.Create();
         ctx.Add(new TY_COM_Nations { TY_COM_NationID = 1, Name = "Deutschland", ShortName = "DE" });
-        ctx.Add(new TY_COM_FederalStates { TY_COM_FederalStateID = 1, Name = "Bayern", ShortName = "BY", TY_COM_NationID = 1 });
+        ctx.Add(new TY_COM_FederalStates { TY_COM_FederalStateID = 2, Name = "Bayern", ShortName = "BY", TY_COM_NationID = 1 });
         ctx.AddRange(new TY_S_EmployeeTaxTypes { TY_S_EmployeeTaxTypeID = 1, Name = "Brutto", ShortName = "B", TaxType = "B" },
                      new TY_S_EmployeeTaxTypes { TY_S_EmployeeTaxTypeID = 2, Name = "Netto (Pauschal)", ShortName = "N", TaxType = "N" });
         ctx.AddRange(new TY_U_UserAccessTypes { TY_U_UserAccessTypeID = 1, Name = "Admin" }, new TY_U_UserAccessTypes { TY_U_UserAccessTypeID = 3, Name = "Bereichsleiter" });
         ctx.Add(new TY_U_ObjectRelationTypes { TY_U_ObjectRelationTypeID = 1, Name = "Bereichsleiter" });
         ctx.Add(new TY_U_EmployeeRelationTypes { TY_U_EmployeeRelationTypeID = 1, Name = "Bereichsleiter" });
-        ctx.AddRange(new C_Companies { C_CompanyID = 1, CompanyName = "Nord", Name = "Nord", FullName = "Nord", CompanyNumber = 1, TY_COM_FederalStateID = 1, IsActive = true },
-                     new C_Companies { C_CompanyID = 2, CompanyName = "Süd", Name = "Süd", FullName = "Süd", CompanyNumber = 2, TY_COM_FederalStateID = 1, IsActive = true });
+        ctx.AddRange(new C_Companies { C_CompanyID = 1, CompanyName = "Nord", Name = "Nord", FullName = "Nord", CompanyNumber = 1, TY_COM_FederalStateID = 2, IsActive = true },
+                     new C_Companies { C_CompanyID = 2, CompanyName = "Süd", Name = "Süd", FullName = "Süd", CompanyNumber = 2, TY_COM_FederalStateID = 2, IsActive = true });
         ctx.AddRange(new C_Objects { C_ObjectID = 10, C_CompanyID = 1, Name = "Rathaus", FullName = "Rathaus", CostUnit = 4711, IsActive = true },
                      new C_Objects { C_ObjectID = 20, C_CompanyID = 1, Name = "Schule", FullName = "Schule", CostUnit = 4712, IsActive = true },
                      new C_Objects { C_ObjectID = 30, C_CompanyID = 2, Name = "Bahnhof", FullName = "Bahnhof", CostUnit = 4800, IsActive = true });

@@ -21,7 +21,7 @@ public class UserManagementTests
                      new TY_U_SupervisorTypes { TY_U_SupervisorTypeID = 1, Name = "Vorarbeiter" },
                      new TY_U_ObjectRelationTypes { TY_U_ObjectRelationTypeID = 2, Name = "Innendienst" },
                      new TY_S_EmployeeTaxTypes { TY_S_EmployeeTaxTypeID = 3, Name = "Intern", ShortName = "I", TaxType = "I" },
-                     new C_Companies { C_CompanyID = 100, CompanyName = "Intern", Name = "Intern", FullName = "Intern", CompanyNumber = 100, TY_COM_FederalStateID = 1, IsActive = true },
+                     new C_Companies { C_CompanyID = 100, CompanyName = "Intern", Name = "Intern", FullName = "Intern", CompanyNumber = 100, TY_COM_FederalStateID = 2, IsActive = true },
                      new U_Users { LastName = UserManagementViewVM.NEW_USER_NAME, TY_U_UserAccessTypeID = 3, IsActive = true });
         ctx.SaveChanges();
         var service = new MasterDataService(ctx);

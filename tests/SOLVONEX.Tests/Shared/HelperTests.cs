@@ -27,6 +27,10 @@ public class HelperTests
         Assert.Equal(DayType.PublicHoliday, HolidayCalculator.GetDayType(new DateTime(2024, 4, 1), repository, 9, 500, out _));
         // Corpus Christi (Easter + 60) is official in Bavaria (2), Whit Monday everywhere.
         Assert.Equal(DayType.PublicHoliday, HolidayCalculator.GetDayType(new DateTime(2024, 5, 30), repository, 2, 500, out _));
+        // Buß- und Bettag (19.11.2025) is statutory in Saxony (13) only: in North Rhine-Westphalia (10) it is a holiday, not a statutory one.
+        Assert.Equal(DayType.PublicHoliday, HolidayCalculator.GetDayType(new DateTime(2025, 11, 19), repository, 13, 500, out _));
+        Assert.Equal(DayType.Holiday, HolidayCalculator.GetDayType(new DateTime(2025, 11, 19), repository, 10, 500, out var repentance));
+        Assert.Equal(HolidayType.DayOfRepentanceAndPrayer, repentance.Holiday);
         Assert.Equal(HolidayType.WhitMonday, HolidayCalculator.GetStaticHolidayInformation(new DateTime(2024, 5, 20)).Holiday);
         Assert.Null(HolidayCalculator.GetStaticHolidayInformation(new DateTime(2024, 5, 21)));
         // A Sunday is a holiday, a plain weekday a normal day; holidayIsNormalDay maps the holiday back.
