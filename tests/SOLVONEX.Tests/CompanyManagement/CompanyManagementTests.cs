@@ -3,6 +3,7 @@ using Prism.Events;
 using SOLVONEX.Modules.DataModel;
 using SOLVONEX.Tests.DataLayer;
 using SOLVONEX.UI.Views.Modules.CompanyManagement;
+using System.Windows.Input;
 using Xunit;
 
 namespace SOLVONEX.Tests.CompanyManagement;
@@ -95,6 +96,31 @@ public class CompanyManagementTests
         Assert.True(zones.Single(x => x.C_WorkZoneID == 101 && x.Month == now.Month).IsActualBilling);
         Assert.False(zones.Single(x => x.C_WorkZoneID == 102).IsActualBilling);
         Assert.False(zones.Single(x => x.C_WorkZoneID == 101 && x.Month == last.Month).IsActualBilling);
+    }
+
+    [Fact]
+    public void EditingACompanyOrAWorkZoneTellsTheViewThatItCanBeSaved()
+    {
+        var world = CompanyWorld.Create();
+        var vm = Open(world);
+        var raised = 0;
+        vm.SaveItemCommand.CanExecuteChanged += (_, _) => raised++;
+        ICommand save = vm.SaveItemCommand;
+
+        // A company selected but not expanded, and a work zone (a leaf, never expanded).
+        var state = vm.FederalStates.Single();
+        state.IsExpanded = true;
+        var company = Select(vm, state.Companies.Single(x => x.Child.C_CompanyID == 2));
+        raised = 0;
+        company.CompanyName = "Süd-West";
+        Assert.True(raised > 0 && save.CanExecute(null));
+
+        var site = Company(vm, 1).Objects.Single(x => x.Child.C_ObjectID == 10);
+        site.IsExpanded = true;
+        var zone = Select(vm, site.WorkZones[0]);
+        raised = 0;
+        zone.Number = "1A";
+        Assert.True(raised > 0 && save.CanExecute(null));
     }
 
     [Fact]

@@ -1,4 +1,6 @@
+using SOLVONEX.Modules.DataModel;
 using SOLVONEX.UI.Views.Modules.Settings.SettingsViews.CraftTypes;
+using SOLVONEX.UI.Views.Modules.Settings.SettingsViews.Factors;
 using SOLVONEX.UI.Views.Modules.Settings.SettingsViews.SpecialHolidays;
 using Xunit;
 
@@ -24,6 +26,27 @@ public class SettingsTests
         Assert.False(world.Context.S_CraftTypes.Find(1).IsActive);
         Assert.False(world.Repository.S_CraftTypes.ContainsKey(1));
         Assert.DoesNotContain(vm.CraftTypes, x => x.CraftType.S_CraftTypeID == 1);
+    }
+
+    [Fact]
+    public void FactorTypesAddedOneAfterTheOtherGetTheirOwnIDsAndALaterSaveSucceeds()
+    {
+        var world = CompanyWorld.Create(ctx =>
+        {
+            ctx.Add(new TY_E_FactorInputTypes { TY_E_FactorInputTypeID = 1, Name = "Text", MaskText = "" });
+            ctx.Add(new TY_E_FactorTypes { TY_E_FactorTypeID = 1, Name = "Schlüssel", FactorLabel = "Schlüssel", TY_E_FactorInputTypeID = 1, IsActive = true });
+        });
+        world.Repository.TY_E_FactorTypes = world.Context.TY_E_FactorTypes.ToDictionary(x => x.TY_E_FactorTypeID);
+        var vm = new FactorTypesViewVM();
+
+        vm.AddCommand.Execute();
+        vm.AddCommand.Execute();
+        foreach (var (item, name) in vm.FactorTypes.Where(x => x.Name == "?").Zip(["Alarm", "Tor"]))
+            item.Name = name;
+        vm.SaveCommand.Execute();
+
+        world.Context.ChangeTracker.Clear();
+        Assert.Equal(["Schlüssel", "Alarm", "Tor"], world.Context.TY_E_FactorTypes.OrderBy(x => x.TY_E_FactorTypeID).Select(x => x.Name));
     }
 
     [Fact]

@@ -164,9 +164,9 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
 
         public void EscalateChanges()
         {
-            // Before the node has been expanded nothing is shown as editable, so the command
+            // Before the node has been selected nothing is shown as editable, so the command
             // refresh is skipped to avoid extra work during setup.
-            if (IsExpandedInitialized && HasChanges())
+            if (IsSelectedInitialized && HasChanges())
                 Parent.Parent.RefreshCommands();
         }
 

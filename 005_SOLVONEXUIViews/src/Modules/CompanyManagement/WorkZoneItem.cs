@@ -88,12 +88,12 @@ public class WorkZoneItem : CompanyItemViewModel<ObjectItem, C_WorkZones>, IModi
     private static readonly string NumberRegex = @"^(\d+)[A-Z]{0,1}$";
 
     /// <summary>
-    /// Commands are refreshed only when a field differs from the entity, and only after expansion
-    /// has been initialized.
+    /// Commands are refreshed only when a field differs from the entity, and only after the item's
+    /// fields were loaded on selection.
     /// </summary>
     public void EscalateChanges()
     {
-        if (IsExpandedInitialized)
+        if (IsSelectedInitialized)
         {
             if (HasChanges())
             {

@@ -122,6 +122,7 @@ namespace SOLVONEX.UI.Views.Modules.Settings.SettingsViews.Factors
             DataService.DataRepository.Context.TY_E_FactorTypes.Add(newFactorType);
             DataService.DataRepository.SaveChanges(result =>
             {
+                DataService.DataRepository.TY_E_FactorTypes[newFactorType.TY_E_FactorTypeID] = newFactorType;
                 FactorTypes.Add(new FactorTypeItem(this, newFactorType));
             }, "Speichern der Daten...", "unknown");
         }
