@@ -31,13 +31,13 @@ public class SchedulingRepository : QueryRepositoryBase, ISchedulingRepository
                                         {
                                             z.S_MonthSchedule.C_Object.CostUnit, z.S_MonthSchedule.C_Object.Name, z.C_WorkZone.Number, z.E_Employee.EmployeeNumber, z.E_Employee.LastName,
                                             z.E_Employee.FirstName, TaxType = z.TY_S_EmployeeTaxType.ShortName, z.HourlyRate, z.CalcHours, z.CalcFlatCharge, z.CalcAdditionDay, z.CalcAdditionNight,
-                                            z.CalcAdditionSunday, z.CalcLeave, z.CalcDiseased, z.CalcHoliday
+                                            z.CalcAdditionSunday, z.CalcNightAddition, z.CalcNightAdditionWithTax, z.CalcSundayAddition, z.CalcLeave, z.CalcDiseased, z.CalcHoliday
                                         })
                                         .AsEnumerable()
                                         .OrderBy(x => x.Number.PadLeft(5, '0'))
                                         .Select(x => $"{x.CostUnit};{x.Name};{x.Number};{x.EmployeeNumber};{x.LastName};{x.FirstName};{x.TaxType};{x.HourlyRate};{x.CalcHours};{x.CalcFlatCharge};" +
-                                                     $"{x.CalcAdditionDay};{x.CalcAdditionNight};{x.CalcAdditionSunday};{x.CalcLeave};{x.CalcDiseased};{x.CalcHoliday}")
-                                        .Prepend("Kostenstelle;Objekt;Revier;Personalnummer;Name;Vorname;Lohnart;Stundenlohn;Stunden;Pauschale;Zuschlag Tag;Zuschlag Nacht;Zuschlag Sonntag;Urlaub;Krank;Feiertag")
+                                                     $"{x.CalcAdditionDay};{x.CalcAdditionNight};{x.CalcAdditionSunday};{x.CalcNightAddition};{x.CalcNightAdditionWithTax};{x.CalcSundayAddition};{x.CalcLeave};{x.CalcDiseased};{x.CalcHoliday}")
+                                        .Prepend("Kostenstelle;Objekt;Revier;Personalnummer;Name;Vorname;Lohnart;Stundenlohn;Stunden;Pauschale;Zus. Tag;Zus. Nacht;Zus. So.;NZ;NZ St.;SZ;Urlaub;Krank;Feiertag")
                                         .ToList(),
                                  completedAction,
                                  "Erstellen des Exports...");

@@ -207,6 +207,7 @@ public class SchedulingRepositoryTests
         var zone = World.Zone(ctx, 10, 2024, 3, 103, 1000, 2);
         zone.CalcHours = "40,5";
         zone.HourlyRate = 13.5;
+        (zone.CalcAdditionNight, zone.CalcNightAddition, zone.CalcNightAdditionWithTax, zone.CalcSundayAddition) = ("1,50", "12,00", "6,00", "32,00");
         World.Zone(ctx, 10, 2024, 3, 101, 2000, 1);
         World.Zone(ctx, 10, 2024, 3, 102);
         World.Zone(ctx, 30, 2024, 3, 301, 2000, 1);
@@ -220,6 +221,9 @@ public class SchedulingRepositoryTests
         Assert.StartsWith("Kostenstelle;Objekt;Revier;Personalnummer;Name;Vorname;Lohnart;Stundenlohn;Stunden;", lines[0]);
         Assert.StartsWith("4711;Rathaus;1;2;Beispiel;Eva;B;;", lines[1]);
         Assert.StartsWith($"4711;Rathaus;10;1;Muster;Max;N;{13.5};40,5;", lines[2]);
+        // Each sum under the header the schedule's sums give it: extra hours ("Zus.") apart from the premiums.
+        var max = lines[0].Split(';').Zip(lines[2].Split(';')).ToDictionary(x => x.First, x => x.Second);
+        Assert.Equal(("1,50", "12,00", "6,00", "32,00"), (max["Zus. Nacht"], max["NZ"], max["NZ St."], max["SZ"]));
         Assert.Equal(30, massExport.S_MonthSchedules.Single().C_ObjectID);
         Assert.Equal(301, massExport.S_ZoneSchedules.Single().C_WorkZoneID);
     }

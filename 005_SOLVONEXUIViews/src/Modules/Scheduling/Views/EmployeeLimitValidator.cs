@@ -110,10 +110,10 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Views
                             {
                                 if (!string.IsNullOrWhiteSpace(info.Schedule.CalcFlatCharge))
                                 {
-                                    // Surrounding euro signs and spaces are trimmed before
-                                    // parsing, e.g. "€ 150,00 " becomes "150,00"; text that still
-                                    // fails to parse leaves the charge at 0.
-                                    if (decimal.TryParse(info.Schedule.CalcFlatCharge.Trim(new char[] { '€', ' ' }), out decimal result))
+                                    // Surrounding euro signs, spaces and no-break spaces are
+                                    // trimmed before parsing, e.g. "150,00\u00A0€" becomes "150,00";
+                                    // text that still fails to parse leaves the charge at 0.
+                                    if (decimal.TryParse(info.Schedule.CalcFlatCharge.Trim(new char[] { '€', ' ', '\u00A0' }), out decimal result))
                                     {
                                         info.CalcFlatcharge = result;
                                     }
