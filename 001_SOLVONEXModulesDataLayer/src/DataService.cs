@@ -11,6 +11,8 @@ public partial class DataService : IDataService
 {
     private const int _MAX_RETRIES = 3;
 
+    private readonly object _initLock = new();
+
     private readonly Lazy<ISchedulingRepository> _schedulingRepository;
 
     private readonly Lazy<IUserManagementRepository> _userManagementRepository;
@@ -156,8 +158,9 @@ public partial class DataService : IDataService
                 {
                     // Initialize runs here without a callback, on the background thread, before
                     // the action runs against Context.
-                    if (autoInitialize && !IsContextInitialized)
-                        Initialize();
+                    lock (_initLock)
+                        if (autoInitialize && !IsContextInitialized)
+                            Initialize();
 
                     result.Result = asyncAction(this, syncObject);
                     result.Duration = DateTime.Now - now;
