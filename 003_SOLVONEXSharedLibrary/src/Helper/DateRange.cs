@@ -55,12 +55,10 @@ public struct DateRange
         // assigned.
         DateRange result = new DateRange();
 
-        // The later start wins. A comparison with a null start is false, so range2.From is only
-        // taken when both starts are set.
-        result.From = range1.From < range2.From ? range2.From : range1.From;
-        // The earlier end wins. A comparison with a null end is false, so range2.To is taken
-        // whenever either end is null.
-        result.To = range1.To < range2.To ? range1.To : range2.To;
+        // The later start wins. A null start means no start, so the other start is taken.
+        result.From = range1.From == null || range1.From < range2.From ? range2.From : range1.From;
+        // The earlier end wins. A null end means no end, so the other end is taken.
+        result.To = range2.To == null || range1.To < range2.To ? range1.To : range2.To;
 
         // Comparing with a null end is false, so an open-ended result is never rejected here.
         if (result.From > result.To)
