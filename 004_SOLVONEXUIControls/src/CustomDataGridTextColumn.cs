@@ -28,14 +28,15 @@ namespace SOLVONEX.UI.Controls
         protected override FrameworkElement GenerateEditingElement(DataGridCell cell, object dataItem)
         {
 
-            if (base.GenerateEditingElement(cell, dataItem) is TextBox element && IsReadOnlyBoundToDataItem)
+            FrameworkElement baseElement = base.GenerateEditingElement(cell, dataItem);
+            if (baseElement is TextBox element && IsReadOnlyBoundToDataItem)
             {
                 // Binds to a property named IsReadOnly on the row item. If the item lacks it, the
                 // binding fails and the box stays at its default, editable.
                 element.SetBinding(TextBoxBase.IsReadOnlyProperty, new Binding("IsReadOnly") { Source = dataItem });
                 return element;
             }
-            return null;
+            return baseElement;
         }
 
         protected override object PrepareCellForEdit(FrameworkElement editingElement, RoutedEventArgs editingEventArgs)
