@@ -150,7 +150,7 @@ namespace SOLVONEX.UI.Controls
             try
             {
                 AssociatedObject.SelectedCells.Clear();
-                var targetCell = new DataGridCellInfo(AssociatedObject.Items[targetRow], AssociatedObject.Columns[targetColumn]);
+                var targetCell = new DataGridCellInfo(AssociatedObject.Items[targetRow], AssociatedObject.ColumnFromDisplayIndex(targetColumn));
                 AssociatedObject.SelectedCells.Add(targetCell);
                 AssociatedObject.CurrentCell = targetCell;
                 AssociatedObject.BeginEdit();
