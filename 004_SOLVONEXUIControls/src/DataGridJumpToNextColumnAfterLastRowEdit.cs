@@ -53,7 +53,7 @@ namespace SOLVONEX.UI.Controls
                             // JumpToIndex must be a valid item index. With the default of 0 the
                             // move goes to the top row.
                             var destItem = AssociatedObject.Items[JumpToIndex];
-                            var destColumn = AssociatedObject.Columns[destColumnIndex];
+                            var destColumn = AssociatedObject.ColumnFromDisplayIndex(destColumnIndex);
 
                             AssociatedObject.SelectedCells.Remove(currentCell);
                             var targetCell = new DataGridCellInfo(destItem, destColumn);
