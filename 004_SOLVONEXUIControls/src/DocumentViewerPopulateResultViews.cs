@@ -102,12 +102,40 @@ namespace SOLVONEX.UI.Controls
         protected override void OnAttached()
         {
             AssociatedObject.Unloaded += this.AssociatedObject_Unloaded;
+            AssociatedObject.Loaded += this.AssociatedObject_Loaded;
             this.PopulateResults();
         }
 
         protected override void OnDetaching()
         {
             AssociatedObject.Unloaded -= this.AssociatedObject_Unloaded;
+            AssociatedObject.Loaded -= this.AssociatedObject_Loaded;
+        }
+
+        private void AssociatedObject_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (Pages is INotifyCollectionChanged valueCollection)
+            {
+                valueCollection.CollectionChanged -= this.Results_CollectionChanged;
+                valueCollection.CollectionChanged += this.Results_CollectionChanged;
+            }
+
+            if (XpsDocUri == null)
+                PopulateResults();
+        }
+
+        private void ReleaseDocument()
+        {
+            if (XpsDocUri != null)
+            {
+                PackageStore.GetPackage(XpsDocUri)?.Close();
+                PackageStore.RemovePackage(XpsDocUri);
+                XpsDocUri = null;
+            }
+
+            if (TempFile != null && TempFile.Exists)
+                TempFile.Delete();
+            TempFile = null;
         }
 
 
@@ -138,8 +166,6 @@ namespace SOLVONEX.UI.Controls
 
                 if (PageViews.Any())
                 {
-                    // This triggers OnPagesChanged with a null new value, which does not rebuild.
-                    Pages = null;
                     PageViews.Clear();
                 }
 
@@ -202,6 +228,7 @@ namespace SOLVONEX.UI.Controls
                 try
                 {
                     CreateViews();
+                    ReleaseDocument();
 
 
                     if (PageViews.Any())
