@@ -24,7 +24,7 @@ namespace SOLVONEX.UI.Controls.Extensions
                     if (cell == null)
                     {
                         // now try to bring into view and retreive the cell
-                        dataGrid.ScrollIntoView(rowContainer, dataGrid.Columns[column]);
+                        dataGrid.ScrollIntoView(rowContainer.Item, dataGrid.Columns[column]);
                         // This is a retry after scrolling, and it can still be null if the
                         // container has not been generated yet.
                         cell = (DataGridCell)presenter.ItemContainerGenerator.ContainerFromIndex(column);
