@@ -13,10 +13,15 @@ namespace SOLVONEX.UI.Controls
     public class FrameworkElementStyleResource : Behavior<FrameworkElement>
     {
         /// <summary>
-        /// This default instance is shared by every behavior that never sets Resources, so one
-        /// shared list backs them all.
+        /// Each behavior is given its own list in its constructor, so no list is shared between
+        /// instances.
         /// </summary>
-        public static readonly DependencyProperty ResourcesProperty =  DependencyProperty.Register("Resources", typeof(Resources), typeof(FrameworkElementStyleResource), new PropertyMetadata(new Resources()));
+        public static readonly DependencyProperty ResourcesProperty =  DependencyProperty.Register("Resources", typeof(Resources), typeof(FrameworkElementStyleResource), new PropertyMetadata(null));
+
+        public FrameworkElementStyleResource()
+        {
+            SetValue(ResourcesProperty, new Resources());
+        }
 
         public Resources Resources
         {
