@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -100,10 +101,10 @@ namespace SOLVONEX.UI.Controls
             // children while enumerating Children would throw.
             foreach (UIElement child in AssociatedObject.Children)
             {
-                int childRow = Grid.GetRow(child);
-                int rowSpan = Grid.GetRowSpan(child);
-                int childCol = Grid.GetColumn(child);
-                int colSpan = Grid.GetColumnSpan(child);
+                int childRow = Math.Min(Grid.GetRow(child), rowCount - 1);
+                int rowSpan = Math.Min(Grid.GetRowSpan(child), rowCount - childRow);
+                int childCol = Math.Min(Grid.GetColumn(child), columnCount - 1);
+                int colSpan = Math.Min(Grid.GetColumnSpan(child), columnCount - childCol);
 
                 // divides columns
                 int firstVertCol = childCol;
@@ -117,7 +118,7 @@ namespace SOLVONEX.UI.Controls
 
                 // Marks the left and right column dividers for each row the child covers, and
                 // later only those segments get vertical lines. A child whose row or span reaches
-                // past the defined rows or columns would index outside these arrays.
+                // past the defined rows or columns is clamped above, as the grid itself does.
                 for (int row = firstHorizRow; row < lastHorizRow; row++)
                 {
                     hasHorizLine[row, firstVertCol] = true;
