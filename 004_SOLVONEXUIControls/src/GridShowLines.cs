@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
@@ -173,15 +174,15 @@ namespace SOLVONEX.UI.Controls
             // 表格子控件占位，Usage矩阵用表格子控件占了的位置标记出来，从而推断出哪里没有被占用
             foreach (UIElement child in grid.Children)
             {
-                var row = Grid.GetRow(child);
+                var row = Math.Min(Grid.GetRow(child), rows - 1);
                 var rowSpan = Grid.GetRowSpan(child);
-                var col = Grid.GetColumn(child);
+                var col = Math.Min(Grid.GetColumn(child), columns - 1);
                 var colSpan = Grid.GetColumnSpan(child);
 
                 var iStartCol = col;
-                var iEndCol = col + colSpan;
+                var iEndCol = Math.Min(col + colSpan, columns);
                 var iStartRow = row;
-                var iEndRow = row + rowSpan;
+                var iEndRow = Math.Min(row + rowSpan, rows);
                 for (int i = iStartRow; i < iEndRow; i++)
                 {
                     Usage[i, iStartCol] = true;
