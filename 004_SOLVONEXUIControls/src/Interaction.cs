@@ -88,7 +88,7 @@ namespace SOLVONEX.UI.Controls
                 var list = Interaction.GetBehaviors(d);
                 foreach (var item in e.NewValue as Behaviors)
                 {
-                    list.Add(item);
+                    list.Add((Behavior)item.Clone());
                 }
             }
         }
