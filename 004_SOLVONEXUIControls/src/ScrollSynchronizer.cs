@@ -122,6 +122,22 @@ namespace SOLVONEX.UI.Controls
             {
                 fe.PreviewMouseWheel -= fe_MouseWheel;
                 fe.Unloaded -= fe_Unloaded;
+                fe.Loaded += fe_Loaded;
+            }
+        }
+
+        /// <summary>
+        /// 重新加载时恢复
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private static void fe_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (sender is FrameworkElement fe)
+            {
+                fe.Loaded -= fe_Loaded;
+                fe.PreviewMouseWheel += fe_MouseWheel;
+                fe.Unloaded += fe_Unloaded;
             }
         }
 
@@ -186,11 +202,34 @@ namespace SOLVONEX.UI.Controls
                 var hostName = GetScrollHostName(s);
 
                 s.Unloaded -= viewer_Unloaded;
+                s.Loaded += viewer_Loaded;
 
                 if (_VIEWERS_CACHE.ContainsKey(hostName))
                 {
                     _VIEWERS_CACHE.Remove(hostName);
                 }
+            }
+        }
+
+        /// <summary>
+        /// <see cref="ScrollViewer"/>控件重新加载时触发
+        /// </summary>
+        /// <param name="sender"></param>
+        /// <param name="e"></param>
+        private static void viewer_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (sender is ScrollViewer s)
+            {
+                s.Loaded -= viewer_Loaded;
+                var hostName = GetScrollHostName(s);
+
+                if (_VIEWERS_CACHE.ContainsKey(hostName))
+                {
+                    _VIEWERS_CACHE[hostName].Unloaded -= viewer_Unloaded;
+                }
+
+                _VIEWERS_CACHE[hostName] = s;
+                s.Unloaded += viewer_Unloaded;
             }
         }
     }
