@@ -183,6 +183,7 @@ namespace SOLVONEX.UI.Views.Dialogs
             if (!string.IsNullOrWhiteSpace(Report))
             {
                 byte[] attachment = null;
+                string originalReport = Report;
                 try
                 {
                     if (!string.IsNullOrWhiteSpace(AttachmentPath))
@@ -203,16 +204,14 @@ namespace SOLVONEX.UI.Views.Dialogs
                     SYS_BugReport bugReport = new SYS_BugReport { Report = Report, ReportDate = DateTime.Now, SYS_VersionLogID = SelectedVersionLog?.SYS_VersionLogID, U_UserID= StatusService.CurrentUser?.U_UserID, Attachment= attachment, TY_SYS_BugStateID = 1 };
                     DataService.Context.SYS_BugReport.Add(bugReport);
                     DataService.SaveChanges(null, "Ihr Feedback wird hochgeladen. Vielen Dank!", "SOLVONEX.UI.Views.Dialogs.BugReportDialogViewVM.Submit()");
+                    CloseDialog(true);
                 }
                 catch (Exception ex)
                 {
                     Logger.LogError(ex, "Could not upload feedback");
-                }
-                finally
-                {
-                    // The dialog closes even when reading or saving failed; that failure only
-                    // shows up in the log.
-                    CloseDialog(true);
+                    // The dialog stays open with the original text when reading the attachment
+                    // or queuing the report failed.
+                    Report = originalReport;
                 }
             }
         }
