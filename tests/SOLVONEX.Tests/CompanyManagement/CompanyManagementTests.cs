@@ -99,6 +99,18 @@ public class CompanyManagementTests
     }
 
     [Fact]
+    public void AnUntouchedSiteWhoseStoredTargetHoursAreEmptyHasNoChanges()
+    {
+        var world = CompanyWorld.Create(ctx => ctx.Add(new C_Objects_CraftTypes { C_ObjectID = 10, S_CraftTypeID = 1, IsActive = true }));
+        var vm = Open(world);
+
+        var site = Select(vm, Company(vm, 1).Objects.Single(x => x.Child.C_ObjectID == 10));
+
+        Assert.NotNull(site.CraftTypes.Single().ObjectCraftType);
+        Assert.False(site.CraftTypes.Single().HasChanges);
+    }
+
+    [Fact]
     public void EditingACompanyOrAWorkZoneTellsTheViewThatItCanBeSaved()
     {
         var world = CompanyWorld.Create();

@@ -66,7 +66,7 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
         /// compared as an empty string.
         /// </summary>
         public bool HasChanges => ObjectCraftType != null || !string.IsNullOrWhiteSpace(MonthlyHoursTarget)
-            ? MonthlyHoursTarget != (ObjectCraftType?.MonthlyHoursTarget?.ToString() ?? "")
+            ? (MonthlyHoursTarget ?? "") != (ObjectCraftType?.MonthlyHoursTarget?.ToString() ?? "")
             : false;
 
         public string? Footer
