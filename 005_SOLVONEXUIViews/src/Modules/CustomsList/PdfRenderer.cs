@@ -194,12 +194,15 @@ namespace SOLVONEX.UI.Views.Modules.CustomsList
                     int currentPageNumber = ++pageNumber;
                     var page = document.Pages.Add();
 
+                    // Pages share the document and the static drawing resources, so they are
+                    // drawn one at a time.
                     tl.Add(Task.Run(() =>
                     {
-                        RenderPage(page, pageViewVM, currentPageNumber, pageCount, workdaysForPage, headerName);
-                        // current++ runs from several tasks without synchronisation, so reported
-                        // values may repeat or skip.
-                        RenderProcessChanged?.Invoke(Math.Round(current++ / total * 100.0, 1));
+                        lock (document)
+                        {
+                            RenderPage(page, pageViewVM, currentPageNumber, pageCount, workdaysForPage, headerName);
+                            RenderProcessChanged?.Invoke(Math.Round(current++ / total * 100.0, 1));
+                        }
                     }));
                 }
             }

@@ -588,7 +588,7 @@ namespace SOLVONEX.UI.Views.Modules.EmployeeBills
 		/// Convert centimeter to pt.
 		private static float CMtoPT(float cm)
 		{
-			// The conversion cache is shared by pages drawn in parallel, hence the concurrent
+			// The conversion cache is shared by pages drawn on worker threads, hence the concurrent
 			// dictionary. It is keyed by the exact float, so 1.7f and a computed 1.7 that differs
 			// in the last bit are separate entries.
 			if (!UNIT_CACHE.ContainsKey(cm))
@@ -633,13 +633,17 @@ namespace SOLVONEX.UI.Views.Modules.EmployeeBills
 						.ToList();
 					int pageNrForPage = pageNr; // Because of lambda closure
 					// Pages are added to the document here, on the calling thread, so their order
-					// is fixed by the loops. Only the drawing onto each already-created page runs
-					// in parallel.
+					// is fixed by the loops. The drawing onto each already-created page runs on a
+					// worker thread, one page at a time, since pages share the document and the
+					// static drawing resources.
 					tasks.Add(Task.Run(() =>
 					{
-						RenderPage(pdfPage, pageViewVM, workZonesForPage, pageNrForPage, pagesForEmployee);
-						if (RenderProcessChanged is not null)
-							RenderProcessChanged(Math.Round(current++ / total * 100, 1));
+						lock (document)
+						{
+							RenderPage(pdfPage, pageViewVM, workZonesForPage, pageNrForPage, pagesForEmployee);
+							if (RenderProcessChanged is not null)
+								RenderProcessChanged(Math.Round(current++ / total * 100, 1));
+						}
 					}));
 				}
 			}

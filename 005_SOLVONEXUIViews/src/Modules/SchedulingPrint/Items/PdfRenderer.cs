@@ -1070,12 +1070,16 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
             foreach (PrintPageViewVM printPageViewVM in allResultViewModels)
             {
                 // Pages are added here, in list order, before any task runs. The page order
-                // therefore follows the list, however the tasks finish.
+                // therefore follows the list, however the tasks finish. Pages share the document
+                // and the static drawing resources, so they are drawn one at a time.
                 PdfPage page = document.Pages.Add();
                 renderTasks.Add(Task.Run(() =>
                 {
-                    RenderPage(page, printPageViewVM);
-                    RenderProcessChanged?.Invoke(Math.Round(current++ / total * 100, 1));
+                    lock (document)
+                    {
+                        RenderPage(page, printPageViewVM);
+                        RenderProcessChanged?.Invoke(Math.Round(current++ / total * 100, 1));
+                    }
                 }));
             }
             // All pages must finish drawing before the document is saved.
