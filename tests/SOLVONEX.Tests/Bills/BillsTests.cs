@@ -92,6 +92,11 @@ public class BillsTests
         var sunday = bill.DaySummaries[new(2025, 10, 12)];
         Assert.Equal((new DateTime(2025, 10, 12, 14, 0, 0), new DateTime(2025, 10, 12, 22, 0, 0), 2d), (sunday.WorkStart, sunday.WorkEnd, sunday.WorkBreak));
         Assert.Null(bill.DaySummaries[new(2025, 10, 3)].WorkStart);
+        // A detail inside the cleaning leaves the day's break as it was.
+        var context = ServiceLocator.Current.GetInstance<IDataService>().Context;
+        context.Add(new S_DayAdditionDetails { S_DayScheduleID = context.S_DayAdditionDetails.Single().S_DayScheduleID, S_CraftTypeID = 1, HoursTotal = 0.5, BeginTime = new(14, 30, 0), EndTime = new(15, 0, 0) });
+        context.SaveChanges();
+        Assert.Equal(2d, Bill.PrintTask.Run(2025, 10, context.E_Employees.Find(1000)).Result.ResultPageModels.Single().DaySummaries[new(2025, 10, 12)].WorkBreak);
 
         var text = Text(new Bill.PdfRenderer().Render([bill]));
 

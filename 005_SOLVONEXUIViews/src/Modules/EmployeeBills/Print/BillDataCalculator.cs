@@ -749,7 +749,7 @@ namespace SOLVONEX.UI.Views.Modules.EmployeeBills.Print
                         }
                     }
 
-                    eddoorout = t.To;
+                    if (!eddoorout.HasValue || t.To > eddoorout.Value) eddoorout = t.To;
                 }
 
                 if (gaps > 0)
