@@ -13,7 +13,7 @@ namespace SOLVONEX.UI.Views.Modules.Forms.Views.EmployeeAnnouncement
     /// One attachment row for an employee's immediate new-employee notice; IsError is recomputed on
     /// read, so UpdateValidation must run after any change to Path or the selected type.
     /// </summary>
-    public class FileItem : BindableBase
+    public class FileItem : Prism.Mvvm.BindableBase
     {
         private FileTypeItem _selectedFileType;
         private string _displayName = "Keine ausgewählt...";
