@@ -76,7 +76,7 @@ public class DeviationsPlannedRealViewVM : ListViewTypeVMBase
         CollectionViewSource.GetDefaultView(Deviations).Filter = item
             => (((DeviationItem)item).Name.ToLower().Contains(st)
                 || ((DeviationItem)item).CostUnit.ToString().Contains(st)
-                || ((DeviationItem)item).CompanyName.ToString().Contains(st)
+                || ((DeviationItem)item).CompanyName.ToString().ToLower().Contains(st)
                 || ((DeviationItem)item).CompanyNumber.ToString().Contains(st));
     }
     public override void OnSelected()
