@@ -127,9 +127,9 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views
                             {
                                 string cost = DataService.DataRepository.C_Objects.TryGetValue(x.S_MonthSchedule.C_ObjectID, out var cObj) ? $"{cObj.CostUnit} - {cObj.Name}" : "???";
                                 string orga = DataService.DataRepository.C_WorkZones.TryGetValue(x.C_WorkZoneID, out var cWorkZone) ? $"R{cWorkZone.Number}" : "???";
-                                // E_EmployeeID.Value throws if a limitation row has no employee
-                                // assigned.
-                                string emp = DataService.DataRepository.E_Employees.TryGetValue(x.E_EmployeeID.Value, out var cEmp) ? $"{cEmp.EmployeeNumber} - {cEmp.LastName}, {cEmp.FirstName}" : "???";
+                                // A limitation row without an assigned employee resolves to "???"
+                                // and is skipped.
+                                string emp = x.E_EmployeeID.HasValue && DataService.DataRepository.E_Employees.TryGetValue(x.E_EmployeeID.Value, out var cEmp) ? $"{cEmp.EmployeeNumber} - {cEmp.LastName}, {cEmp.FirstName}" : "???";
                                 return $"{cost}: {orga}: {emp}: {x.LimitationDate:dd.MM.yyyy}";
                             })
                             .Where(x => !x.Contains("???"))
