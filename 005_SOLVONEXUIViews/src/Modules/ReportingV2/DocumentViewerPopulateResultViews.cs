@@ -175,11 +175,31 @@ namespace SOLVONEX.UI.Views.Modules.ReportingV2
         protected override void OnAttached()
         {
             AssociatedObject.Unloaded += AssociatedObject_Unloaded;
+            AssociatedObject.Loaded += AssociatedObject_Loaded;
         }
 
         protected override void OnDetaching()
         {
             AssociatedObject.Unloaded -= AssociatedObject_Unloaded;
+            AssociatedObject.Loaded -= AssociatedObject_Loaded;
+        }
+
+        /// <summary>
+        /// Loaded again after an unload: the collection subscription is restored and the released
+        /// preview is built anew.
+        /// </summary>
+        private void AssociatedObject_Loaded(object sender, RoutedEventArgs e)
+        {
+            if (Results as INotifyCollectionChanged is INotifyCollectionChanged coll)
+            {
+                coll.CollectionChanged -= Results_CollectionChanged;
+                coll.CollectionChanged += Results_CollectionChanged;
+            }
+
+            if (XpsDocUri is null && Results?.Any() == true)
+            {
+                PopulateResults();
+            }
         }
 
         /// <summary>
@@ -214,6 +234,7 @@ namespace SOLVONEX.UI.Views.Modules.ReportingV2
             {
                 // Captures the temp file and a snapshot of the results so the background work is
                 // not affected by later collection changes.
+                var previousTempFile = TempFile;
                 var tempFile = TempFile = new FileInfo(Path.GetTempFileName());
                 results = Results.Select(x => x).ToArray();
 
@@ -312,9 +333,11 @@ namespace SOLVONEX.UI.Views.Modules.ReportingV2
 
                     if (AssociatedObject is not null)
                     {
+                        var previousXpsDocUri = XpsDocUri;
+
                         // From 100 results up, the notice document is shown instead of the
                         // rendered file; a failure building it leaves the viewer empty.
-                        if (Results.Count < 100)
+                        if (results.Length < 100)
                         {
                             var xpsDoc = new XpsDocument(tempFile.FullName, FileAccess.Read);
                             // Keeps the package URI so unloading can close and unregister it.
@@ -323,6 +346,7 @@ namespace SOLVONEX.UI.Views.Modules.ReportingV2
                         }
                         else
                         {
+                            XpsDocUri = null;
                             try
                             {
                                 var fKCDoc = CreateFallbackDocument();
@@ -333,11 +357,13 @@ namespace SOLVONEX.UI.Views.Modules.ReportingV2
                                 AssociatedObject.Document = null;
                             }
                         }
+
+                        ReleasePreview(previousXpsDocUri, previousTempFile);
                     }
 
                     ReportProgress(103); // In Progress attached XPSDocument to the viewer, percentage will be hidden now
 
-                    Title = $"Druckvorschau ({Results.Count()} Seiten)";
+                    Title = $"Druckvorschau ({results.Length} Seiten)";
 
                     // CRITICAL: Process all pending messages after document assignment
                     // This ensures WPF completes all document-related operations before we continue
@@ -349,7 +375,9 @@ namespace SOLVONEX.UI.Views.Modules.ReportingV2
             }
             else
             {
-                // With no results the viewer is cleared and the title shows that no data exists.
+                // With no results the earlier preview is released, the viewer is cleared and the
+                // title shows that no data exists.
+                ReleasePreview(XpsDocUri, TempFile);
                 TempFile = null;
 
                 if (AssociatedObject is not null)
@@ -359,6 +387,30 @@ namespace SOLVONEX.UI.Views.Modules.ReportingV2
 
                 XpsDocUri = null;
                 Title = "Keine Daten für das Objekt vorhanden";
+            }
+        }
+
+        /// <summary>
+        /// Closes and unregisters the package of an earlier preview and deletes its temp file.
+        /// </summary>
+        private static void ReleasePreview(Uri xpsDocUri, FileInfo tempFile)
+        {
+            try
+            {
+                if (xpsDocUri is not null)
+                {
+                    PackageStore.GetPackage(xpsDocUri)?.Close();
+                    PackageStore.RemovePackage(xpsDocUri);
+                }
+
+                if (tempFile is not null && tempFile.Exists)
+                {
+                    tempFile.Delete();
+                }
+            }
+            catch (Exception)
+            {
+                // ignored
             }
         }
 
