@@ -171,6 +171,21 @@ public class ReportingTests
     }
 
     [Fact]
+    public void ADaysOwnDisplayReplacesTheWeekdaysHoursAlsoWhereTheWeekdayHasNone()
+    {
+        var ctx = ReportsWorld.Create();
+        var zone = ReportsWorld.Zone(ctx, 10, 2025, 3, 101, 1000, null, null, (1, 2));
+        ctx.AddRange(new S_WeekDaySchedules { S_ZoneSchedule = zone, DayOfWeek = 2 },
+                     new S_DaySchedules { S_ZoneSchedule = zone, Day = 3, Date = new(2025, 3, 3), HoursTargetDisplay = "Fx" },
+                     new S_DaySchedules { S_ZoneSchedule = zone, Day = 4, Date = new(2025, 3, 4), HoursTargetDisplay = "x" });
+        var service = ReportsWorld.Start(ctx);
+
+        var pages = ResultCalculator.Calculate(new Parent(service, service.SchedulingRepository.GetSchedulingForMonthAndObjectSync(10, 3, 2025, false), [ctx.E_Employees.Find(1000)]));
+
+        Assert.Equal([("03", "Fx"), ("04", "x"), ("10", "2"), ("17", "2"), ("24", "2"), ("31", "2")], pages.Single().Events.Select(x => (x.Day, x.HoursTotal)));
+    }
+
+    [Fact]
     public void WithoutSummaryEachZoneHasItsOwnSheetsAndEmptyZonesABlankOne()
     {
         var pages = ResultCalculator.Calculate(March(summarize: false, printEmptyWorkZones: true));

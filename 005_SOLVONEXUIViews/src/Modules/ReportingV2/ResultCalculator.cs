@@ -165,13 +165,12 @@ namespace SOLVONEX.UI.Views.Modules.ReportingV2
                                     }
 
                                     var z = dataRepository.C_WorkZones[zone.C_WorkZoneID];
-                                    // HoursTotal.Value throws when only a day override kept the
-                                    // row alive and the weekday total is null.
+                                    // A day override with display text replaces the weekday total.
                                     var row = new EventRow()
                                     {
                                         DayOfWeek = relatedDay.ToString("ddd"),
                                         Day = relatedDay.Day.ToString().PadLeft(2, '0'),
-                                        HoursTotal = wSchedule.HoursTotal.Value.ToString(),
+                                        HoursTotal = (dSchedule != null && !String.IsNullOrWhiteSpace(dSchedule.HoursTargetDisplay)) ? dSchedule.HoursTargetDisplay : wSchedule.HoursTotal.Value.ToString(),
                                         WorkBreak = workBreak > 0 ? workBreak.ToString() : string.Empty,
                                         WorkStart = wSchedule.WorkStart == null ? string.Empty : wSchedule.WorkStart.Value.ToString().Substring(0, 5),
                                         WorkEnd = wSchedule.WorkEnd == null ? string.Empty : wSchedule.WorkEnd.Value.ToString().Substring(0, 5),
