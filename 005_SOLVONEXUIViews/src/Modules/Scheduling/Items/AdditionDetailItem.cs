@@ -258,6 +258,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 					if (Child.S_CraftTypeID == null)
 					{
 						Child.S_CraftTypeID = Parent.Parent.Parent.DataService.DataRepository.S_CraftTypes.Values.FirstOrDefault(x => x.IsActive == true && x.IsSubstitution == true)?.S_CraftTypeID;
+						SelectedCraftType = CraftTypes.FirstOrDefault(x => x.S_CraftTypeID == Child.S_CraftTypeID);
 					}
 				}
 
@@ -328,10 +329,15 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 		public void DeleteDetail(bool refresh, bool removeSourceVt)
 		{
 			// Only entities with a database ID (> 0) need deleting when changes are accepted; new
-			// unsaved ones are just dropped with the item.
+			// unsaved ones leave the context and the month result with the item.
 			if (Child?.S_DayAdditionDetailID > 0)
 			{
 				Parent.DeleteDetailOnAcceptChanges(Child);
+			}
+			else if (Child != null)
+			{
+				Parent.Parent.Parent.DataService.Context.S_DayAdditionDetails.Remove(Child);
+				Parent.Parent.Parent.MonthScheduleResult.S_DayAdditionDetails.Remove(Child);
 			}
 			Parent.AdditionDetailItems.Remove(this);
 
