@@ -346,8 +346,8 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling
                     {
                         if (currentSnapshot.MonthSchedule.MonthData.Any())
                         {
-                            var newWorkZoneCount = (int)currentSnapshot.MonthSchedule.MonthData["WorkZoneCount"];
-                            if (CurrentMonthSchedule!.WorkZoneCount != (int)currentSnapshot.MonthSchedule.MonthData["WorkZoneCount"])
+                            var newWorkZoneCount = (int)(long)currentSnapshot.MonthSchedule.MonthData["WorkZoneCount"];
+                            if (CurrentMonthSchedule!.WorkZoneCount != newWorkZoneCount)
                             {
                                 WorkZoneCount = newWorkZoneCount;
                                 toBeReloaded = true; // We need reloading -> otherwise just set zone count (but will be reloaded anyway)
@@ -1525,6 +1525,11 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling
         public override void OnNavigatedTo(Prism.Navigation.Regions.NavigationContext navigationContext)
         {
             RegisterForEvents();
+            if (_objectSelectorVM != null)
+            {
+                _objectSelectorVM.ObjectChanged -= ObjectSelectorVM_ObjectChanged;
+                _objectSelectorVM.ObjectChanged += ObjectSelectorVM_ObjectChanged;
+            }
         }
 
         private void OnShowAllEmployeesChanged()
@@ -1903,6 +1908,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling
                         }
                         else
                         {
+                            IsReadyForUserInput = true;
                             MessageBox.Show("Bitte versuchen Sie es erneut. Sollte der Fehler weiterhin auftreten, starten Sie das Programm bitte neu.",
                                 "Fehler beim Laden der Daten!", MessageBoxButton.OK, MessageBoxImage.Error);
                         }
