@@ -774,6 +774,8 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint
                         foreach (var csvGroup in csvGroups)
                         {
                             var expPath = Path.Combine(FolderPath, "csv", csvGroup.Key);
+                            if (File.Exists(expPath))
+                                File.Delete(expPath);
                             // Files are appended in the order of their path strings, and each
                             // source file is deleted once its lines have been copied. A failure
                             // here is only logged; it is not added to the user-visible error list.
