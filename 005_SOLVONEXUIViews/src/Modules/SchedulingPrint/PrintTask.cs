@@ -269,6 +269,7 @@ public class PrintTask : BindableBase, IZoneScheduleParent
         catch (Exception exception)
         {
             Logger.LogError(exception, "[ReportTask] Error while loading/processing data");
+            throw;
         }
         finally
         {

@@ -200,13 +200,22 @@ public class SchedulingPrintViewVM : NavigationAwareViewModel
         TaskHelper.ExecuteAsync(() =>
         {
             var tasks = new List<PrintTask>();
-            for (var index = 0; index < jobs.Count; index += TaskHelper.MaximumParallelQueryTasks)
+            try
             {
-                var batch = jobs.Skip(index).Take(TaskHelper.MaximumParallelQueryTasks)
-                                .Select((x, n) => PrintTask.Run(PrintEmptyWorkZones, SingleWorkzonePrint, RefreshBilling, RefreshCalculation, year, month, x.ObjectID, null, x.EmployeeID, index + n + 1, jobs.Count))
-                                .ToArray();
-                Task.WaitAll(batch);
-                tasks.AddRange(batch.Select(x => x.Result));
+                for (var index = 0; index < jobs.Count; index += TaskHelper.MaximumParallelQueryTasks)
+                {
+                    var batch = jobs.Skip(index).Take(TaskHelper.MaximumParallelQueryTasks)
+                                    .Select((x, n) => PrintTask.Run(PrintEmptyWorkZones, SingleWorkzonePrint, RefreshBilling, RefreshCalculation, year, month, x.ObjectID, null, x.EmployeeID, index + n + 1, jobs.Count))
+                                    .ToArray();
+                    Task.WaitAll(batch);
+                    tasks.AddRange(batch.Select(x => x.Result));
+                }
+            }
+            catch (AggregateException e)
+            {
+                // The failed print task has logged its error; no file is made from partial data.
+                MessageBox.Show("Fehler beim Erstellen der Stundenlisten: \r\n\r\n" + e.InnerException);
+                return (File: null, Pages: 0);
             }
 
             var pages = tasks.SelectMany(x => x.ResultViewModels).ToList();
