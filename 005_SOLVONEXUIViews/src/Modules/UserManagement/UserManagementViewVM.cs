@@ -150,18 +150,20 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
         /// </summary>
         private void DeleteUser()
         {
-            SelectedUser.Child.IsActive = false;
-            SelectedUser.Child.H_LastUpdate = DateTime.Now;
-            SelectedUser.Child.H_LastUpdateTokenID = CurrentUserID;
+            var deletedUser = SelectedUser;
+            deletedUser.Child.IsActive = false;
+            deletedUser.Child.H_LastUpdate = DateTime.Now;
+            deletedUser.Child.H_LastUpdateTokenID = CurrentUserID;
             DataService.DataRepository.SaveChanges((result) =>
             {
                 if (result)
                 {
-                    // SelectedUser is read here inside the callback, so it must still point at the
-                    // deactivated user when the save completes.
-                    DataService.DataRepository.U_Users.Remove(SelectedUser.Child.U_UserID);
-                    Users.Remove(SelectedUser);
-                    SelectedUser =  null;
+                    // The deactivated user is captured before the save, because SelectedUser may
+                    // change before the callback runs.
+                    DataService.DataRepository.U_Users.Remove(deletedUser.Child.U_UserID);
+                    Users.Remove(deletedUser);
+                    if (SelectedUser == deletedUser)
+                        SelectedUser =  null;
                     RefreshCommands();
                 }
                 else
