@@ -351,9 +351,9 @@ namespace SOLVONEX.UI.Views.Modules.YearOverviewWeekHours
                 }
                 DialogService.HideDialog(LastMessageID);
 
-                // An employee's pages are kept only if at least one of them has zones. All pages
-                // of that employee are then kept, including the empty ones.
-                var employeeFactors = printTasks.Where(x => x.ResultPageModels.Any(y => y.EmployeeZones.Any())).SelectMany(x => x.ResultPageModels).ToList();
+                // Unless empty employees are printed, an employee's pages are kept only if at least
+                // one of them has zones. All pages of that employee are then kept, including the empty ones.
+                var employeeFactors = printTasks.Where(x => PrintEmptyEmployees || x.ResultPageModels.Any(y => y.EmployeeZones.Any())).SelectMany(x => x.ResultPageModels).ToList();
                 message = DialogService.ShowDialog($"Erstellen von {employeeFactors.Count} Seiten (dieser Vorgang kann sehr lange dauern)");
                 LastMessageID = message.ID;
                 PdfRenderer renderer = new PdfRenderer();
