@@ -214,9 +214,9 @@ namespace SOLVONEX.Shell.Services
                                     }.ToString();
 
                                     ConnectionString = connectionString;
-                                    HasConnectionString = true;
 
                                     ReadDbSettings();
+                                    HasConnectionString = true;
                                     LoadingDialogService.HideDialog(msg.ID);
                                     msg = null;
 
@@ -227,6 +227,7 @@ namespace SOLVONEX.Shell.Services
                             }
                             catch (Exception)
                             {
+                                if (!HasConnectionString) ConnectionString = null;
                                 continue;
                             }
                             finally
