@@ -1,25 +1,34 @@
-using System.Collections.Generic;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using Microsoft.EntityFrameworkCore;
 
-namespace SOLVONEX.Modules.DataModel;
-
-public partial class TY_S_WeekCycles
+namespace SOLVONEX.Modules.DataModel
 {
-    /// <summary>
-    /// Hand-assigned key.
-    /// </summary>
-
-
-    public int Cycle { get; set; }
-
-    public int BeginYear { get; set; }
 
     /// <summary>
-    /// Begin and end are given as year plus week number. Null end values mean open-ended.
+    /// Wochenzyklus
     /// </summary>
-    public byte BeginKW { get; set; }
+    public partial class TY_S_WeekCycles
+    {
+        /// <summary>
+        /// Short key that zone schedules refer to.
+        /// </summary>
+        [Key]
+        public short TY_S_WeekCycleID { get; set; }
 
-    public int? EndYear { get; set; }
+        [Required]
+        [StringLength(50)]
+        public string Name { get; set; }
 
-    public byte? EndKW { get; set; }
+        /// <summary>
+        /// The short name is limited to five characters.
+        /// </summary>
+        [Required]
+        [StringLength(5)]
+        public string ShortName { get; set; }
 
+        // Navigation properties
+        [InverseProperty("TY_S_WeekCycle")]
+        public virtual ICollection<S_ZoneSchedules> S_ZoneSchedules { get; set; } = new List<S_ZoneSchedules>();
+    }
 }

@@ -1,35 +1,34 @@
 using System;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
 
-namespace SOLVONEX.Modules.DataModel;
-
-/// <summary>Anmeldungsstempel am System des Users für das Web</summary>
-public partial class U_Logins
+namespace SOLVONEX.Modules.DataModel
 {
     /// <summary>
-    /// Login stamp per user and key.
+    /// One row per login session; the logout date stays null while the session is open.
     /// </summary>
+    public partial class U_Logins
+    {
 
-    /// <summary>Keytyp der Anmeldung</summary>
-    public short KeyType { get; set; }
+        [Key]
+        public int U_LoginID { get; set; }
+        /// <summary>
+        /// Required, so every login belongs to a user.
+        /// </summary>
+        public int U_UserID { get; set; }
 
-    public string Computername { get; set; } = null!;
+        public DateTime LoginDate { get; set; }
+        public DateTime? LogoutDate { get; set; }
 
-    public string Username { get; set; } = null!;
+        /// <summary>
+        /// Guid session id, stored next to the int key.
+        /// </summary>
+        public Guid SessionId { get; set; }
 
-    /// <summary>Anmeldungskey</summary>
-    public string KeyValue { get; set; } = null!;
+        public DateTime H_Created { get; set; }
 
-    /// <summary>gültig</summary>
-    public bool IsActive { get; set; }
-
-    /// <summary>Zuletzt bearbeitet Stempel</summary>
-
-    /// <summary>
-    /// Optional bytes. Null when not recorded.
-    /// </summary>
-    public byte[]? Indentity { get; set; }
-
-    /// <summary>
-    /// Deleting the user fails while tracked logins exist.
-    /// </summary>
+        [ForeignKey("U_UserID")]
+        [InverseProperty("U_Logins")]
+        public virtual U_Users U_User { get; set; }
+    }
 }

@@ -1,11 +1,18 @@
-namespace SOLVONEX.Modules.DataModel;
+using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
+using Microsoft.EntityFrameworkCore;
 
-/// <summary>view</summary>
-public partial class U_Tokens
+namespace SOLVONEX.Modules.DataModel
 {
     /// <summary>
-    /// Read from the U_Tokens view, not written.
+    /// Without a key, EF cannot track these rows, so they can be read but not updated or deleted
+    /// through the context.
     /// </summary>
-
-    public string KeyValue { get; set; } = null!;
+    [Keyless]
+    public partial class U_Tokens
+    {
+        public int U_UserID { get; set; }
+        [StringLength(10)]
+        public string Token { get; set; } = null!;
+    }
 }
