@@ -14,23 +14,23 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling
 		{
 			// Example at 1920 px: 1920 - 100 = 1820, a third is 606.67, capped to 606, which is
 			// already even.
-			double availableWidth = System.Windows.SystemParameters.FullPrimaryScreenWidth - 78.0 - 20.0 - 2.0;
+			double availableWidth = System.Windows.SystemParameters.FullPrimaryScreenWidth - MARGIN_LEFT - MARGIN_RIGHT - WIDTH_FIXED_CORRECTION;
 			double halfWidth = availableWidth / 2.0;
 			double thirdWidth = availableWidth / 3.0;
-			double width = 380.0;
-			if (thirdWidth > 380.0)
+			double width = MIN_WIDTH;
+			if (thirdWidth > MIN_WIDTH)
 			{
 				width = thirdWidth;
 			}
-			else if (halfWidth > 380.0)
+			else if (halfWidth > MIN_WIDTH)
 			{
 				width = halfWidth;
 			}
 			// The cap is applied before rounding, so the result stays between 380 and 606 and is
 			// even.
-			if (width > 606.0)
+			if (width > MAX_WIDTH)
 			{
-				width = 606.0;
+				width = MAX_WIDTH;
 			}
 			width = Math.Round(width);
 			if ((int)width % 2 != 0)
