@@ -33,7 +33,7 @@ namespace SOLVONEX.UI.Controls
                     PageRangeSelection = PageRangeSelection.UserPages,
                     MinPage = 1,
                     MaxPage = (uint)PageCount,
-                    PageRange = new PageRange(1, (int)PageCount)
+                    PageRange = new PageRange(1, PageCount)
                 };
                 if (printDialog.ShowDialog() == true)
                 {

@@ -165,7 +165,7 @@ namespace SOLVONEX.UI.Views.Modules.YearOverviewWeekHours
 
                 row.Cells[1].Value = $"{workzoneDataElement.Key.Item1} R{workzoneDataElement.Key.Item2}";
 
-                DateTime target = new DateTime((short)year, (short)month, 1);
+                DateTime target = new DateTime(year, month, 1);
                 // Column 13 holds the selected month and column 2 eleven months back, as in the
                 // header, which lists the oldest month first.
                 for (int i = 0; i < 12; i++)

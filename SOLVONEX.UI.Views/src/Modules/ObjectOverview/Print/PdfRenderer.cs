@@ -178,7 +178,7 @@ namespace SOLVONEX.UI.Views.Modules.ObjectOverview.Print
             };
             // This x offset of 24.8 cm keeps the page counter at the right end of the footer
             // within the printable width.
-            compositeField.Draw(footerTemplate.Graphics, new PointF(CMtoPt(24.8f), (float)0f));
+            compositeField.Draw(footerTemplate.Graphics, new PointF(CMtoPt(24.8f), 0f));
 
             // The legend text has no {0} or {1}, so the page fields passed here do not show.
             var footerTemplateLeft = new PdfCompositeField(_PRINT_EXTRA_SMALL, _BLACK,
@@ -186,7 +186,7 @@ namespace SOLVONEX.UI.Views.Modules.ObjectOverview.Print
             {
                 Bounds = footerTemplate.Bounds
             };
-            footerTemplateLeft.Draw(footerTemplate.Graphics, new PointF((float)0f, (float)0f));
+            footerTemplateLeft.Draw(footerTemplate.Graphics, new PointF(0f, 0f));
 
             // The footer is set once on the document template and so repeats on every page the
             // grid paginates onto.
@@ -299,7 +299,7 @@ namespace SOLVONEX.UI.Views.Modules.ObjectOverview.Print
             {
                 Break = PdfLayoutBreakType.FitElement,
                 Layout = PdfLayoutType.Paginate,
-                PaginateBounds = new RectangleF((float)0f, (float)0f, (float)CMtoPt(26.7f), (float)CMtoPt(17f))
+                PaginateBounds = new RectangleF(0f, 0f, CMtoPt(26.7f), CMtoPt(17f))
             };
 
             var header = grid.Headers.Add(1)[0];

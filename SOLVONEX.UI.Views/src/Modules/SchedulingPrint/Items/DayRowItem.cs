@@ -733,7 +733,7 @@ public class DayRowItem : BindableBase
                             {
                                 RelatedDay = today,
 
-                                Hours = (double)item.HoursTotal.Value,
+                                Hours = item.HoursTotal.Value,
                                 IsAdditional = true,
                                 IsTimeIndeterminate = true,
                                 IsOverNight = false

@@ -140,7 +140,7 @@ public class EmployeeMonthDataCalculator
                     employeeZone.RuleTypeFactor = RuleTypeFactor.Weekly;
                 }
                 // Stored to two places, rounding halves away from zero.
-                employeeZone.WeekWorkTime = System.Math.Round((double)workTime, 2, System.MidpointRounding.AwayFromZero);
+                employeeZone.WeekWorkTime = System.Math.Round(workTime, 2, System.MidpointRounding.AwayFromZero);
                 employeeZones.Add(employeeZone);
             }
         }
