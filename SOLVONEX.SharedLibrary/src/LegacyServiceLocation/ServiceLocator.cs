@@ -27,8 +27,7 @@ public class ServiceLocator
     /// </summary>
     public T GetInstance<T>() where T : class
     {
-        var result = _serviceProvider?.GetService<T>();
-        return result;
+        return _serviceProvider?.GetService<T>();
     }
 
     /// <summary>

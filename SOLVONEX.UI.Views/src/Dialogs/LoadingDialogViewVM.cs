@@ -66,11 +66,10 @@ public class LoadingDialogViewVM : NavigationAwareViewModel, ILoadingDialogServi
     /// </summary>
     public void HideDialog(Guid id)
     {
-        var idToRemove = id;
         // The collection is bound to the view, so removal is marshalled to the UI thread.
         TaskHelper.ExecuteSync(() =>
         {
-            LoadingDialogMessage? entity = LoadingMessages.FirstOrDefault(x => x.ID == idToRemove);
+            LoadingDialogMessage? entity = LoadingMessages.FirstOrDefault(x => x.ID == id);
             if (entity != null) LoadingMessages.Remove(entity);
         });
     }

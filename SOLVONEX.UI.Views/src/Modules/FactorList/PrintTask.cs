@@ -63,9 +63,8 @@ public class PrintTask
 
         return Task.Run(() =>
             {
-                var pt = printTask;
-                pt.LoadData();
-                return pt;
+                printTask.LoadData();
+                return printTask;
             }
             );
     }

@@ -83,15 +83,12 @@ namespace SOLVONEX.UI.Views.Modules.YearOverviewWeekHours
         {
             var task = new PrintTask(year, month, employee);
 
-            var task1 = Task<PrintTask>
+            return Task<PrintTask>
                 .Run(() =>
                 {
-                    var vm = task;
-                    vm.LoadData();
-                    return vm;
+                    task.LoadData();
+                    return task;
                 });
-
-            return task1;
         }
     }
 }

@@ -66,9 +66,8 @@ namespace SOLVONEX.UI.Views.Modules.ObjectOverview.Print
             var viewModel = new PrintTask(year, month, objectId);
             return Task.Run(() =>
             {
-                PrintTask task = viewModel;
-                task.LoadData();
-                return task;
+                viewModel.LoadData();
+                return viewModel;
             });
         }
     }

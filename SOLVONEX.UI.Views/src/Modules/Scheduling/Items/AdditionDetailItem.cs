@@ -380,8 +380,7 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 			if (vtSource == null) return null;
 			// Matches by day of month only, so the source zone schedule has to cover the same
 			// month.
-			var day = vtSource.DayRows.FirstOrDefault(x => x.Day.Day == Parent.Day.Day);
-			return day;
+			return vtSource.DayRows.FirstOrDefault(x => x.Day.Day == Parent.Day.Day);
 		}
 
 		/// <summary>
