@@ -692,27 +692,27 @@ namespace SOLVONEX.UI.Views.Modules.EmployeeBills.Print
 
                 // A set, so identical periods from different zones are counted once.
                 var workingTimePeriods = new HashSet<(DateTime From, DateTime To, double Break)>();
-                var holidays = new HashSet<string> { "P" };
+                var workedDeviations = new HashSet<string> { "P" };
 
                 foreach (var officeShiftTime in dayOfficeShiftTimes)
                 {
                     var zone = officeShiftTime.X;
                     var workDay = officeShiftTime.Y;
 
-                    // Despite its name, isHoliday is true for days without a deviation and for the
-                    // "P" deviation. Only those days add their regular shift times. Public
-                    // holidays without a deviation add none.
-                    var isHoliday = string.IsNullOrWhiteSpace(workDay.Deviation) || holidays.Contains(workDay.Deviation);
+                    // isWorkedDay is true for days without a deviation and for the "P" deviation.
+                    // Only those days add their regular shift times. Public holidays without a
+                    // deviation add none.
+                    var isWorkedDay = string.IsNullOrWhiteSpace(workDay.Deviation) || workedDeviations.Contains(workDay.Deviation);
                     var isPublicHoliday = string.IsNullOrWhiteSpace(workDay.Deviation) && officeShiftTime.Y.DayType == SharedLibrary.Helper.DayType.PublicHoliday;
 
-                    if (workDay.WorkStart != null && workDay.WorkEnd != null && isHoliday && !isPublicHoliday)
+                    if (workDay.WorkStart != null && workDay.WorkEnd != null && isWorkedDay && !isPublicHoliday)
                     {
                         workingTimePeriods.Add((workDay.WorkStart.Value, workDay.WorkEnd.Value, workDay.WorkBreak));
                     }
 
                     // Jumper zones with no regular start time add no detail periods, except on "P"
                     // days or days without a deviation that are not holidays.
-                    if (zone.IsJumper && workDay.WorkStart == null && (!isHoliday || isPublicHoliday))
+                    if (zone.IsJumper && workDay.WorkStart == null && (!isWorkedDay || isPublicHoliday))
                     {
                         continue;
                     }
@@ -733,23 +733,23 @@ namespace SOLVONEX.UI.Views.Modules.EmployeeBills.Print
                     daySummary.WorkBreak = workingTimePeriods.Sum(x => x.Break);
                 }
 
-                DateTime? eddoorout = null;
+                DateTime? latestEnd = null;
                 double gaps = 0;
 
                 // Unworked time between periods counts as break. Example: 08:00 to 12:00 and 13:00
                 // to 17:00 add a 1 hour gap. Overlaps add nothing.
                 foreach (var t in workingTimePeriods.OrderBy(x => x.From))
                 {
-                    if (eddoorout.HasValue)
+                    if (latestEnd.HasValue)
                     {
-                        var diff = t.From - eddoorout.Value;
+                        var diff = t.From - latestEnd.Value;
                         if (diff.TotalHours > 0)
                         {
                             gaps += diff.TotalHours;
                         }
                     }
 
-                    if (!eddoorout.HasValue || t.To > eddoorout.Value) eddoorout = t.To;
+                    if (!latestEnd.HasValue || t.To > latestEnd.Value) latestEnd = t.To;
                 }
 
                 if (gaps > 0)
