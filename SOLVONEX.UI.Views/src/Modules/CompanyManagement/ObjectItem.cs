@@ -396,11 +396,11 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
                 }
             }
 
-            foreach (var holiday in CraftTypes)
+            foreach (var craftType in CraftTypes)
             {
-                if (holiday.HasChanges)
+                if (craftType.HasChanges)
                 {
-                    holiday.AcceptChanges();
+                    craftType.AcceptChanges();
                 }
             }
 
@@ -547,11 +547,11 @@ WorkingHoursPerUnit != Child.WorkingHoursPerUnit || SummarizeWorkZonesForReport 
                 }
             }
 
-            foreach (var holiday in CraftTypes)
+            foreach (var craftType in CraftTypes)
             {
-                if (holiday.HasChanges)
+                if (craftType.HasChanges)
                 {
-                    holiday.RejectChanges();
+                    craftType.RejectChanges();
                 }
             }
         }

@@ -186,16 +186,16 @@ public class ObjectRelationShipManagementViewVM : BindableBase
 
         // ToList fixes the set of users when the list is built, sorted by last name then first
         // name.
-        foreach (var parent in DataService.DataRepository.U_Users.Values
+        foreach (var user in DataService.DataRepository.U_Users.Values
                      .Where(x => x.IsActive && x.TY_U_UserAccessTypeID == (int)accessLevel)
                      .OrderBy(x => x.LastName).ThenBy(x => x.FirstName)
                      .ToList())
         {
-            var currentRowID = parent.U_UserID;
+            var currentRowID = user.U_UserID;
             RelationshipItems.Add(new ObjectRelationShipItem(
                     this,
                     currentRowID,
-                    $"{parent.LastName}, {parent.FirstName}",
+                    $"{user.LastName}, {user.FirstName}",
                     objectRelationShips.Contains(currentRowID)
                 )
             );

@@ -125,10 +125,10 @@ public class ReplaceEmployeeVM : BindableBase
 			                                         // The query step loads the source's zone schedules
 			                                         // and the user links of both employees. The update
 			                                         // step below changes them on the UI side.
-			                                         var emps = ds.Context.S_ZoneSchedules.Where(x => x.E_EmployeeID == sourceEmployeeID).ToList();
+			                                         var sourceZoneSchedules = ds.Context.S_ZoneSchedules.Where(x => x.E_EmployeeID == sourceEmployeeID).ToList();
 			                                         var rels = ds.Context.U_EmployeeRelations.Where(x => x.E_EmployeeID == sourceEmployeeID || x.E_EmployeeID == targetEmployeeID).ToList();
 
-			                                         return Tuple.Create(emps, rels);
+			                                         return Tuple.Create(sourceZoneSchedules, rels);
 		                                         },
 		                                         result =>
 		                                         {

@@ -170,18 +170,18 @@ namespace SOLVONEX.UI.Views.Modules.ObjectOverview
                     }
                 case NotifyCollectionChangedAction.Remove:
                     {
-                        foreach (var newItem in e.OldItems.OfType<ObjectOverviewItem>())
+                        foreach (var oldItem in e.OldItems.OfType<ObjectOverviewItem>())
                         {
-                            newItem.IsSelected = false;
+                            oldItem.IsSelected = false;
                         }
                         break;
                     }
                 // Reset carries no old items, so every object is deselected.
                 case NotifyCollectionChangedAction.Reset:
                     {
-                        foreach (var off in Objects)
+                        foreach (var objectItem in Objects)
                         {
-                            off.IsSelected = false;
+                            objectItem.IsSelected = false;
                         }
                         break;
                     }

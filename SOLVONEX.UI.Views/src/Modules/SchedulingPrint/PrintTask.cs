@@ -101,17 +101,17 @@ public class PrintTask : BindableBase, IZoneScheduleParent
         Company = DataService.DataRepository.C_Companies[Object.C_CompanyID];
 
         SubstractWageTypesFromFlatCharge = new();
-        foreach (TY_S_HoursRealDeviations addition in DataService.DataRepository.TY_S_HoursRealDeviations.Values
+        foreach (TY_S_HoursRealDeviations deviation in DataService.DataRepository.TY_S_HoursRealDeviations.Values
                      .OrderBy(x => x.SortOrder))
         {
-            if (!addition.SubstractFromFlatCharge)
+            if (!deviation.SubstractFromFlatCharge)
             {
                 continue;
             }
 
-            if (addition.TY_S_WageTypeID.HasValue)
+            if (deviation.TY_S_WageTypeID.HasValue)
             {
-                SubstractWageTypesFromFlatCharge.Add((WageType)addition.TY_S_WageTypeID);
+                SubstractWageTypesFromFlatCharge.Add((WageType)deviation.TY_S_WageTypeID);
             }
         }
 

@@ -69,12 +69,12 @@ public class EmployeeFactorCalculator
         var zones = new List<EmployeeZone>();
 
         // Nur Monatspläne
-        var borderLine = SchedulingMonthDataResult.S_MonthSchedules.Where(x => x.Month == Month && x.Year == Year).ToList();
+        var currentMonthSchedules = SchedulingMonthDataResult.S_MonthSchedules.Where(x => x.Month == Month && x.Year == Year).ToList();
 
         // A missing employee object falls back to the key -1, which leaves defaultCostUnit null,
         // so no zone is then marked as the default cost unit.
         DataRepository.C_Objects.TryGetValue(Employee.C_ObjectID ?? -1, out var defaultCostUnit);
-        foreach (var currentMonthSchedule in borderLine)
+        foreach (var currentMonthSchedule in currentMonthSchedules)
         {
             DataRepository.C_Objects.TryGetValue(currentMonthSchedule.C_ObjectID, out var costUnit);
             // Month schedules whose object is not in the repository are skipped entirely, together

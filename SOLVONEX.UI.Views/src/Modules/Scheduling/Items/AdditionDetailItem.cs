@@ -210,8 +210,8 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 
 				}
 
-				var hCTTS24 = PrimitiveConversions.Get24HTimeSpanFromString(BeginTime);
-				var additionDetailsTS24 = PrimitiveConversions.Get24HTimeSpanFromString(EndTime);
+				var beginTime24 = PrimitiveConversions.Get24HTimeSpanFromString(BeginTime);
+				var endTime24 = PrimitiveConversions.Get24HTimeSpanFromString(EndTime);
 				var additionDetailsWB = PrimitiveConversions.GetDoubleFromString(WorkBreak);
 				var additionDetailsWBN = PrimitiveConversions.GetDoubleFromString(WorkBreakNight);
 				var additionDetailsHT = PrimitiveConversions.GetDoubleFromString(HoursTotal);
@@ -222,13 +222,13 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 				{
 					Child.S_CraftTypeID = SelectedCraftType?.S_CraftTypeID;
 				}
-				if (Child.BeginTime != hCTTS24)
+				if (Child.BeginTime != beginTime24)
 				{
-					Child.BeginTime = hCTTS24;
+					Child.BeginTime = beginTime24;
 				}
-				if (Child.EndTime != additionDetailsTS24)
+				if (Child.EndTime != endTime24)
 				{
-					Child.EndTime = additionDetailsTS24;
+					Child.EndTime = endTime24;
 				}
 				if (!Equals(Child.WorkBreak, additionDetailsWB))
 				{
@@ -408,16 +408,16 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 
 		private void OnEndTimeChanged()
 		{
-			var beginTimeSpan = PrimitiveConversions.Get24HTimeSpanFromString(EndTime);
-			_endTime = PrimitiveConversions.GetStringFrom24HTimeSpan(beginTimeSpan, "HH:mm");
+			var endTimeSpan = PrimitiveConversions.Get24HTimeSpanFromString(EndTime);
+			_endTime = PrimitiveConversions.GetStringFrom24HTimeSpan(endTimeSpan, "HH:mm");
 			RaisePropertyChanged("OnEndTimeChanged");
 			HoursTotal = SuggestHours();
 		}
 
 		private void OnHoursTotalChanged()
 		{
-			var workBreak = PrimitiveConversions.GetDoubleFromString(HoursTotal);
-			_hoursTotal = PrimitiveConversions.GetStringFromDouble(workBreak);
+			var hoursTotal = PrimitiveConversions.GetDoubleFromString(HoursTotal);
+			_hoursTotal = PrimitiveConversions.GetStringFromDouble(hoursTotal);
 			RaisePropertyChanged("OnHoursTotalChanged");
 		}
 
@@ -435,8 +435,8 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling.Items
 
 		private void OnWorkBreakNightChanged()
 		{
-			var workBreak = PrimitiveConversions.GetDoubleFromString(WorkBreakNight);
-			_workBreakNight = PrimitiveConversions.GetStringFromDouble(workBreak);
+			var workBreakNight = PrimitiveConversions.GetDoubleFromString(WorkBreakNight);
+			_workBreakNight = PrimitiveConversions.GetStringFromDouble(workBreakNight);
 			RaisePropertyChanged("OnWorkBreakNightChanged");
 			HoursTotal = SuggestHours();
 		}

@@ -812,11 +812,11 @@ public class DayRowItem : BindableBase
 
                 // Zones named in the substitute reason are hours taken over. Their shift shape is
                 // looked up for this day so the hours can be split by type.
-                var ignoreSourceZones = Calculations.ResolveVT(SubstituteReason);
+                var sourceZoneNumbers = Calculations.ResolveVT(SubstituteReason);
 
-                if (ignoreSourceZones.Any())
+                if (sourceZoneNumbers.Any())
                 {
-                    foreach (var vtSource in ignoreSourceZones)
+                    foreach (var vtSource in sourceZoneNumbers)
                     {
                         var zsFromSource = Parent.Parent.AllZoneSchedules.FirstOrDefault(x => x.ZoneNumber == vtSource);
 
@@ -862,7 +862,7 @@ public class DayRowItem : BindableBase
                 // The hours are filled in this order: day, night, Sunday, holiday, each capped by
                 // what the source zones offer. For example, 8 h against a source with 6 h day and
                 // 4 h night gives 6 h day and 2 h night.
-                if (ignoreSourceZones.Any())
+                if (sourceZoneNumbers.Any())
                 {
                     availableHours += Math.Min(remainingHours, availableHoursCorrect);
                     remainingHours = Math.Max(0, remainingHours - availableHours);

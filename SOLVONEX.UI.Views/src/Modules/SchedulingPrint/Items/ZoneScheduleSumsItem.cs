@@ -279,9 +279,9 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
 
             // Builds text like "2TS / 16.50": day strokes then hours, each rounded to two places
             // away from zero; a sum with nothing positive stays null.
-            foreach (var sumTypeId in SumTypes.Values)
+            foreach (var sumType in SumTypes.Values)
             {
-                var id = sumTypeId.TY_S_SumTypeID;
+                var id = sumType.TY_S_SumTypeID;
                 var hours = monthlySumsHolder[id];
                 var days = monthlyDayStrokeSumsHolder[id];
 
@@ -306,7 +306,7 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
                 DisplaySums[id] = value;
                 // Relies on each sum type Name matching the property name of the same sum so the
                 // binding refreshes.
-                RaisePropertyChanged(sumTypeId.Name);
+                RaisePropertyChanged(sumType.Name);
             }
 
             RaisePropertyChanged(nameof(IsJumper));

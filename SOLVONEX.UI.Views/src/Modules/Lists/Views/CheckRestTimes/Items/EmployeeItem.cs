@@ -75,9 +75,9 @@ public class EmployeeItem : BindableBase
             var restTimeLimitReached = new HashSet<(DateTime lastEnd, DateTime nextStart, double hours)>();
             DateTime? lastEnd = null;
 
-            foreach (var add in result.Result)
+            foreach (var bill in result.Result)
             {
-                foreach (var summary in add.DaySummaries)
+                foreach (var summary in bill.DaySummaries)
                 {
                     var day = summary.Key.Date;
                     var daySummary = summary.Value;

@@ -85,13 +85,13 @@ namespace SOLVONEX.UI.Views.Modules.Lists.Views.FlatChargeEvaluation.Items
             ShowFlatChargeWarning = Result.ShowFlatChargeWarning;
 
             var result = "";
-            foreach (var monthSchedule in Result.EmployeeLimitInfoItems)
+            foreach (var limitInfo in Result.EmployeeLimitInfoItems)
             {
-                var sumOther = monthSchedule.CalcAddition + monthSchedule.CalcHoliday + monthSchedule.CalcUnproductive;
+                var sumOther = limitInfo.CalcAddition + limitInfo.CalcHoliday + limitInfo.CalcUnproductive;
 
                 // Each entry ends with " /  ", so the summary has a trailing separator. An empty
                 // item list yields an empty summary.
-                result += $"{monthSchedule.ObjectName} - {monthSchedule.WorkzoneName}: {monthSchedule.Schedule.CalcFlatCharge} Pauschale + {sumOther:c} Sonstige /  ";
+                result += $"{limitInfo.ObjectName} - {limitInfo.WorkzoneName}: {limitInfo.Schedule.CalcFlatCharge} Pauschale + {sumOther:c} Sonstige /  ";
             }
 
             Summary = result;
