@@ -349,8 +349,8 @@ namespace SOLVONEX.UI.Views.Modules.ReportingV2
                             XpsDocUri = null;
                             try
                             {
-                                var fKCDoc = CreateFallbackDocument();
-                                AssociatedObject.Document = fKCDoc;
+                                var fallbackDocument = CreateFallbackDocument();
+                                AssociatedObject.Document = fallbackDocument;
                             }
                             catch (Exception)
                             {

@@ -1883,9 +1883,9 @@ namespace SOLVONEX.UI.Views.Modules.Scheduling
                                 AllowRefresh = false;
                                 ZoneSchedules.Clear();
                                 RefreshSubstituteZoneItems(currentWorkZones);
-                                foreach (var worzZone in currentWorkZones)
+                                foreach (var workZone in currentWorkZones)
                                 {
-                                    ZoneSchedules.Add(new ZoneScheduleViewVM(this, worzZone));
+                                    ZoneSchedules.Add(new ZoneScheduleViewVM(this, workZone));
                                 }
                                 if (isNewSchedule)
                                 {

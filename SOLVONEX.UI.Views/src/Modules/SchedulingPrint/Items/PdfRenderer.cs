@@ -234,13 +234,13 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
         /// </summary>
         private PdfLayoutResult AddDays(PdfPage page, PrintPageViewVM printPageViewVM)
         {
-            var dayGrig = new PdfGrid();
-            dayGrig.Style.CellPadding.Left = CmToPt(_CELL_PADDING_LEFT);
-            dayGrig.Columns.Add(2);
-            dayGrig.Columns[0].Width = CmToPt(0.7f);
-            dayGrig.Columns[0].Format = _CENTER;
-            dayGrig.Columns[1].Width = CmToPt(0.7f);
-            dayGrig.Columns[1].Format = _CENTER;
+            var dayGrid = new PdfGrid();
+            dayGrid.Style.CellPadding.Left = CmToPt(_CELL_PADDING_LEFT);
+            dayGrid.Columns.Add(2);
+            dayGrid.Columns[0].Width = CmToPt(0.7f);
+            dayGrid.Columns[0].Format = _CENTER;
+            dayGrid.Columns[1].Width = CmToPt(0.7f);
+            dayGrid.Columns[1].Format = _CENTER;
 
             var styleHeader = new PdfGridCellStyle()
             {
@@ -252,8 +252,8 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
                 TextBrush = _BLACK,
                 BackgroundBrush = _WHITE
             };
-            dayGrig.Headers.Add(1);
-            PdfGridRow headerRow = dayGrig.Headers[0];
+            dayGrid.Headers.Add(1);
+            PdfGridRow headerRow = dayGrid.Headers[0];
             headerRow.Height = CmToPt(0.4f);
             headerRow.ApplyStyle(styleHeader);
             headerRow.Cells[0].ColumnSpan = 2;
@@ -273,7 +273,7 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
                     },
                 };
 
-                PdfGridRow row = dayGrig.Rows.Add();
+                PdfGridRow row = dayGrid.Rows.Add();
                 row.Height = CmToPt(0.5f);
                 row.ApplyStyle(style);
                 // Holiday colouring takes precedence over the odd-day stripe. Sunday holidays get
@@ -306,7 +306,7 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
                 row.Cells[1].Value = day.DayOfMonth.ToString().PadRight(2, ' ');
             }
 
-            return dayGrig.Draw(page, 0, CmToPt(0.9f));
+            return dayGrid.Draw(page, 0, CmToPt(0.9f));
         }
 
         /// <summary>
@@ -454,11 +454,11 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
         /// </summary>
         private PdfLayoutResult AddRowDescriptions(PdfPage page, PrintPageViewVM printPageViewVM)
         {
-            PdfLayoutResult laoutResult = AddDays(page, printPageViewVM);
+            PdfLayoutResult layoutResult = AddDays(page, printPageViewVM);
 
-            AddSettingsDescriptions(page, laoutResult.Bounds.Bottom);
+            AddSettingsDescriptions(page, layoutResult.Bounds.Bottom);
 
-            return laoutResult;
+            return layoutResult;
         }
 
         /// <summary>
@@ -1182,27 +1182,27 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
         {
             AddHeader(page, printPageViewVM);
 
-            PdfLayoutResult laoutResult = AddRowDescriptions(page, printPageViewVM);
+            PdfLayoutResult layoutResult = AddRowDescriptions(page, printPageViewVM);
 
             if (printPageViewVM.ShowSchedule1)
             {
-                AddZoneSchedule(page, CmToPt(1.4f), laoutResult.Bounds.Bottom, printPageViewVM.Schedule1);
+                AddZoneSchedule(page, CmToPt(1.4f), layoutResult.Bounds.Bottom, printPageViewVM.Schedule1);
             }
 
             if (printPageViewVM.ShowSchedule2)
             {
-                AddZoneSchedule(page, CmToPt(7.2f), laoutResult.Bounds.Bottom, printPageViewVM.Schedule2);
+                AddZoneSchedule(page, CmToPt(7.2f), layoutResult.Bounds.Bottom, printPageViewVM.Schedule2);
             }
 
             if (printPageViewVM.ShowSchedule3)
             {
-                AddZoneSchedule(page, CmToPt(13), laoutResult.Bounds.Bottom, printPageViewVM.Schedule3);
+                AddZoneSchedule(page, CmToPt(13), layoutResult.Bounds.Bottom, printPageViewVM.Schedule3);
             }
 
             // The outer frame reaches 10.3 cm below the day strip, which is the total height of
             // the label column.
             page.Graphics.DrawRectangle(_BLACK_PEN_FAT, PdfBrushes.Transparent,
-                0, 0, page.Graphics.ClientSize.Width, laoutResult.Bounds.Bottom + CmToPt(10.3f));
+                0, 0, page.Graphics.ClientSize.Width, layoutResult.Bounds.Bottom + CmToPt(10.3f));
             AddFooter(page, printPageViewVM);
         }
         #endregion
