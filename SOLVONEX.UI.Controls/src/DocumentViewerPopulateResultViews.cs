@@ -128,6 +128,8 @@ namespace SOLVONEX.UI.Controls
         {
             if (XpsDocUri != null)
             {
+                // The package opened for display holds the temp file. Closing it before
+                // removal lets the file be deleted below.
                 PackageStore.GetPackage(XpsDocUri)?.Close();
                 PackageStore.RemovePackage(XpsDocUri);
                 XpsDocUri = null;
@@ -172,21 +174,7 @@ namespace SOLVONEX.UI.Controls
 
 
 
-                if (XpsDocUri != null)
-                {
-                    // The package opened for display holds the temp file. Closing it before
-                    // removal lets the file be deleted below.
-                    PackageStore.GetPackage(XpsDocUri).Close();
-                    PackageStore.RemovePackage(XpsDocUri);
-                    XpsDocUri = null;
-                }
-
-                if (TempFile != null && TempFile.Exists)
-                {
-                    TempFile.Delete();
-                    TempFile = null;
-                }
-
+                ReleaseDocument();
             }
             catch (Exception)
             {

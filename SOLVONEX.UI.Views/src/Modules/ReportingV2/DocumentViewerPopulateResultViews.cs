@@ -90,18 +90,9 @@ namespace SOLVONEX.UI.Views.Modules.ReportingV2
         {
             try
             {
-                if (XpsDocUri is not null)
-                {
-                    PackageStore.GetPackage(XpsDocUri).Close();
-                    PackageStore.RemovePackage(XpsDocUri);
-                    XpsDocUri = null;
-                }
-
-                if (TempFile is not null && TempFile.Exists)
-                {
-                    TempFile.Delete();
-                    TempFile = null;
-                }
+                ReleasePreview(XpsDocUri, TempFile);
+                XpsDocUri = null;
+                TempFile = null;
 
                 if (StaScheduler is not null)
                 {
