@@ -96,6 +96,7 @@ public class UserManagementTests
         Assert.Equal("1", ctx.C_WorkZones.Single(x => x.C_ObjectID == costCentre.C_ObjectID).Number);
         var second = ctx.U_Users.Single(x => x.LoginName == "nneubl");
         Assert.Equal(("Nina BL", "nneubl", (short)3, 20), (second.FirstName, second.Token, second.TY_U_UserAccessTypeID, second.Password.Length));
+        Assert.Null(LoginViewVM.CheckLogin([second], "nneubl", "geheim1", out _));
         var employee = ctx.E_Employees.Single(x => x.C_ObjectID == costCentre.C_ObjectID);
         Assert.Equal(("Nina AN", id + 100000, (short?)3), (employee.FirstName, employee.EmployeeNumber, employee.TY_S_EmployeeTaxTypeID));
         Assert.Equal((second.U_UserID, employee.E_EmployeeID), ctx.U_EmployeeRelations.Select(x => new { x.U_UserID, x.E_EmployeeID }).AsEnumerable().Select(x => (x.U_UserID, x.E_EmployeeID)).Single());

@@ -305,9 +305,9 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
 
         /// <summary>
         /// For a newly saved internal user (access type 2), builds a cost centre, a work zone, a
-        /// second user with "bl" in its login, an employee and the linking relations. This runs
-        /// only when the feature flag both exists and is enabled. completedAction runs after the last
-        /// save succeeded.
+        /// second user with "bl" in its login and the user's own password, an employee and the
+        /// linking relations. This runs only when the feature flag both exists and is enabled.
+        /// completedAction runs after the last save succeeded.
         /// </summary>
         public void CheckAutomatisms(UserItem userItem, Action completedAction)
         {
@@ -346,15 +346,14 @@ namespace SOLVONEX.UI.Views.Modules.UserManagement
 					};
 					DataService.DataRepository.Context.C_WorkZones.Add(newWorkzone);
 
-					var (password, salt) = UserItem.DerivePasswordAndSalt("123456798");
                     var newInternalUser = new U_Users()
                     {
                         LastName = user.LastName,
                         FirstName = user.FirstName + " BL",
                         LoginName = user.LoginName + "bl",
                         Token = user.LoginName + "bl",
-                        Password = password,
-                        PasswordSalt = salt,
+                        Password = user.Password,
+                        PasswordSalt = user.PasswordSalt,
                         IsActive = true,
 
                         H_Created = DateTime.Now,
