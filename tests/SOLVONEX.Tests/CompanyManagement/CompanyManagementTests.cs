@@ -111,7 +111,7 @@ public class CompanyManagementTests
     }
 
     [Fact]
-    public void EditingACompanyOrAWorkZoneTellsTheViewThatItCanBeSaved()
+    public void EditingOrRevertingACompanySiteOrWorkZoneTellsTheViewWhetherItCanBeSaved()
     {
         var world = CompanyWorld.Create();
         var vm = Open(world);
@@ -126,6 +126,10 @@ public class CompanyManagementTests
         raised = 0;
         company.CompanyName = "Süd-West";
         Assert.True(raised > 0 && save.CanExecute(null));
+        // Brought back to its stored value, the edit no longer makes it savable.
+        raised = 0;
+        company.CompanyName = company.Child.CompanyName;
+        Assert.True(raised > 0 && !save.CanExecute(null));
 
         var site = Company(vm, 1).Objects.Single(x => x.Child.C_ObjectID == 10);
         site.IsExpanded = true;
@@ -133,6 +137,13 @@ public class CompanyManagementTests
         raised = 0;
         zone.Number = "1A";
         Assert.True(raised > 0 && save.CanExecute(null));
+        raised = 0;
+        zone.Number = zone.Child.Number;
+        Assert.True(raised > 0 && !save.CanExecute(null));
+        Select(vm, site).CostUnit++;
+        raised = 0;
+        site.CostUnit--;
+        Assert.True(raised > 0 && !save.CanExecute(null));
     }
 
     [Fact]

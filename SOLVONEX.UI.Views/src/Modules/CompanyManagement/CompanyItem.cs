@@ -166,7 +166,7 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
         {
             // Before the node has been selected nothing is shown as editable, so the command
             // refresh is skipped to avoid extra work during setup.
-            if (IsSelectedInitialized && HasChanges())
+            if (IsSelectedInitialized)
                 Parent.Parent.RefreshCommands();
         }
 

@@ -454,9 +454,9 @@ namespace SOLVONEX.UI.Views.Modules.CompanyManagement
         /// </summary>
         public void EscalateChanges()
         {
-            // Commands are refreshed only while something differs. A change that brings a value
-            // back to its stored state therefore does not trigger a refresh through this path.
-            if (IsSelectedInitialized && HasChanges())
+            // Commands are refreshed on every change, so a value brought back to its stored state
+            // disables saving again.
+            if (IsSelectedInitialized)
             {
                 Parent.Parent.Parent.RefreshCommands();
             }

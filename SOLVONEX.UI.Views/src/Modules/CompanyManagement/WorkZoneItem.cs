@@ -88,17 +88,14 @@ public class WorkZoneItem : CompanyItemViewModel<ObjectItem, C_WorkZones>, IModi
     private static readonly string NumberRegex = @"^(\d+)[A-Z]{0,1}$";
 
     /// <summary>
-    /// Commands are refreshed only when a field differs from the entity, and only after the item's
-    /// fields were loaded on selection.
+    /// Commands are refreshed on every change, but only after the item's fields were loaded on
+    /// selection.
     /// </summary>
     public void EscalateChanges()
     {
         if (IsSelectedInitialized)
         {
-            if (HasChanges())
-            {
-                Parent.Parent.Parent.Parent.RefreshCommands();
-            }
+            Parent.Parent.Parent.Parent.RefreshCommands();
         }
     }
 
