@@ -102,6 +102,15 @@ public class MassPrintTests
         Assert.True(may[1].PublicHolidayWageIsGranted);
         Assert.Equal(("NZ", "80%", null), (may[5].HoursPercentageDisplay, may[4].HoursPercentageDisplay, may[8].HoursPercentageDisplay));
         Assert.Null(may[6].HoursTarget);
+
+        // With tax type N the flat charge is computed; a discharge in June takes no day of May.
+        var stored = ctx.S_ZoneSchedules.Single(x => x.E_EmployeeID == 1000);
+        stored.TY_S_EmployeeTaxTypeID = 2;
+        ctx.SaveChanges();
+        var flatCharge = Print().ResultViewModels.Single().Schedule1.ZoneScheduleSettings.FlatCharge;
+        stored.DischargeDate = new DateTime(2025, 6, 10);
+        ctx.SaveChanges();
+        Assert.Equal((true, flatCharge), (flatCharge != null, Print().ResultViewModels.Single().Schedule1.ZoneScheduleSettings.FlatCharge));
     }
 
     /// <summary>

@@ -130,6 +130,8 @@ public class SchedulingTests
         foreach (var row in rows)
             row.IsCalculated = true;
         rows[1].SubstituteAdditionDisplay = "-2";
+        // A discharge in the next month takes no day of this one.
+        settings.DischargeDate = new DateTime(2025, 11, 3);
 
         settings.CalculateFlatCharge();
         Assert.Equal($"{7 * 100 * 2.175m - 25:c}", settings.FlatCharge);

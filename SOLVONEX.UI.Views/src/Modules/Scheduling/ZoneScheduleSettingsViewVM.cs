@@ -331,7 +331,7 @@ public class ZoneScheduleSettingsViewVM : ChildViewModel<ZoneScheduleViewVM, S_Z
                 var monthlyDailyRate = Calculations.Round((decimal)hours.Value * hourlyRate);
                 value += monthlyDailyRate * weeks;
                 if (end != null)
-                    value -= monthlyDailyRate * Parent.DayRows.Count(x => x.HasHoursTarget && x.DayOfWeek == controller.DayOfWeek && x.Day.Day.Day > end.Value.Day);
+                    value -= monthlyDailyRate * Parent.DayRows.Count(x => x.HasHoursTarget && x.DayOfWeek == controller.DayOfWeek && x.Day.Day > end.Value);
             }
         }
 

@@ -375,13 +375,12 @@ namespace SOLVONEX.UI.Views.Modules.SchedulingPrint.Items
 
                         if (maxValidWorkDate != default)
                         {
-                            // Only the day-of-month is compared, which relies on the end date
-                            // lying in this month; an end date in an earlier or later month still
-                            // trims days by its day number.
+                            // Whole dates are compared, so an end date in a later month trims
+                            // nothing and one in an earlier month trims every target day.
                             var invalidTargetHoursCountDays = Parent.DayRows.Count(x =>
                                 x.HasHoursTarget &&
                                 x.DayOfWeek == dayController.DayOfWeek &&
-                                x.Day.DayOfMonth > maxValidWorkDate.Value.Day);
+                                x.Day.Day > maxValidWorkDate.Value);
 
                             // Each target day of this weekday after the end date is taken back at
                             // the full weekday rate; e.g. two such Mondays at 50.00 remove 100.00.
