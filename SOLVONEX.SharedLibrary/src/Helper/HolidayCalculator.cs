@@ -134,12 +134,12 @@ public static class HolidayCalculator
         return new DateTime(year, x, i);
     }
 
-    private static readonly Dictionary<short, Dictionary<DateTime, HolidayInformation>> _STATIC_HOLIDAY_CACHE = new();
+    private static readonly ConcurrentDictionary<short, Dictionary<DateTime, HolidayInformation>> _STATIC_HOLIDAY_CACHE = new();
     private static readonly ConcurrentDictionary<string, ConcurrentDictionary<DateTime, HolidayInformation>> _OBJECT_HOLIDAY_CACHE = new();
 
     /// <summary>
-    /// Builds the dictionary for a year once, under a lock, because the cache is a plain
-    /// Dictionary.
+    /// Builds the dictionary for a year once, under a lock; the readers look it up without one,
+    /// so the cache is a concurrent dictionary.
     /// </summary>
     private static void GetHolidaysForYear(short year)
     {
