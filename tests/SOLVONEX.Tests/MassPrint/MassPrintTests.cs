@@ -110,7 +110,8 @@ public class MassPrintTests
         var flatCharge = Print().ResultViewModels.Single().Schedule1.ZoneScheduleSettings.FlatCharge;
         stored.DischargeDate = new DateTime(2025, 6, 10);
         ctx.SaveChanges();
-        Assert.Equal((true, flatCharge), (flatCharge != null, Print().ResultViewModels.Single().Schedule1.ZoneScheduleSettings.FlatCharge));
+        Assert.NotNull(flatCharge);
+        Assert.Equal(flatCharge, Print().ResultViewModels.Single().Schedule1.ZoneScheduleSettings.FlatCharge);
     }
 
     /// <summary>
